@@ -1,0 +1,7 @@
+namespace BrariLor.Validations
+{
+    public class ValidationResult<T> : ValidationResult
+    {
+        public T ValidatedResult { get; set; }
+    }
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Rhino;
+using Rhino.Geometry;
+using BrariLor.Attributes;
+using BrariLor.Models.Areas;
+using BrariLor.Models.Elements;
+using BrariLor.Utilities;
+
+namespace BrariLor.Models.Cities
+{
+    /// <summary>
+    /// Class Phase to describe the generic class of an Phase.
+    /// </summary>
+    public class Phase : GeoEntity
+    {
+        /// <summary>
+        /// Standard Properties
+        /// </summary>
+        #region [Standard Properties]
+
+        public Curve ComputatedCurve { get; private set; }
+
+        private City _cityInfo;
+        public City CityInfo
+        {
+            get { return _cityInfo; }
+            set
+            {
+                if (value.GetType() == typeof(City)) _cityInfo = value;
+                SetCityRelatedProperties();
+            }
+        }
+        #endregion [Standard Properties]
+
+        /// <summary>
+        /// Constructors
+        /// </summary>
+        #region [Properties and Constructors]
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Phase"/> class.
+        /// </summary>
+        public Phase() { }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Phase"/> class.
+        /// </summary>
+        ///
+        /// <param name="guid">Identifier of the Phase</param>
+        /// <param name="geometry">Curve geoemtry</param>
+        /// <param name="name">A string for the corresponding Phase Name.</param>
+        public Phase(Guid guid, GeometryBase geometry, string name) : base(guid, name, geometry)
+        {
+            InitializeProperties();
+        }
+
+        /// <summary>
+        /// ToString override.
+        /// </summary>
+        ///
+        /// <returns>Override formatted to display the Label.</returns>
+
+        public override string ToString() => Label;
+
+        #endregion [Properties and Constructors]
+
+        /// <summary>
+        /// Init local variables
+        /// </summary>
+        private void InitializeProperties()
+        {
+            ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry);
+            SetStandardProperties();
+            Label = "UIM." + TypeString + ":" + Name;
+        }
+
+        /// <summary>
+        /// overides variables to array
+        /// </summary>
+
+        public override void SetStandardProperties()
+        {
+            base.SetStandardProperties();
+            AreaMassProperties xAmp = AreaMassProperties.Compute(ComputatedCurve);
+            Properties.Standards.Set("area", Math.Round(xAmp.Area, 2));
+        }
+
+        /// <summary>
+        /// Set standard properties related to CityInfo parameter
+        /// </summary>
+        private void SetCityRelatedProperties()
+        {
+            if (CityInfo != null)
+            {
+                Properties.Standards.Set("plans", JsonConvert.SerializeObject(CityInfo.Plans.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("districts", JsonConvert.SerializeObject(CityInfo.Districts.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("blocks", JsonConvert.SerializeObject(CityInfo.Blocks.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("plots", JsonConvert.SerializeObject(CityInfo.Plots.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("footprints", JsonConvert.SerializeObject(CityInfo.Footprints.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("mobility", JsonConvert.SerializeObject(CityInfo.Mobility.Select(x => x.Uuid.ToString()).ToList()));
+                Properties.Standards.Set("infrastructures", JsonConvert.SerializeObject(CityInfo.Infrastructures.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("landscapes", JsonConvert.SerializeObject(CityInfo.Landscapes.Select(x => x.Uuid.ToString())));
+                Properties.Standards.Set("streetscapes", JsonConvert.SerializeObject(CityInfo.Streetscapes.Select(x => x.Uuid.ToString())));
+            }
+            else
+            {
+                Properties.Standards.Set("plans", string.Empty);
+                Properties.Standards.Set("districts", string.Empty);
+                Properties.Standards.Set("blocks", string.Empty);
+                Properties.Standards.Set("plots", string.Empty);
+                Properties.Standards.Set("footprints", string.Empty);
+                Properties.Standards.Set("mobility", string.Empty);
+                Properties.Standards.Set("infrastructures", string.Empty);
+                Properties.Standards.Set("landscapes", string.Empty);
+                Properties.Standards.Set("streetscapes", string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Get subEntites based on a list of areaEntites (from City)
+        /// </summary>
+        /// <param name="childs">Areaentites Childre to check and Convert to sub-Entity</param>
+        /// <returns>A list of much general child type AreaEntities</returns>
+
+        public List<AreaEntity> GetSubEntities<T>(List<AreaEntity> childs) where T : AreaEntity, new()
+        {
+            if (childs == null) return new List<AreaEntity>();
+            var xTol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance / 10;
+            var xChild = new List<AreaEntity>();
+            foreach (var x in childs)
+            {
+                var xCurve = Curve.CreateBooleanIntersection(ComputatedCurve, x.ComputatedCurve, xTol);
+                if (xCurve == null || xCurve.Length == 0) continue;
+                var xName = "(sub)" + x.Name;
+                //Create new Generic Type
+                var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xCurve[0], xName }) as T;
+                y.Properties.UserData = x.Properties.UserData;
+                //Add Generic Type new AreaEntity to the list!
+                xChild.Add(y);
+            }
+            return xChild;
+        }
+
+        /// <summary>
+        /// Get subEntites based on a list of child Footprints (from City)
+        /// </summary>
+        /// <param name="childs">Footrint Childre to check inclusion/subentities.</param>
+        /// <returns>A list of Footprints.</returns>
+
+        public List<Footprint> GetInnerEntities(List<Footprint> childs)
+        {
+            if (childs == null || childs.Count == 0) return new List<Footprint>();
+            var xChild = childs.Where(x => Intersection.IsCurveinside(ComputatedCurve, x.ComputatedCurve, 2.0) == 1).Select(x => x).ToList();
+            return xChild;
+        }
+
+        /// <summary>
+        /// Get the connection elements lying inside the Phase, clipped to it where they cross its boundary
+        /// </summary>
+        /// <param name="connections">Connection elements to check.</param>
+        /// <returns>A list of ConnectionEntities.</returns>
+        public List<ConnectionEntity> GetConnectionElements<T>(List<ConnectionEntity> connections) where T : ConnectionEntity, new()
+        {
+            List<ConnectionEntity> xDesignElements = new List<ConnectionEntity>();
+
+            foreach (var x in connections)
+            {
+                if (x.GeoType == "point")
+                {
+                    if (Intersection.IsPointinside(ComputatedCurve, x.Centroid))
+                        xDesignElements.Add(x);
+                }
+                else if (x.GeoType == "open curve")
+                {
+                    Brep xPercentageBrep = GenericGeometry.ConvertToBrep(ComputatedCurve);
+                    if (xPercentageBrep == null) continue;
+                    List<Curve> xGeo = Intersection.IntersectionGeometryCurve(xPercentageBrep, x.ComputatedGeometry as Curve);
+                    if (xGeo != null && xGeo.Count > 0)
+                    {
+                        var xName = "(sub)" + x.Name;
+                        //Create new Generic Type
+                        var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xGeo[0], xName, x.Type, x.MinDistance }) as T;
+                        y.Properties.UserData = x.Properties.UserData;
+                        //Add Generic Type new ConnectionEntity to the list!
+                        xDesignElements.Add(y);
+                    }
+                }
+                else if (x.GeoType == "closed curve")
+                {
+                    Curve xIntersectionCurve;
+                    if (Intersection.IntersectionCurveCurve(ComputatedCurve, x.ComputatedGeometry as Curve, out xIntersectionCurve))
+                    {
+                        if (GeometryBase.GeometryEquals(x.ComputatedGeometry as Curve, xIntersectionCurve))
+                        {
+                            xDesignElements.Add(x);
+                        }
+                        else
+                        {
+                            var xName = "(sub)" + x.Name;
+                            //Create new Generic Type
+                            var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xIntersectionCurve, xName, x.Type, x.MinDistance }) as T;
+                            y.Properties.UserData = x.Properties.UserData;
+                            //Add Generic Type new ConnectionEntity to the list!
+                            xDesignElements.Add(y);
+                        }
+                    }
+                }
+                else if (x.GeoType == "closed extrusion")
+                {
+                    if (Intersection.IsVolumeInsideCurve(x.Geometry, ComputatedCurve))
+                    {
+                        xDesignElements.Add(x);
+                    }
+                }
+            }
+            return xDesignElements;
+        }
+    }
+}

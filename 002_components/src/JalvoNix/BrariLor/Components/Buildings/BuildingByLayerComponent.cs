@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.Geometry;
+using BrariLor.Assemblies;
+using BrariLor.Models.Areas;
+using BrariLor.Models.Buildings;
+using BrariLor.Models.Utilities;
+using BrariLor.Params.Utilities;
+using BrariLor.Utilities;
+using JalvoNix.Extensions;
+
+namespace BrariLor.Components.Buildings
+{
+    public class BuildingByLayerComponent : GeoEntityComponent
+    {
+        private static readonly ParamDefinition[] inputs;
+        private static readonly ParamDefinition[] outputs;
+
+        //Id
+        public override Guid ComponentGuid => new("F5096C9C-D1A6-4D0F-B0C3-3B5D170BA5BC");
+        public override GH_Exposure Exposure => GH_Exposure.primary;
+
+        //Methods
+        public BuildingByLayerComponent() : base
+            (
+                //Naming
+                "BuildingByLayer",
+                "BuildingByLayer",
+                @"Create UIM Building Entity by combining with the ProgrammeByLayer component. 
+It uses: (1) a list of imported Rhino Massing Geometry that is matched with 
+(2) a list of Floor-Floor Height numbers. 
+
+This allows you to import massing geometry by Rhino Layers. 
+The Programmme use will get the same name as the Rhino Layer. 
+
+A UIM Building  is a composite of different Rhino Geometry and UIM Entities. It is a powerful reporting entity.
+This component excludes floors that are too close to the top of a mass. The constraint is the height of the floor defined by the programme.",
+                
+                //Default Grasshopper tab
+                AssemblyGlobals.Name,
+                "Buildings"
+            )
+        { }
+
+        //I/O
+        protected override ParamDefinition[] Inputs => inputs;
+        protected override ParamDefinition[] Outputs => outputs;
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            if (!Params.GetDataList(DA, "Footprint Geometry", out IList<IGH_GeometricGoo> geometries) || !Params.GetData(DA, "Run", out bool? runCommand) ||
+                !Params.GetData(DA, "Programme By Layer", out ProgrammeByLayer programme))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Inputs Geometry, Programme By Layer and Run failed to collect data");
+                return;
+            }
+
+            if (!Params.TryGetDataList(DA, "Name", out IList<string> name)) return;
+            if (!Params.TryGetDataList(DA, "User Data", out IList<Userdata> userdata)) return;
+            if (!Params.TryGetData(DA, "Import Data", out bool? importData)) return;
+            if (!Params.TryGetData(DA, "Floor Tolerance", out double? floorTolerance)) return;
+
+            name = CheckListsLength(name, geometries);
+
+            if (runCommand != null && runCommand == true)
+            {
+                var importInformation = importData != null && (bool)importData;
+                var compute = Compute(geometries, name, userdata, programme, floorTolerance ?? 2, importInformation, 
+                        out List<Building> buildings, out List<string> logs);
+                if (logs.Count > 0) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "There are invalid masses for this component. See log.");
+
+                DA.SetDataList(0, compute);
+                DA.SetDataList(1, buildings);
+                DA.SetDataList(2, logs);
+            }
+        }
+        
+        private List<Footprint> Compute(IList<IGH_GeometricGoo> geometries, IList<string> names, IList<Userdata> data,
+            ProgrammeByLayer programme, double floorTol, bool copyData, out List<Building> buildings, out List<string> logs)
+        {
+            var footprints = new List<Footprint>();
+            for (var i = 0; i < geometries.Count; i++)
+            {
+                Guid id;
+                GeometryBase geo;
+                if (geometries[i].IsReferencedGeometry)
+                {
+                    id = geometries[i].ReferenceID;
+                    geo = RhinoDoc.ActiveDoc.Objects.Find(id).Geometry;
+                }
+                else
+                {
+                    id = Guid.NewGuid();
+                    geo = GH_Convert.ToGeometryBase(geometries[i]);
+                }
+                footprints.Add(new Footprint(id, geo, names[i]));
+            }
+            if (data != null) ApplyUserData(footprints, data.ToList());
+            if (copyData) GetRhinoDocumentInformation(footprints);
+            
+            var masses = Mass.GetMassByBuildingProgramme(programme, out logs, true);
+            buildings = footprints.AsParallel().Select(x => ParallelBuilding(x, masses, floorTol, programme)).ToList();
+
+            return footprints;
+        }
+
+        public Building ParallelBuilding(Footprint fot, List<Mass> masses, double floorTol, ProgrammeByLayer programme)
+        {
+            var floors = fot.GetFloorFromBuildingProgramme(masses, programme, floorTol);
+            var building = floors != null ? new Building(floors) : null;
+            if (building == null) return null;
+            fot.UpdateBuildingInformation(building);
+            RhinoMethods.UpdateObjectDictionary(fot);
+            return building;
+        }
+
+        static BuildingByLayerComponent()
+        {
+            inputs = new ParamDefinition[]
+            {
+                new 
+                (
+                    new Grasshopper.Kernel.Parameters.Param_Geometry
+                    {
+                        Name = "Footprint Geometry",
+                        NickName = "G", 
+                        Description = "Required Geometry Input: Closed Curve, Open Surface or Open Mesh.",
+                        Access = GH_ParamAccess.list,
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new Grasshopper.Kernel.Parameters.Param_String
+                    {
+                        Name = "Name",
+                        NickName = "N",
+                        Description = 
+@"Optional input: STRING text. 
+Renames the default UIM entity name.",
+                        Access = GH_ParamAccess.list,
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new UserdataParam
+                    {
+                        Name = "User Data",
+                        NickName = "D",
+                        Description = 
+@"Optional input: UIM Userdata component. 
+Adds custom KEY:VALUE data to the entities.",
+                        Access = GH_ParamAccess.list,
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new Grasshopper.Kernel.Parameters.Param_Boolean
+                    {
+                        Name = "Import Data",
+                        NickName = "I",
+                        Description = 
+@"Optional input: Boolean True/False. Set to ""true"" to read the internal rhino objects' user data and add them to the entities.",
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new Params.Buildings.ProgrammeByLayerParam
+                    {
+                        Name = "Programme By Layer",
+                        NickName = "P",
+                        Description = @"Required input: It takes the Output from UIM Component Programme by Layer.",
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new Grasshopper.Kernel.Parameters.Param_Number
+                    {
+                        Name = "Floor Tolerance",
+                        NickName = "T",
+                        Description = @"Optional input: Remove floors too close to the top of a group of masses.
+By default is about 2 meter.",
+                        Optional = true
+                    }
+                ),
+                new
+                (
+                    new Grasshopper.Kernel.Parameters.Param_Boolean
+                    {
+                        Name = "Run",
+                        NickName = "R",
+                        Description = @"Required input: Boolean True/False. Set to ""true"" to run the component.",
+                        Optional = true
+                    }
+                )
+            };
+
+            outputs = new ParamDefinition[]
+            {
+                new
+                (
+                    new Params.Areas.FootprintParam
+                    {
+                        Name = "Footprints",
+                        NickName = "F",
+                        Description = "New UIM Footprint Entity that is created.",
+                        Access = GH_ParamAccess.list
+                    }
+                ),
+                new
+                (
+                    new Params.Areas.BuildingParam
+                    {
+                        Name = "Buildings",
+                        NickName = "B",
+                        Description =
+@"New UIM Building that is created. 
+With this output, you can connect to the DecomposeBuilding component to extract Floors.",
+                        Access = GH_ParamAccess.list
+                    }
+                ),
+                new
+                (
+                    new Grasshopper.Kernel.Parameters.Param_String
+                    {
+                        Name = "Log",
+                        NickName = "L",
+                        Description = 
+@"Shows the ID of wrong masses.
+Masses must be CLOSED breps, meshes and extrusions",
+                        Access = GH_ParamAccess.list
+                    }
+                )
+            };
+        }
+    }
+}
