@@ -15,7 +15,7 @@ using System.Security.Policy;
 
 namespace BrariLor.Models
 {
-    public abstract class Entity: IEntity
+    public abstract class Entity: IEntity, IGH_Goo
     {
         // Properties
 

@@ -16,7 +16,7 @@ namespace BrariLor.Utilities
         /// Updates an entity dictionary.
         /// </summary>
         /// <param name="entity">Entity whose Rhino Object is updated.</param>
-        public static void UpdateObjectDictionary(GeoEntity entity)
+        public static void UpdateObjectDictionary(this GeoEntity entity)
         {
             var rhinoObj = GetEntityRhinoObject(entity);
 

@@ -15,7 +15,6 @@ using BrariLor.Params.Areas;
 using BrariLor.Params.Utilities;
 using BrariLor.Params;
 using BrariLor.Models.Utilities;
-using BrariLor.Models.Exchange;
 using BrariLor.Models;
 using JalvoNix.Extensions;
 

@@ -4,12 +4,9 @@ using BrariLor.Models.Cities;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using UIM.Core;
 using Rhino.Geometry;
-using BrariLor.Locations;
 using JalvoNix.Extensions;
 using BrariLor.Assemblies;
-using UIM.Extensions;
 
 namespace BrariLor.Components.Elements
 {

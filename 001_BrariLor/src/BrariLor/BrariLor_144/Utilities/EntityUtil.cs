@@ -14,7 +14,7 @@ namespace BrariLor.Utilities
 {
     public static class EntityUtil
     {
-        public static List<GeoEntity> JoinLists(List<List<GeoEntity>> entities)
+        public static List<GeoEntity> JoinLists(this List<List<GeoEntity>> entities)
         {
             List<GeoEntity> geoEntities = new List<GeoEntity>();
 
@@ -38,22 +38,22 @@ namespace BrariLor.Utilities
         public static GeoEntity RecreateUimEntity(ArchivableDictionary standards)
         {
             if (standards.GetString("uim_type") == "Plan")
-                return new Plan(new Properties(standards, null));
+                return new Plan(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "District")
-                return new District(new Properties(standards, null));
+                return new District(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Block")
-                return new Block(new Properties(standards, null));
+                return new Block(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Plot")
-                return new Plot(new Properties(standards, null));
+                return new Plot(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Footprint")
-                return new Footprint(new Properties(standards, null));
+                return new Footprint(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Mobility")
-                return new Mobility(new Properties(standards, null));
+                return new Mobility(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Infrastructure")
-                return new Infrastructure(new Properties(standards, null));
+                return new Infrastructure(new BrariLor.Models.Properties(standards, null));
             if (standards.GetString("uim_type") == "Landscape")
-                return new Landscape(new Properties(standards, null));
-            return new Streetscape(new Properties(standards, null));
+                return new Landscape(new BrariLor.Models.Properties(standards, null));
+            return new Streetscape(new BrariLor.Models.Properties(standards, null));
         }
 
         public static Guid GetIdentifier()

@@ -5,7 +5,6 @@ using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
 using Rhino.Geometry;
 using Rhino.Collections;
-using BrariLor.Attributes;
 
 namespace BrariLor.Models.Buildings
 {

@@ -3,7 +3,6 @@ using Grasshopper.Kernel.Types;
 using System;
 using Rhino;
 using Rhino.Geometry;
-using BrariLor.Attributes;
 
 namespace BrariLor.Models.Buildings
 {

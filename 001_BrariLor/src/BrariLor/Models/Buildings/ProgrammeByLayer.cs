@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BrariLor.Attributes;
 
 namespace BrariLor.Models.Buildings
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Rhino.Collections;
-using BrariLor.Attributes;
 
 namespace BrariLor.Models.Cities
 {

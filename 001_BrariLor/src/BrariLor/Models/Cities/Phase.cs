@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using Rhino;
 using Rhino.Geometry;
-using BrariLor.Attributes;
 using BrariLor.Models.Areas;
 using BrariLor.Models.Elements;
 using BrariLor.Utilities;

@@ -10,10 +10,6 @@ using Grasshopper;
 using Grasshopper.Kernel.Data;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using BrariLor.Params.Experimental;
-using BrariLor.Resources.Entities;
-using BrariLor.Utils.Extensions;
-using JalvoNix.Components.Attributes;
 
 namespace BrariLor.Components.Utilities
 {

@@ -10,7 +10,6 @@ using BrariLor.Models.Areas;
 using BrariLor.Models.Cities;
 using BrariLor.Models.Elements;
 using BrariLor.Params.Cities;
-using BrariLor.Types.Cities;
 using BrariLor.Utilities;
 
 namespace BrariLor.Components.Elements
@@ -116,13 +115,13 @@ namespace BrariLor.Components.Elements
                 out List<Landscape> landscapes, out List<Streetscape> streetscapes);
 
             var city = new City(
-                id: cityGuid,
+                cityGuid,
                 name: string.Empty,
                 footprints: footprints,
                 mobilities: mobilities,
                 plots: plots,
                 blocks: blocks, districts: districts, plans: plans, infrastructures: infrastructures, landscapes: landscapes, streetscapes: streetscapes,
-                metadata: metadata, isIndexed: true, isCurrent: true);
+                metadata: metadata, true, true);
 
             return city;
         }

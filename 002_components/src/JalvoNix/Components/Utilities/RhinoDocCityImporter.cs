@@ -96,7 +96,7 @@ namespace BrariLor.Components.Utilities
                 foreach (Guid id in guids)
                 {
                     ArchivableDictionary? dictUim = default;
-                    bool found = RhinoMethods.GetStandardsById(id, ref dictUim);
+                    bool found = RhinoMethods.GetStandardsById(id, out dictUim);
                     if (dictUim != null) entities.Add(EntityUtil.RecreateUimEntity(dictUim));
                 }
 
@@ -115,17 +115,17 @@ namespace BrariLor.Components.Utilities
                 City city = new City(EntityUtil.GetIdentifier(),
                     name: null,
                     footprints: footprints,
-                    mobilityElements: mobilityElements,
+                    mobilityElements,
                     plots: plots,
                     blocks: blocks,
                     districts: districts,
-                    cityPlan: plans,
-                    infraElements: infraElements,
-                    landElements: landElements,
-                    streetElements: streetElements,
+                    plans,
+                    infraElements,
+                    landElements,
+                    streetElements,
                     metadata: md,
-                    solid: false,
-                    linkedFoot: false);
+                    false,
+                    false);
 
                 DA.SetData(0, city);
             }

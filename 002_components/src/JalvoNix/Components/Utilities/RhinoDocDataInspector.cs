@@ -9,7 +9,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using BrariLor.Utilities;
 using JalvoNix.Extensions;
-using BrariLor.IO;
 
 using Grasshopper;
 using Grasshopper.Kernel;
@@ -27,9 +26,7 @@ using BrariLor.Models;
 using BrariLor.Params.Cities;
 using UIM;
 using System.Windows.Forms.VisualStyles;
-using static Grasshopper.Kernel.Helpers.GH_ComponentCreator;
 using static System.Net.Mime.MediaTypeNames;
-using Text = UIM.Text;
 
 namespace BrariLor.Components.Utilities
 {
@@ -142,8 +139,8 @@ namespace BrariLor.Components.Utilities
 
                     ArchivableDictionary? dictUim = default;
                     ArchivableDictionary? dictUserText = default;
-                    RhinoMethods.GetStandardsById(guids[i], ref dictUim);
-                    RhinoMethods.GetUserDataById(guids[i], ref dictUserText);
+                    RhinoMethods.GetStandardsById(guids[i], out dictUim);
+                    RhinoMethods.GetUserDataById(guids[i], out dictUserText);
 
                     if (dictUim != null) entities.Add(EntityUtil.RecreateUimEntity(dictUim));
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using BrariLor.Assemblies;
 using Newtonsoft.Json;
 using BrariLor.Utilities;
-using BrariLor.IO;
 using JalvoNix.Extensions;
 
 using Grasshopper;

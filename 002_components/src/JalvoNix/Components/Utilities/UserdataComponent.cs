@@ -7,7 +7,6 @@ using BrariLor.Models.Areas;
 using BrariLor.Models.Elements;
 using BrariLor.Models.Utilities;
 using BrariLor.Params.Utilities;
-using BrariLor.Types.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
 using JalvoNix.Extensions;
 using BrariLor.Assemblies;

@@ -4,8 +4,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 using BrariLor.Assemblies;
-using BrariLor.Extensions;
-using BrariLor.Grasshopper.ComponentAttributes;
 using JalvoNix.Extensions;
 
 

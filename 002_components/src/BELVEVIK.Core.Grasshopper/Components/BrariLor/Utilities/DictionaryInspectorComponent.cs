@@ -1,11 +1,9 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using BrariLor.Assemblies;
-using BrariLor.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrariLor.Grasshopper.ComponentAttributes;
 using BrariLor.Models;
 using Rhino.Collections;
 using JalvoNix.Extensions;

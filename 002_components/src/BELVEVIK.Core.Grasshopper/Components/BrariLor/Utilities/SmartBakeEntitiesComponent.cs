@@ -6,8 +6,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 using BrariLor.Assemblies;
-using BrariLor.Extensions;
-using BrariLor.Grasshopper.ComponentAttributes;
 using BrariLor.Models;
 using BrariLor.Utilities;
 using JalvoNix.Extensions;
@@ -73,11 +71,9 @@ namespace BrariLor.Components.Utilities
             bool? bake;
             bool test;
 
-            test = !this.Params.GetDataTree(DA, "Entities", out entityTree) ||
+            if (!this.Params.GetDataTree(DA, "Entities", out entityTree) ||
                    !this.Params.TryGetData(DA, "Layer Name", out layerName) ||
-                   !this.Params.TryGetData(DA, "Bake", out bake);
-
-            if (test)
+                   !this.Params.TryGetData(DA, "Bake", out bake))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input Floor, Layer Name and Bake failed to collect data");
                 return;

@@ -4,8 +4,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 using BrariLor.Assemblies;
-using BrariLor.Extensions;
-using BrariLor.Grasshopper.ComponentAttributes;
 using BrariLor.Models;
 using BrariLor.Utilities;
 using JalvoNix.Extensions;
@@ -74,11 +72,9 @@ namespace BrariLor.Components.Utilities
             bool? bake;
             bool test;
 
-            test = !this.Params.GetDataList(DA, "Floor", out floors) ||
+            if (!this.Params.GetDataList(DA, "Floor", out floors) ||
                    !this.Params.GetData(DA, "Layer Name", out layerName) ||
-                   !this.Params.GetData(DA, "Bake", out bake);
-
-            if (test)
+                   !this.Params.GetData(DA, "Bake", out bake))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input Floor, Layer Name and Bake failed to collect data");
                 return;
