@@ -107,6 +107,10 @@ namespace Rhino.DocObjects
     {
         private readonly NameValueCollection userStrings = new NameValueCollection();
 
+        public ObjectAttributes()
+        {
+        }
+
         public int LayerIndex { get; set; }
         public Color ObjectColor { get; set; } = Color.Black;
         public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
@@ -138,10 +142,6 @@ namespace Rhino.DocObjects
             copy.UserDictionary = UserDictionary.Clone();
             lock (userStrings) copy.userStrings.Add(userStrings);
             return copy;
-        }
-
-        public ObjectAttributes()
-        {
         }
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for Grasshopper.Kernel.GH_Document and IGH_PreviewArgs (no canvas, no timer).
 // NewSolution computes every active object in wire order (sources first). A callback given to
-// ScheduleSolution runs on the document after the current solution (at once if none is running),
-// then the document solves again; at most 10 such rounds follow one NewSolution call.
+// ScheduleSolution runs on the document after the current solution, then the document solves again
+// (at most 10 such rounds per NewSolution call); one scheduled outside a solution waits for the next
+// NewSolution, which runs it first.
 // Simplifications: every solution recomputes every object; AddObject/RemoveObjects with update = true
 // solve at once unless a solution is running; DrawPreview asks every component to draw into a pipeline.
 using System.Collections.Generic;
@@ -77,8 +78,6 @@ namespace Grasshopper.Kernel
         {
             if (callback != null)
                 scheduled.Add(callback);
-            if (!solving)
-                NewSolution(false);
         }
 
         public void NewSolution(bool expireAllObjects)
