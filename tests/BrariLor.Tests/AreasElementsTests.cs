@@ -68,5 +68,31 @@ namespace BrariLor.Tests
             var md = new MetadataComponent().Input("Project Name", "p").Input("Project Version", "1").Input("Project Date", "2024/1/1").Input("Geo Coordinates", new Vector3d(52.1, 4.3, 2)).Solve();
             Dump(md, "Metadata");
         }
+
+        [Fact]
+        public void Explore2()
+        {
+            RhinoDoc doc = Host.Start();
+            Guid id = doc.Objects.Add(Rectangle(0, 0, 30, 10), new ObjectAttributes());
+            output.WriteLine("ref id " + id);
+            var brep = Brep.CreatePlanarBreps(Rectangle(0, 0, 4, 5))[0];
+            var mesh = Mesh.CreateFromPlanarBoundary(Rectangle(0, 0, 6, 5), null);
+            var closedMesh = Mesh.CreateFromBrep(Extrusion.Create(Rectangle(0, 0, 2, 3), 4, true).ToBrep(), null)[0];
+            output.WriteLine($"mesh closed {mesh.IsClosed} closedMesh {closedMesh.IsClosed}");
+            Dump(new DistrictComponent().Input("Geometry", new GH_Brep(brep), new GH_Mesh(mesh), new GH_Curve { ReferenceID = id }).Input("Run", true).Solve(), "District");
+            Dump(new BlockComponent().Input("Geometry", new GH_Brep(brep)).Input("Run", false).Solve(), "Block");
+            Dump(new BlockComponent().Input("Geometry", new GH_Brep(brep)).Solve(), "Block");
+            Dump(new PlotComponent().Input("Geometry", new GH_Brep(brep)).Input("Run", true).Solve(), "Plot");
+            try { Dump(new PlotComponent().Input("Geometry", new GH_Curve(new Polyline(new[] { new Point3d(0, 0, 0), new Point3d(3, 4, 0) }).ToNurbsCurve())).Input("Run", true).Solve(), "Plot"); }
+            catch (Exception e) { output.WriteLine(e.GetType() + " / " + e.InnerException?.GetType() + ": " + e.InnerException?.Message); }
+            Dump(new MobilityComponent().Input("Geometry", new GH_Mesh(closedMesh), new GH_Curve { ReferenceID = id }).Input("Type Mobility", "road").Input("Name", "m1").Input("Run", true).Solve(), "Mobility");
+            try { Dump(new LandscapeComponent().Input("Geometry", new GH_Point(new Point3d(1, 1, 0)), new GH_Point(new Point3d(2, 1, 0)), new GH_Point(new Point3d(3, 1, 0))).Input("Type Landscape", "tree").Input("Buffer offset distance", 1.0, 2.0).Input("Run", true).Solve(), "Landscape"); } catch (Exception e) { output.WriteLine(e.InnerException?.Message); }
+            try { Dump(new StreetscapeComponent().Input("Geometry", new GH_Point(new Point3d(1, 1, 0)), new GH_Point(new Point3d(2, 1, 0))).Input("Type Streetscape", "bench").Input("Buffer offset distance", 1.0, 2.0, 3.0).Input("Run", true).Solve(), "Streetscape"); }
+            catch (Exception e) { output.WriteLine(e.GetType() + " / " + e.InnerException?.GetType() + ": " + e.InnerException?.Message); }
+            Dump(new UserdataComponent().Input("Keys", "a", "a").Input("Values", 1, 2).Solve(), "Userdata");
+            Dump(new UserdataComponent().Input("Keys", "a", "b").Input("Values", 1).Solve(), "Userdata");
+            Dump(new MetadataComponent().Input("Project Name", "p").Input("Project Version", "1").Input("Project Date", "2024-01-31").Input("Project Team", "t").Input("Creator Name", "c").Input("Company Name", "co").Input("Copyright Owner", "o").Input("Geo Crs", "EPSG:4326").Solve(), "Metadata");
+            Dump(new MetadataComponent().Input("Project Name", "p").Solve(), "Metadata");
+        }
     }
 }

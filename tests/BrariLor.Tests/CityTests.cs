@@ -7,62 +7,301 @@ using BrariLor.Models.Areas;
 using BrariLor.Models.Buildings;
 using BrariLor.Models.Cities;
 using BrariLor.Models.Elements;
-using Grasshopper.Kernel;
+using BrariLor.Utilities;
 using Grasshopper.Kernel.Types;
+using Newtonsoft.Json;
 using Rhino;
+using Rhino.Collections;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace BrariLor.Tests
 {
     // Issue 7: the City, Phase and DecomposeCity components, and the rules the city rests on.
     public class CityTests
     {
-        private readonly ITestOutputHelper log;
-        public CityTests(ITestOutputHelper log) { this.log = log; }
-
         private static Curve Rect(double x, double y, double w, double h) =>
             new Rectangle3d(new Plane(new Point3d(x, y, 0), Vector3d.ZAxis), w, h).ToNurbsCurve();
 
-        private static Guid Add(RhinoDoc doc, GeometryBase g) => doc.Objects.Add(g, new ObjectAttributes());
+        private static Curve Line(double x0, double y0, double x1, double y1) =>
+            new Polyline(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y1, 0) }).ToNurbsCurve();
 
-        // plan > district > block > plots a, c; plot x crosses the block; footprint f in a with 3 floors.
+        // An area made, as the area components do, from a curve referenced in the document: it keeps the object's id.
+        private static T Referenced<T>(RhinoDoc doc, Curve curve, string name) where T : AreaEntity
+        {
+            Guid id = doc.Objects.Add(curve, new ObjectAttributes());
+            return (T)Activator.CreateInstance(typeof(T), id, doc.Objects.Find(id).Geometry, name);
+        }
+
+        private static T Named<T>(IEnumerable<GeoEntity> entities, string name) where T : GeoEntity =>
+            entities.OfType<T>().Single(e => e.Name == name);
+
+        private static string In(GeoEntity e, string key) => e.Properties.Standards.ContainsKey(key) ? e.Properties.Standards.GetString(key) : null;
+
+        private static double D(GeoEntity e, string key) => e.Properties.Standards.GetDouble(key);
+
+        // Plan > district > block > plots a and c; plot x crosses the block; footprint f in a holds 3 floors of
+        // 400 (2 residential, 1 office; NFA 0.8, SFA 0.9). A street line, a bus stop, a water pump 2 from a with a
+        // buffer of 3, a park crossing x = 100 and a tree. Plan, district, block, a and f reference document objects.
         private static List<GeoEntity> SmallCity(RhinoDoc doc)
         {
-            Guid id;
-            var plan = new Plan(id = Add(doc, Rect(0, 0, 200, 100)), doc.Objects.Find(id).Geometry, "plan");
-            var district = new District(id = Add(doc, Rect(10, 10, 180, 80)), doc.Objects.Find(id).Geometry, "district");
-            var block = new Block(id = Add(doc, Rect(20, 20, 100, 60)), doc.Objects.Find(id).Geometry, "block");
-            var a = new Plot(id = Add(doc, Rect(30, 30, 40, 40)), doc.Objects.Find(id).Geometry, "a");
-            var c = new Plot(Guid.NewGuid(), Rect(80, 30, 30, 40), "c");
-            var x = new Plot(Guid.NewGuid(), Rect(110, 30, 20, 20), "x");
-            var f = new Footprint(id = Add(doc, Rect(40, 40, 20, 20)), doc.Objects.Find(id).Geometry, "f");
+            var plan = Referenced<Plan>(doc, Rect(0, 0, 200, 100), "plan");
+            var district = Referenced<District>(doc, Rect(10, 10, 180, 80), "district");
+            var block = Referenced<Block>(doc, Rect(20, 20, 100, 60), "block");
+            var a = Referenced<Plot>(doc, Rect(30, 30, 40, 40), "a");
+            var f = Referenced<Footprint>(doc, Rect(40, 40, 20, 20), "f");
             var floors = new[] { "Residential", "Residential", "Office" }.Select((p, i) =>
             {
-                var r = Rect(40, 40, 20, 20);
-                r.Transform(Transform.Translation(0, 0, 3 * i));
-                return new Floor(f.Uuid, Brep.CreatePlanarBreps(r, 0.01)[0], p, 3, 0.8, 0.9, p == "Residential");
+                var outline = Rect(40, 40, 20, 20);
+                outline.Transform(Transform.Translation(0, 0, 3 * i));
+                return new Floor(f.Uuid, Brep.CreatePlanarBreps(outline, 0.01)[0], p, 3, 0.8, 0.9, p == "Residential");
             }).ToList();
             f.UpdateBuildingInformation(new Building(floors));
-            var line = new Mobility(Guid.NewGuid(), new Polyline(new[] { new Point3d(0, 50, 0), new Point3d(200, 50, 0) }).ToNurbsCurve(), "road", "street");
-            var point = new Mobility(Guid.NewGuid(), new Point(new Point3d(50, 35, 0)), "stop", "bus");
-            var pipe = new Infrastructure(Guid.NewGuid(), Rect(72, 32, 4, 4), "pump", "water", 3);
-            return new List<GeoEntity> { point, pipe, f, x, c, a, block, district, plan, line };
+            return new List<GeoEntity>
+            {
+                new Mobility(Guid.NewGuid(), new Point(new Point3d(50, 35, 0)), "stop", "bus"),
+                new Infrastructure(Guid.NewGuid(), Rect(72, 32, 4, 4), "pump", "water", 3),
+                new Landscape(Guid.NewGuid(), Rect(90, 82, 20, 6), "park", "green", 0),
+                new Streetscape(Guid.NewGuid(), new Point(new Point3d(95, 45, 0)), "tree", "tree", 0),
+                f, new Plot(Guid.NewGuid(), Rect(110, 30, 20, 20), "x"), new Plot(Guid.NewGuid(), Rect(80, 30, 30, 40), "c"),
+                a, block, district, plan,
+                new Mobility(Guid.NewGuid(), Line(0, 50, 200, 50), "road", "street"),
+            };
+        }
+
+        private static City RunCity(List<GeoEntity> entities, out CityComponent component)
+        {
+            component = new CityComponent().Input("Entities", entities.ToArray()).Input("Run", true).Solve();
+            return component.Output<City>("City").Single();
         }
 
         [Fact]
-        public void Scratch()
+        public void CityRelatesTheSmallCityComputesItsFiguresAndWritesThemBack()
         {
-            var doc = Host.Start();
-            var ents = SmallCity(doc);
-            var comp = new CityComponent().Input("Entities", ents.ToArray()).Input("Run", true).Solve();
-            foreach (var l in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning }) foreach (var m in comp.Messages(l)) log.WriteLine(l + " " + m);
-            var city = comp.Output<City>("City").Single();
-            log.WriteLine(comp.Output<string>("Log").Single());
-            foreach (var e in city.All)
-                log.WriteLine(e.Name + " " + Newtonsoft.Json.JsonConvert.SerializeObject(e.Properties.Standards));
+            RhinoDoc doc = Host.Start();
+            var entities = SmallCity(doc);
+            City city = RunCity(entities, out var component);
+            Plan plan = Named<Plan>(entities, "plan");
+            District district = Named<District>(entities, "district");
+            Block block = Named<Block>(entities, "block");
+            Plot a = Named<Plot>(entities, "a"), c = Named<Plot>(entities, "c"), x = Named<Plot>(entities, "x");
+            Footprint f = Named<Footprint>(entities, "f");
+
+            Assert.Equal(new[] { 1, 1, 1, 3, 1, 2, 1, 1, 1 }, new[] { city.Plans.Count, city.Districts.Count, city.Blocks.Count,
+                city.Plots.Count, city.Footprints.Count, city.Mobility.Count, city.Infrastructures.Count, city.Landscapes.Count, city.Streetscapes.Count });
+            Assert.NotNull(city.Metadata);
+            Assert.Equal(new[] { "Residential", "Office" }, city.ProgrammeTypes);
+
+            // relationships, and the crossing plot
+            Assert.Equal(plan.Uuid.ToString(), In(district, "in_plan"));
+            Assert.Equal(district.Uuid.ToString(), In(block, "in_district"));
+            Assert.Equal(block.Uuid.ToString(), In(a, "in_block"));
+            Assert.Equal(block.Uuid.ToString(), In(c, "in_block"));
+            Assert.Equal(a.Uuid.ToString(), In(f, "in_plot"));
+            Assert.Equal(district.Uuid.ToString(), In(x, "in_district"));
+            Assert.Null(In(x, "in_block"));
+            Assert.False(x.Properties.Standards.GetBool("is_valid"));
+            Assert.True(a.Properties.Standards.GetBool("is_valid"));
+            Assert.Contains("x is not inside block", component.Output<string>("Log").Single());
+
+            // coverage, tare and inner figures per parent and child type
+            Assert.Equal(0.72, D(plan, "coverage_district|Plan"));
+            Assert.Equal(0.28, D(plan, "tare_district|Plan"));
+            Assert.Equal(3, plan.Properties.Standards.GetInteger("inner_plot_quantity"));
+            Assert.Equal(0.47, D(block, "coverage_plot|Block"));
+            Assert.Equal(0.53, D(block, "tare_plot|Block"));
+            Assert.Equal(2800, D(block, "inner_plot_area_total"));
+            Assert.Equal(2, block.Properties.Standards.GetInteger("inner_plot_quantity"));
+            Assert.Equal(0.25, D(a, "coverage_footprint|Plot"));
+
+            // building figures from the footprint
+            Assert.Equal(new[] { 0.25, 1200, 0.75, 1.0, 960, 0.6, 0.67 },
+                new[] { "GSI", "GFA_total", "FSI_GFA", "OSR_GFA", "NFA_total", "FSI_NFA", "MXI" }.Select(k => D(a, k)));
+            Assert.Equal(new[] { 0.07, 0.2, 4.65, 0.67 }, new[] { "GSI", "FSI_GFA", "OSR_GFA", "MXI" }.Select(k => D(block, k)));
+            Assert.Equal(800, block.Properties.Standards.GetDictionary("programme_GFA").GetDouble("Residential"));
+            Assert.Equal(0.33, block.Properties.Standards.GetDictionary("programme_GFA|total_GFA").GetDouble("Office"));
+            Assert.Equal(0.0, D(c, "GSI"));
+
+            // connections: counts, lengths and areas per type
+            Assert.Equal(new[] { 200.0, 180, 100, 40, 30, 20 }, new GeoEntity[] { plan, district, block, a, c, x }
+                .Select(e => e.Properties.Standards.GetDictionary("mobility_linear_length").GetDouble("street")));
+            Assert.Equal(1, a.Properties.Standards.GetDictionary("mobility_punctual_count").GetInteger("bus"));
+            Assert.Equal(1, c.Properties.Standards.GetDictionary("streetscape_punctual_count").GetInteger("tree"));
+            Assert.Equal(16, block.Properties.Standards.GetDictionary("infrastructure_planar_area").GetDouble("water"));
+            Assert.Equal(120, district.Properties.Standards.GetDictionary("landscape_planar_area").GetDouble("green"));
+            Assert.Equal(0, block.Properties.Standards.GetDictionary("landscape_planar_area").Count);
+            var pump = Named<Infrastructure>(entities, "pump");
+            Assert.Equal(new[] { a.Uuid.ToString() }, pump.Properties.Standards["warning_Plot"] as IEnumerable<string>);
+            Assert.Empty(pump.Properties.Standards["warning_Block"] as IEnumerable<string>);
+            Assert.Equal(block.Uuid.ToString(), In(pump, "in_block"));
+            Assert.Equal("", In(pump, "in_plot"));
+
+            // referenced entities carry their updated standards on the Rhino objects
+            var written = doc.Objects.Find(block.Uuid).Attributes.UserDictionary.GetDictionary("uim_standards");
+            Assert.Equal(2, written.GetInteger("inner_plot_quantity"));
+            Assert.Equal(a.Uuid.ToString(), doc.Objects.Find(f.Uuid).Attributes.UserDictionary.GetDictionary("uim_standards").GetString("in_plot"));
+        }
+
+        [Fact]
+        public void PhaseClipsTheCityToItsBoundary()
+        {
+            RhinoDoc doc = Host.Start();
+            var entities = SmallCity(doc);
+            Named<Plot>(entities, "c").Properties.UserData.Set("owner", "town");
+            City city = RunCity(entities, out _);
+
+            var component = new PhaseComponent().Input("Geometry", new GH_Curve(Rect(0, 0, 100, 100)))
+                .Input("City", city).Input("Phase Name", "first").Input("Run", true).Solve();
+            City phased = component.Output<City>("City").Single();
+            Phase phase = component.Output<Phase>("Phase").Single();
+            var all = phased.All;
+
+            Assert.Equal(new[] { "(sub)c", "(sub)a" }, phased.Plots.Select(p => p.Name));
+            Plot c = Named<Plot>(all, "(sub)c");
+            Assert.Equal(Named<Plot>(entities, "c").Uuid, c.Uuid);
+            Assert.Equal(800, D(c, "area"));
+            Assert.Equal("town", c.Properties.UserData.GetString("owner"));
+            Assert.Equal(4800, D(Named<Block>(all, "(sub)block"), "area"));
+            Assert.Equal(10000, D(Named<Plan>(all, "(sub)plan"), "area"));
+            Assert.Same(Named<Footprint>(entities, "f"), phased.Footprints.Single());
+            Assert.Equal(100, D(Named<Mobility>(all, "(sub)road"), "length"));
+            Assert.Same(Named<Mobility>(entities, "stop"), Named<Mobility>(all, "stop"));
+            Assert.Same(Named<Infrastructure>(entities, "pump"), phased.Infrastructures.Single());
+            Assert.Equal(60, D(Named<Landscape>(all, "(sub)park"), "area"));
+            Assert.Same(Named<Streetscape>(entities, "tree"), phased.Streetscapes.Single());
+            // relationships are made again inside the phase
+            Assert.Equal(0.5, D(Named<Block>(all, "(sub)block"), "coverage_plot|Block"));
+
+            Assert.Equal("first", phase.Name);
+            Assert.Equal(10000, D(phase, "area"));
+            Assert.Equal(phased.Plots.Select(p => p.Uuid.ToString()), JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("plots")));
+            Assert.Equal(new[] { Named<Footprint>(entities, "f").Uuid.ToString() }, JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("footprints")));
+            Assert.Equal(2, JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("mobility")).Length);
+        }
+
+        [Fact]
+        public void DecomposeCityGivesTheCityLists()
+        {
+            RhinoDoc doc = Host.Start();
+            City city = RunCity(SmallCity(doc), out _);
+
+            var component = new DecomposeCityComponent().Input("City", city).Input("Run", true).Solve();
+
+            Assert.Equal(city.Plans, component.Output<Plan>("Plans"));
+            Assert.Equal(city.Districts, component.Output<District>("District"));
+            Assert.Equal(city.Blocks, component.Output<Block>("Blocks"));
+            Assert.Equal(city.Plots, component.Output<Plot>("Plots"));
+            Assert.Equal(city.Footprints, component.Output<Footprint>("Footprints"));
+            Assert.Equal(city.Mobility, component.Output<Mobility>("Mobilities"));
+            Assert.Equal(city.Infrastructures, component.Output<Infrastructure>("Infrastructures"));
+            Assert.Equal(city.Landscapes, component.Output<Landscape>("Landscapes"));
+            Assert.Equal(city.Streetscapes, component.Output<Streetscape>("Streetscapes"));
+            Assert.Same(city.Metadata, component.Output<Metadata>("Metadata").Single());
+        }
+
+        [Fact]
+        public void UrbanMetricsRoundToTwoPlaces()
+        {
+            Assert.Equal(0.33, UrbanMetrics.CoverageGSI(new List<double> { 100, 33.3 }, 400));
+            Assert.Equal(0.67, UrbanMetrics.Tare(new List<double> { 100, 33.3 }, 400));
+            Assert.Equal(1.34, UrbanMetrics.OSR(0.33, 0.5));
+        }
+
+        [Fact]
+        public void ContainOperationKeepsInsideFlagsCrossingAndIgnoresOutside()
+        {
+            Host.Start();
+            var block = new Block(Guid.NewGuid(), Rect(0, 0, 100, 100), "block");
+            var inside = new Plot(Guid.NewGuid(), Rect(10, 10, 20, 20), "inside");
+            var onEdge = new Plot(Guid.NewGuid(), Rect(0, 0, 10, 10), "onEdge");
+            // a single vertex outside is within the tolerance of two points
+            var oneOut = new Plot(Guid.NewGuid(), new Polyline(new[] { new Point3d(50, 50, 0), new Point3d(60, 50, 0), new Point3d(105, 55, 0), new Point3d(50, 50, 0) }).ToNurbsCurve(), "oneOut");
+            var crossing = new Plot(Guid.NewGuid(), Rect(90, 40, 20, 20), "crossing");
+            var outside = new Plot(Guid.NewGuid(), Rect(200, 0, 10, 10), "outside");
+
+            var kept = block.ContainOperation(new List<AreaEntity> { inside, onEdge, oneOut, crossing, outside }, out var errors);
+
+            Assert.Equal(new AreaEntity[] { inside, onEdge, oneOut }, kept);
+            Assert.Equal(new[] { "crossing is not inside block" }, errors);
+            Assert.False(crossing.Properties.Standards.GetBool("is_valid"));
+            Assert.True(outside.Properties.Standards.GetBool("is_valid"));
+        }
+
+        [Fact]
+        public void UpdateConnectionInformationMeasuresEachGeometryKind()
+        {
+            Host.Start();
+            var plot = new Plot(Guid.NewGuid(), Rect(0, 0, 10, 10), "plot");
+            Brep box(double x) => Extrusion.Create(Rect(x, 4, 2, 2), 3, true).ToBrep();
+            var elements = new List<ConnectionEntity>
+            {
+                new Landscape(Guid.NewGuid(), new Point(new Point3d(5, 5, 0)), "p1", "tree", 0),
+                new Landscape(Guid.NewGuid(), new Point(new Point3d(2, 2, 0)), "p2", "tree", 0),
+                new Landscape(Guid.NewGuid(), new Point(new Point3d(20, 20, 0)), "p3", "tree", 0),
+                new Landscape(Guid.NewGuid(), Line(-5, 5, 5, 5), "l1", "path", 0),
+                new Landscape(Guid.NewGuid(), Line(2, 2, 2, 8), "l2", "path", 0),
+                new Landscape(Guid.NewGuid(), Line(20, 0, 30, 0), "l3", "path", 0),
+                new Landscape(Guid.NewGuid(), Rect(1, 1, 2, 2), "c1", "lawn", 0),
+                new Landscape(Guid.NewGuid(), Rect(8, 8, 4, 4), "c2", "lawn", 0),
+                new Landscape(Guid.NewGuid(), Extrusion.Create(Rect(4, 4, 2, 2), 3, true), "e1", "tank", 0),
+                new Landscape(Guid.NewGuid(), Extrusion.Create(Rect(40, 4, 2, 2), 3, true), "e2", "tank", 0),
+                new Landscape(Guid.NewGuid(), Mesh.CreateFromBrep(box(6), new MeshingParameters())[0], "m1", "pond", 0),
+                new Landscape(Guid.NewGuid(), Mesh.CreateFromBrep(box(60), new MeshingParameters())[0], "m2", "pond", 0),
+            };
+
+            plot.UpdateConnectionInformation(elements, "landscape");
+
+            var s = plot.Properties.Standards;
+            Assert.Equal(2, s.GetDictionary("landscape_punctual_count").GetInteger("tree"));
+            Assert.Equal(11, s.GetDictionary("landscape_linear_length").GetDouble("path"), 6);
+            Assert.Equal(4, s.GetDictionary("landscape_planar_area").GetDouble("lawn"));
+            Assert.Equal(12, s.GetDictionary("landscape_volume").GetDouble("tank"));
+            Assert.Equal(12, s.GetDictionary("landscape_volume").GetDouble("pond"));
+            Assert.Equal(0, s.GetDictionary("mobility_linear_length").Count);
+            Assert.Equal(new[] { "p1", "p2", "l1", "l2", "c1", "e1", "m1" },
+                elements.Where(e => In(e, "in_plot") == plot.Uuid.ToString()).Select(e => e.Name));
+        }
+
+        [Fact]
+        public void MergeDictionaryListSumsKeysDropsZerosAndNaN()
+        {
+            var first = new ArchivableDictionary();
+            first.Set("a", 1);
+            first.Set("b", 2.345);
+            first.Set("z", 1.5);
+            var second = new ArchivableDictionary();
+            second.Set("a", 2.5);
+            second.Set("n", double.NaN);
+            second.Set("z", -1.5);
+
+            var merged = Properties.MergeDictionaryList(new[] { first, second });
+
+            Assert.Equal(new[] { "a", "b" }, merged.Keys.OrderBy(k => k));
+            Assert.Equal(3.5, merged.GetDouble("a"));
+            Assert.Equal(2.35, merged.GetDouble("b"));
+        }
+
+        [Fact]
+        public void JoinKeepsTheFirstEntityOfEachUuid()
+        {
+            Host.Start();
+            var shared = Guid.NewGuid();
+            var p = new Plot(shared, Rect(0, 0, 10, 10), "p");
+            var q = new Plot(Guid.NewGuid(), Rect(20, 0, 10, 10), "q");
+            var sub = new Plot(shared, Rect(0, 0, 5, 10), "(sub)p");
+            var r = new Plot(Guid.NewGuid(), Rect(40, 0, 10, 10), "r");
+            var road = new Mobility(Guid.NewGuid(), Line(0, 20, 50, 20), "road", "street");
+            City Make(List<Plot> plots) => new City(Guid.NewGuid(), "c", new List<Footprint>(), new List<Mobility> { road }, plots,
+                new List<Block>(), new List<District>(), new List<Plan>(), new List<Infrastructure>(), new List<Landscape>(), new List<Streetscape>(), null, false, false);
+            var metadata = new Metadata();
+
+            City joined = City.Join(new List<City> { Make(new List<Plot> { p, q }), Make(new List<Plot> { sub, r }) }, metadata);
+
+            Assert.Equal(new[] { p, q, r }, joined.Plots);
+            Assert.Same(road, joined.Mobility.Single());
+            Assert.Same(metadata, joined.Metadata);
+            Assert.Null(joined.Log);
         }
     }
 }

@@ -8,73 +8,280 @@ using BrariLor.Models.Areas;
 using BrariLor.Models.Buildings;
 using BrariLor.Models.Cities;
 using BrariLor.Models.Elements;
+using BrariLor.Utilities;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace BrariLor.Tests
 {
+    // Issue 10: the uimData RhinoDoc components (bake, write, inspect, import from the document) and the
+    // uimData I/O components (JSON exporter, project folder, uimCity exporter and importer).
     public class DataTests
     {
-        private readonly ITestOutputHelper log;
-        public DataTests(ITestOutputHelper log) { this.log = log; }
-
-        private static Curve Rect(double x, double y, double w, double h) =>
-            new Polyline(new[] { new Point3d(x, y, 0), new Point3d(x + w, y, 0), new Point3d(x + w, y + h, 0), new Point3d(x, y + h, 0), new Point3d(x, y, 0) }).ToNurbsCurve();
-
-        private void Dump(GH_Component c)
+        private static Curve Rect(double x, double y, double w, double h) => new Polyline(new[]
         {
-            foreach (var l in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Remark })
-                foreach (var m in c.Messages(l)) log.WriteLine(l + ": " + m);
-            foreach (var p in c.Params.Output)
-                foreach (var o in c.Output(p.Name)) log.WriteLine(p.Name + " = " + o);
+            new Point3d(x, y, 0), new Point3d(x + w, y, 0), new Point3d(x + w, y + h, 0), new Point3d(x, y + h, 0), new Point3d(x, y, 0)
+        }).ToNurbsCurve();
+
+        // An entity made, as the creator components do, from a geometry referenced in the document.
+        private static T FromDoc<T>(RhinoDoc doc, GeometryBase geometry, Func<Guid, GeometryBase, T> make)
+        {
+            Guid id = doc.Objects.Add(geometry, new ObjectAttributes());
+            return make(id, doc.Objects.Find(id).Geometry);
+        }
+
+        // A plot "a" (20 x 10, user data owner = city) and a mobility "road" (type street) made from document objects.
+        private static (Plot, Mobility) PlotAndRoad(RhinoDoc doc)
+        {
+            Plot plot = FromDoc(doc, Rect(0, 0, 20, 10), (id, g) => new Plot(id, g, "a"));
+            plot.Properties.UserData.Set("owner", "city");
+            return (plot, FromDoc(doc, Rect(0, 20, 5, 5), (id, g) => new Mobility(id, g, "road", "street", 2)));
+        }
+
+        private static GH_Curve Ref(Guid id) => new GH_Curve { ReferenceID = id };
+
+        private static string Json(object value) => JsonConvert.SerializeObject(value);
+
+        private static string Layer(RhinoDoc doc, RhinoObject obj) => doc.Layers[obj.Attributes.LayerIndex].FullPath;
+
+        [Fact]
+        public void SmartBakeEntitiesBakesTheEntitiesNotInTheDocumentOnOneSublayerPerType()
+        {
+            RhinoDoc doc = Host.Start();
+            Plot inDoc = FromDoc(doc, Rect(50, 0, 10, 10), (id, g) => new Plot(id, g, "old"));
+            var plot = new Plot(Guid.NewGuid(), Rect(0, 0, 20, 10), "a");
+            plot.Properties.UserData.Set("owner", "city");
+            var road = new Mobility(Guid.NewGuid(), Rect(0, 20, 5, 5), "road", "street", 2);
+            var entities = new Param_GenericObject();
+            entities.AddVolatileData(new GH_Path(0), 0, plot);
+            entities.AddVolatileData(new GH_Path(0), 1, road);
+            entities.AddVolatileData(new GH_Path(1), 0, inDoc);
+            var component = new SmartBakeEntitiesComponent().Input("Layer Name", "site").Input("By Type", true).Input("Bake", true);
+            component.Params.Input[0].AddSource(entities);
+
+            component.Solve();
+
+            Assert.Equal(new[] { "site", "site::Plot", "site::Mobility" }, doc.Layers.Select(l => l.FullPath));
+            List<RhinoObject> baked = doc.Objects.Skip(1).ToList();
+            Assert.Equal(new[] { "site::Plot", "site::Mobility" }, baked.Select(o => Layer(doc, o)));
+            Assert.Equal(new[] { 200.0, 25.0 }, baked.Select(o => AreaMassProperties.Compute((Curve)o.Geometry).Area));
+            var standards = baked.Select(o => o.Attributes.UserDictionary.GetDictionary("uim_standards")).ToList();
+            Assert.Equal(new[] { plot.Uuid.ToString(), road.Uuid.ToString() }, standards.Select(s => s.GetString("uuid")));
+            Assert.Equal("street", standards[1].GetString("type"));
+            Assert.Equal("city", baked[0].Attributes.UserDictionary.GetDictionary("uim_user_data").GetString("owner"));
         }
 
         [Fact]
-        public void Scratch()
+        public void SmartBakeFloorsBakesTheFloorBrepsOnOneSublayerPerProgramme()
         {
-            var doc = Host.Start();
-            Guid id = doc.Objects.Add(Rect(0, 0, 20, 10), new ObjectAttributes());
-            var plot = new Plot(id, doc.Objects.Find(id).Geometry, "a");
-            plot.Properties.UserData.Set("owner", "city");
-            var road = new Mobility(id = doc.Objects.Add(Rect(0, 20, 5, 5), new ObjectAttributes()), doc.Objects.Find(id).Geometry, "road", "street", 2);
-            var w = new RhinoDocDataWriterComponent().Input("Entities", plot, road).Input("Write", true).Solve();
-            Dump(w);
-            foreach (var o in doc.Objects) log.WriteLine(o.Id + " " + JsonConvert.SerializeObject(o.Attributes.UserDictionary));
+            RhinoDoc doc = Host.Start();
+            var floors = new[] { "housing", "office", "housing" }.Select((programme, i) =>
+            {
+                Curve outline = Rect(0, 0, 10, 8);
+                outline.Transform(Transform.Translation(0, 0, 3 * i));
+                return new Floor(Guid.NewGuid(), Brep.CreatePlanarBreps(outline, 0.01)[0], programme, 3);
+            }).ToArray();
 
+            new SmartBakeFloorsComponent().Input("Floor", floors).Input("Layer Name", "tower").Input("By Layer", true).Input("Bake", true).Solve();
+
+            Assert.Equal(new[] { "tower", "tower::housing", "tower::office" }, doc.Layers.Select(l => l.FullPath));
+            List<RhinoObject> baked = doc.Objects.ToList();
+            Assert.Equal(new[] { "tower::housing", "tower::housing", "tower::office" }, baked.Select(o => Layer(doc, o)));
+            Assert.Equal(new[] { 0.0, 6.0, 3.0 }, baked.Select(o => o.Geometry.GetBoundingBox(true).Min.Z));
+            Assert.All(baked, o => Assert.Equal(80, AreaMassProperties.Compute((Brep)o.Geometry).Area, 6));
+        }
+
+        [Fact]
+        public void RhinoDocDataWriterWritesTheStandardsAndUserDataOntoTheRhinoObjects()
+        {
+            RhinoDoc doc = Host.Start();
+            (Plot plot, Mobility road) = PlotAndRoad(doc);
+
+            var component = new RhinoDocDataWriterComponent().Input("Entities", plot, road, "text").Input("Write", true).Solve();
+
+            var plotDict = doc.Objects.Find(plot.Uuid).Attributes.UserDictionary;
+            Assert.Equal(200, plotDict.GetDictionary("uim_standards").GetDouble("area"), 6);
+            Assert.Equal("city", plotDict.GetDictionary("uim_user_data").GetString("owner"));
+            Assert.Equal("street", doc.Objects.Find(road.Uuid).Attributes.UserDictionary.GetDictionary("uim_standards").GetString("type"));
+            Assert.Single(component.Messages(GH_RuntimeMessageLevel.Warning), m => m.EndsWith(" is not an UIM Entity."));
+        }
+
+        [Fact]
+        public void RhinoDocDataInspectorReadsKeysValuesJsonAndEntitiesAndDeletesTheDictionaries()
+        {
+            RhinoDoc doc = Host.Start();
+            (Plot plot, Mobility road) = PlotAndRoad(doc);
+            plot.UpdateObjectDictionary();
+            road.UpdateObjectDictionary();
             var gh = new GH_Document();
-            var insp = new RhinoDocDataInspectorComponent();
-            gh.AddObject(insp, false);
-            insp.Input("RhinoObj", new GH_Curve { ReferenceID = plot.Uuid }, new GH_Curve { ReferenceID = road.Uuid }).Solve();
-            Dump(insp);
-            foreach (var e in insp.Output<GeoEntity>("Entities")) log.WriteLine(e.Label);
+            var component = new RhinoDocDataInspectorComponent();
+            gh.AddObject(component, false);
+
+            component.Input("RhinoObj", Ref(plot.Uuid), Ref(road.Uuid)).Solve();
+
+            List<object> keys = component.Output("Key"), values = component.Output("Value");
+            Assert.Equal(plot.Properties.Standards.Count + road.Properties.Standards.Count, keys.Count);
+            Assert.Equal(200.0, values[keys.IndexOf("area")]);
+            Assert.Equal("street", values[keys.LastIndexOf("type")]);
+            Assert.Equal("a", JObject.Parse((string)component.Output("Json")[0])["name"]);
+            Assert.Equal(new[] { "UIM.Plot:a:200", "UIM.Mobility-street:road" }, component.Output<GeoEntity>("Entities").Select(e => e.Label));
             gh.NewSolution(false);
-            log.WriteLine("sources " + insp.Params.Input[3].SourceCount);
+            Assert.IsType<GH_ButtonObject>(component.Params.Input[3].Sources.Single());
 
-            var imp = new RhinoDocCityImporterComponent();
-            gh.AddObject(imp, false);
-            imp.Input("RhinoObj", new GH_Curve { ReferenceID = plot.Uuid }, new GH_Curve { ReferenceID = road.Uuid }).Solve();
-            Dump(imp);
-            var city = imp.Output<City>("City").Single();
-            log.WriteLine(string.Join(",", city.All.Select(x => x.Label)));
+            component.Input("Read User Data", true).Solve();
+            Assert.Equal(new object[] { "owner" }, component.Output("Key"));
+            Assert.Equal(new object[] { "city" }, component.Output("Value"));
 
-            string dir = Path.Combine(Path.GetTempPath(), "h10");
-            Directory.CreateDirectory(dir);
-            var exp = new UIMCityExporterComponent().Input("City", city, city).Input("Folder", dir).Input("Write", true).Input("Indentation", true).Solve();
-            Dump(exp);
-            var path = exp.Output<string>("File Path").Single();
-            log.WriteLine(File.Exists(path) + " " + path);
-            var im = new UIMCityImporterComponent().Input("uimJSON", path).Solve();
-            Dump(im);
-            var city2 = im.Output<City>("City").Single();
-            foreach (var e in city2.All) log.WriteLine(e.Label + " " + JsonConvert.SerializeObject(e.Properties.Standards) + " | " + JsonConvert.SerializeObject(e.Properties.UserData));
-            foreach (var e in city.All) log.WriteLine(e.Label + " " + JsonConvert.SerializeObject(e.Properties.Standards));
+            component.Input("Read User Data", false).Input("Run Delete", true).Solve();
+            Assert.Empty(component.Output("Key"));
+            Assert.Empty(component.Output("Entities"));
+            Assert.Empty(doc.Objects.Find(plot.Uuid).Attributes.UserDictionary.Keys);
+        }
+
+        [Fact]
+        public void RhinoDocCityImporterRebuildsACityFromTheStoredStandards()
+        {
+            RhinoDoc doc = Host.Start();
+            (Plot plot, Mobility road) = PlotAndRoad(doc);
+            plot.UpdateObjectDictionary();
+            road.UpdateObjectDictionary();
+            Guid bare = doc.Objects.Add(Rect(90, 0, 5, 5), new ObjectAttributes());
+            var gh = new GH_Document();
+            var component = new RhinoDocCityImporterComponent();
+            gh.AddObject(component, false);
+            var metadata = new Metadata("Harbour", "2", new Dictionary<string, string> { { "lat", "1" }, { "lng", "2" }, { "alt", "0" } });
+
+            component.Input("RhinoObj", Ref(plot.Uuid), Ref(road.Uuid), Ref(bare)).Input("Metadata", metadata).Solve();
+
+            City city = component.Output<City>("City").Single();
+            Assert.Equal(plot.Uuid, city.Plots.Single().Uuid);
+            Assert.Equal(200, city.Plots[0].Properties.Standards.GetDouble("area"), 6);
+            Mobility rebuilt = city.Mobility.Single();
+            Assert.Equal("street", rebuilt.Type);
+            Assert.Equal("UIM.Mobility-street:road", rebuilt.Label);
+            Assert.Equal(2, city.All.Count);
+            Assert.Equal("Harbour", city.Metadata.ProjectName);
+            gh.NewSolution(false);
+            Assert.IsType<GH_ButtonObject>(component.Params.Input[2].Sources.Single());
+        }
+
+        [Fact]
+        public void JsonExporterMergesTheJsonsByNameAndWritesTheFile()
+        {
+            Host.Start();
+            string folder = Path.Combine(Path.GetTempPath(), "h10_" + Guid.NewGuid().ToString("N"));
+            var data = new Param_GenericObject();
+            string[] jsons = { "{\"name\":\"a\",\"area\":200.0}", "{\"name\":\"b\",\"area\":25.0}", "{\"area\":1.0}" };
+            for (int i = 0; i < jsons.Length; i++)
+                data.AddVolatileData(new GH_Path(i), 0, jsons[i]);
+            var component = new JsonExporterComponent().Input("Folder", folder).Input("File Name", "site").Input("Write", true);
+            component.Params.Input[0].AddSource(data);
+
+            component.Solve();
+
+            string json = (string)component.Output("JSON File").Single(), path = (string)component.Output("File Path").Single();
+            Assert.Equal("{\"a\":{\"name\":\"a\",\"area\":200.0},\"b\":{\"name\":\"b\",\"area\":25.0}}", json);
+            Assert.EndsWith("site.json", path);
+            Assert.Equal(json, File.ReadAllText(path));
+            File.Delete(path);
+            Assert.Equal(new[] { "It is not a supported json." }, component.Messages(GH_RuntimeMessageLevel.Error));
+
+            component.Input("As Array", true).Input("Write", false).Solve();
+            Assert.Equal("[{\"name\":\"a\",\"area\":200.0},{\"name\":\"b\",\"area\":25.0}]", component.Output("JSON File").Single());
+        }
+
+        [Fact]
+        public void ProjectFolderGivesTheFolderOfTheSavedDocument()
+        {
+            Host.Start();
+            var gh = new GH_Document();
+            var component = new ProjectFolderComponent();
+            gh.AddObject(component, false);
+
+            component.Solve();
+            Assert.Equal(new[] { "This file has not been saved. The path cannot be retrieved." }, component.Messages(GH_RuntimeMessageLevel.Error));
+            Assert.Empty(component.Output("Path"));
+
+            string folder = Path.Combine(Path.GetTempPath(), "harbour");
+            gh.FilePath = Path.Combine(folder, "site.gh");
+            component.Solve();
+            Assert.Equal(new object[] { folder }, component.Output("Path"));
+        }
+
+        [Fact]
+        public void UimCityExporterJoinsTheCitiesAndWritesTheUim200Json()
+        {
+            RhinoDoc doc = Host.Start();
+            (Plot plot, Mobility road) = PlotAndRoad(doc);
+            var other = new Plot(Guid.NewGuid(), Rect(40, 0, 10, 10), "b");
+            City One(Plot p, List<Mobility> m) => new City(Guid.NewGuid(), null, new List<Footprint>(), m, new List<Plot> { p }, new List<Block>(), new List<District>(),
+                new List<Plan>(), new List<Infrastructure>(), new List<Landscape>(), new List<Streetscape>(), null, false, false);
+            var metadata = new Metadata("Harbour", "2", new Dictionary<string, string> { { "lat", "59.9" }, { "lng", "10.7" }, { "alt", "0" } });
+            string folder = Path.Combine(Path.GetTempPath(), "h10_" + Guid.NewGuid().ToString("N"));
+
+            var component = new UIMCityExporterComponent().Input("City", One(plot, new List<Mobility> { road }), One(other, new List<Mobility>()))
+                .Input("Metadata", metadata).Input("Folder", folder).Input("Filename", "harbour").Input("Write", true).Solve();
+
+            string json = (string)component.Output("uimJSON").Single(), path = (string)component.Output("File Path").Single();
+            JObject uim = JObject.Parse(json);
+            Assert.Equal("2.0.0", (string)uim["meta"]["version"]);
+            Assert.Equal("Harbour", (string)uim["project"]["name"]);
+            Assert.Equal("59.9", (string)uim["project"]["geo_coordinates"]["lat"]);
+            Assert.Equal(new[] { "a", "b" }, ((JObject)uim["plots"]).Properties().Select(p => p.Name));
+            Assert.Equal(200.0, (double)uim["plots"]["a"]["uim_standards"]["area"]);
+            Assert.Equal("city", (string)uim["plots"]["a"]["uim_user_data"]["owner"]);
+            Assert.Equal("street", (string)uim["mobility"]["road"]["uim_standards"]["type"]);
+            Assert.EndsWith("harbour.json", path);
+            Assert.Equal(json, File.ReadAllText(path));
+            File.Delete(path);
+        }
+
+        // The export-import round trip: City.ToJson (through uimCityExporter) then City.FromJson (uimCityImporter).
+        [Fact]
+        public void UimCityImporterGivesBackTheExportedCityWithTheSameStandards()
+        {
+            RhinoDoc doc = Host.Start();
+            Block block = FromDoc(doc, Rect(0, 0, 100, 100), (id, g) => new Block(id, g, "blk"));
+            Plot plot = FromDoc(doc, Rect(10, 10, 40, 40), (id, g) => new Plot(id, g, "a"));
+            Footprint footprint = FromDoc(doc, Rect(20, 20, 10, 10), (id, g) => new Footprint(id, g, "f"));
+            footprint.UpdateBuildingInformation(new Building(new[] { "housing", "office" }.Select((p, i) =>
+            {
+                Curve outline = Rect(20, 20, 10, 10);
+                outline.Transform(Transform.Translation(0, 0, 3 * i));
+                return new Floor(footprint.Uuid, Brep.CreatePlanarBreps(outline, 0.01)[0], p, 3, 0.8, 0.9, p == "housing");
+            }).ToList()));
+            Curve line = new Polyline(new[] { new Point3d(0, 5, 0), new Point3d(100, 5, 0) }).ToNurbsCurve();
+            Mobility road = FromDoc(doc, line, (id, g) => new Mobility(id, g, "road", "street", 2));
+            Infrastructure pump = FromDoc(doc, Rect(60, 60, 4, 4), (id, g) => new Infrastructure(id, g, "pump", "water", 3));
+            pump.Properties.UserData.Set("operator", "utility");
+            var city = new City(Guid.NewGuid(), null, new List<Footprint> { footprint }, new List<Mobility> { road }, new List<Plot> { plot }, new List<Block> { block },
+                new List<District>(), new List<Plan>(), new List<Infrastructure> { pump }, new List<Landscape>(), new List<Streetscape>(),
+                new Metadata("Harbour", "2", new Dictionary<string, string> { { "lat", "1" }, { "lng", "2" }, { "alt", "0" } }), false, true);
+            string folder = Path.Combine(Path.GetTempPath(), "h10_" + Guid.NewGuid().ToString("N"));
+            string path = (string)new UIMCityExporterComponent().Input("City", city).Input("Folder", folder).Input("Write", true).Solve().Output("File Path").Single();
+
+            var component = new UIMCityImporterComponent().Input("uimJSON", path).Solve();
+            File.Delete(path);
+
+            City imported = component.Output<City>("City").Single();
+            Assert.Equal(city.All.Select(e => e.GetType().Name + e.Uuid), imported.All.Select(e => e.GetType().Name + e.Uuid));
+            Assert.Equal(city.All.Select(e => Json(e.Properties.Standards)), imported.All.Select(e => Json(e.Properties.Standards)));
+            Assert.Equal(1, imported.Blocks[0].Properties.Standards.GetInteger("inner_plot_quantity"));
+            Assert.Equal("utility", imported.Infrastructures[0].Properties.UserData.GetString("operator"));
+            Assert.Equal("UIM.Mobility-street:road", imported.Mobility[0].Label);
+            Assert.Equal("Harbour", imported.Metadata.ProjectName);
+
+            component.Input("uimJSON", path).Solve();
+            Assert.Equal(new[] { "The file was not found." }, component.Messages(GH_RuntimeMessageLevel.Error));
         }
     }
 }

@@ -52,7 +52,7 @@ namespace BrariLor.Tests
                 doc.NewSolution(false);
                 var vl = (GH_ValueList)c.Params.Input[1].Sources[0];
                 log.WriteLine("vl " + vl.NickName + ": " + string.Join(",", vl.ListItems.Select(i => i.Name)) + " srcU " + c.Params.Input[3].SourceCount);
-                vl.SelectItem(1); doc.NewSolution(false);
+                vl.SelectItem(0); doc.NewSolution(false);
                 c.Input("Value", blocks[2].Uuid.ToString().Substring(0, 8)).Solve(); Dump(c);
             });
             log.WriteLine("--- EntityQuery");
@@ -67,7 +67,7 @@ namespace BrariLor.Tests
             });
             log.WriteLine("--- DictionaryInspector");
             Try(() => {
-                var roads = new[] { new Mobility(Guid.NewGuid(), new Line(new Point3d(-10, 20, 0), new Point3d(200, 20, 0)).ToNurbsCurve(), "r1", "road") };
+                var roads = new[] { new Mobility(Guid.NewGuid(), new Polyline(new[] { new Point3d(-10, 20, 0), new Point3d(200, 20, 0) }).ToNurbsCurve(), "r1", "road") };
                 foreach (var b in blocks) b.UpdateConnectionInformation(roads.Cast<ConnectionEntity>().ToList());
                 log.WriteLine("mll " + string.Join(";", blocks.Select(b => b.Properties.Standards.GetDictionary("mobility_linear_length").ToJson(false))));
                 var doc = new GH_Document(); var c = new DictionaryInspectorComponent(); doc.AddObject(c, false);
@@ -79,19 +79,36 @@ namespace BrariLor.Tests
                 c.Solve(); Dump(c);
             });
             log.WriteLine("--- EntityInspector");
-            Try(() => { var c = new EntityInspectorComponent().Input("Entities", blocks[0]).Solve(); Dump(c); });
+            Try(() => {
+                var fps = new[] { new Footprint(Guid.NewGuid(), Rect(0, 10, 10), "fa"), new Footprint(Guid.NewGuid(), Rect(20, 10, 5), "fb") };
+                var slab = Brep.CreatePlanarBreps(Rect(0, 10, 10))[0];
+                fps[0].UpdateBuildingInformation(new BrariLor.Models.Buildings.Building(new List<BrariLor.Models.Buildings.Floor> { new BrariLor.Models.Buildings.Floor(fps[0].Uuid, slab, "Residential", 3), new BrariLor.Models.Buildings.Floor(fps[0].Uuid, slab, "Residential", 6) }));
+                fps[1].UpdateBuildingInformation(new BrariLor.Models.Buildings.Building(new List<BrariLor.Models.Buildings.Floor> { new BrariLor.Models.Buildings.Floor(fps[1].Uuid, Brep.CreatePlanarBreps(Rect(20, 10, 5))[0], "Office", 3) }));
+                blocks[0].Properties.UserData.Set("owner", "city");
+                var c = new EntityInspectorComponent().Input("Entities", fps[0], fps[1], blocks[0]).Input("Spreadsheet", true).Solve(); Dump(c);
+                foreach (var p in c.Params.Output) log.WriteLine(p.Name + " paths " + string.Join(",", p.VolatileData.Paths));
+                c = new EntityInspectorComponent().Input("Entities", fps[0], fps[1], blocks[0]).Input("Read UserData", true).Solve(); Dump(c);
+            });
             log.WriteLine("--- Legend");
             Try(() => {
-                var c = new LegendComponent().Input("Colors", Color.Red, Color.Blue).Input("Labels", "low", "mid", "high").Input("Bake", true).Solve(); Dump(c);
+                var c = new JalvoNix.Components.Utilities.LegendComponent().Input("Colors", Color.Red, Color.Blue).Input("Labels", "low", "mid", "high").Input("Bake", true).Solve(); Dump(c);
                 var dp = new Rhino.Display.DisplayPipeline(); var a = new GH_PreviewArgs(dp); c.DrawViewportMeshes(a); c.DrawViewportWires(a);
                 log.WriteLine(string.Join(",", dp.Calls.Select(x => x.Kind)));
-                foreach (var o in Rhino.RhinoDoc.ActiveDoc.Objects) log.WriteLine("obj " + o.Geometry.GetType().Name + " layer " + o.Attributes.LayerIndex);
+                foreach (var o in Rhino.RhinoDoc.ActiveDoc.Objects) log.WriteLine("obj " + o.Geometry.GetType().Name + " layer " + Rhino.RhinoDoc.ActiveDoc.Layers[o.Attributes.LayerIndex].FullPath + " " + (o.Geometry as TextEntity)?.PlainText + " " + (o.Geometry as TextEntity)?.Plane.Origin);
+                var mesh = (Mesh)c.Output("Output")[0]; log.WriteLine("mesh v " + mesh.Vertices.Count + " f " + mesh.Faces.Count + " vc " + string.Join(",", mesh.VertexColors) + " bb " + mesh.GetBoundingBox(true).Min + " " + mesh.GetBoundingBox(true).Max);
+                var fr = (Rectangle3d)c.Output("Frame")[0]; log.WriteLine("frame " + fr.Width + " x " + fr.Height + " at " + fr.Corner(0) + " " + fr.Corner(2));
+                foreach (var t in c.Output("Output").OfType<TextEntity>()) log.WriteLine("text " + t.PlainText + " " + t.Plane.Origin + " h " + t.TextHeight);
+                c = new JalvoNix.Components.Utilities.LegendComponent().Input("Colors", Color.Red, Color.Blue).Input("Labels", "low", "high").Input("Rotation", 90.0).Input("Origin", new Point3d(100,0,0)).Solve(); Dump(c);
+                fr = (Rectangle3d)c.Output("Frame")[0]; log.WriteLine("frame " + fr.Width + " x " + fr.Height + " at " + fr.Corner(0) + " " + fr.Corner(2));
+                mesh = (Mesh)c.Output("Output")[0]; log.WriteLine("mesh bb " + mesh.GetBoundingBox(true).Min + " " + mesh.GetBoundingBox(true).Max);
             });
             log.WriteLine("--- Visualizer");
             Try(() => {
-                var c = new VisualizerComponent().Input("Geometry", Rect(0, 5, 5), new Point(new Point3d(1, 2, 3))).Input("Colors", Color.Red).Input("Bake", true).Input("Layer", "viz").Solve(); Dump(c);
+                var c = new BrariLor.Components.Utilities.VisualizerComponent().Input("Geometry", Rect(0, 5, 5), new Rhino.Geometry.Point(new Point3d(1, 2, 3))).Input("Colors", Color.Red).Input("Bake", true).Input("Layer", "viz").Solve(); Dump(c);
                 var dp = new Rhino.Display.DisplayPipeline(); var a = new GH_PreviewArgs(dp); c.DrawViewportMeshes(a); c.DrawViewportWires(a);
                 log.WriteLine(string.Join(",", dp.Calls.Select(x => x.Kind + " " + x.Color + " " + x.Size)));
+                foreach (var o in Rhino.RhinoDoc.ActiveDoc.Objects) log.WriteLine("obj " + o.Geometry.GetType().Name + " layer " + Rhino.RhinoDoc.ActiveDoc.Layers[o.Attributes.LayerIndex].FullPath + " " + o.Attributes.ObjectColor + " " + o.Attributes.ColorSource);
+                c = new BrariLor.Components.Utilities.VisualizerComponent().Input("Geometry", Rect(0, 5, 5), Rect(0, 5, 5), Brep.CreatePlanarBreps(Rect(0, 5, 5))[0]).Input("Colors", Color.Red, Color.Blue).Solve(); Dump(c);
             });
         }
     }

@@ -74,7 +74,7 @@ namespace Grasshopper.Kernel
 
         public int Iteration { get; private set; }
 
-        internal bool NextIteration()
+        public bool NextIteration()
         {
             if (Iteration + 1 >= iterations.Count)
                 return false;

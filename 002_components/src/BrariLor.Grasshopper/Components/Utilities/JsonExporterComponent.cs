@@ -138,7 +138,7 @@ namespace BrariLor.Components.Utilities
                     var forJson =
                         JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonDataString);
 
-                    if (forJson["name"] == null)
+                    if (!forJson.ContainsKey("name") || forJson["name"] == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "It is not a supported json.");
                     }

@@ -113,7 +113,7 @@ namespace BrariLor.Components.Utilities
             // Check if geometry should be baked
             if (_layer == null) _layer = "uimBakedGeometry";
 
-            if (_bake != null && (bool)_bake) Bake.BakeColoredGeometry(Geometries, _colors, _layer);
+            if (_bake != null && (bool)_bake) Bake.BakeColoredGeometry(Geometries, Colors, _layer);
         }
 
         public List<GeometryBase> Geometries { get; set; }
