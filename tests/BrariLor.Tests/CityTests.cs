@@ -39,6 +39,8 @@ namespace BrariLor.Tests
 
         private static string In(GeoEntity e, string key) => e.Properties.Standards.ContainsKey(key) ? e.Properties.Standards.GetString(key) : null;
 
+        private static bool Valid(GeoEntity e) => (bool)e.Properties.Standards["is_valid"];
+
         private static double D(GeoEntity e, string key) => e.Properties.Standards.GetDouble(key);
 
         // Plan > district > block > plots a and c; plot x crosses the block; footprint f in a holds 3 floors of
@@ -101,8 +103,8 @@ namespace BrariLor.Tests
             Assert.Equal(a.Uuid.ToString(), In(f, "in_plot"));
             Assert.Equal(district.Uuid.ToString(), In(x, "in_district"));
             Assert.Null(In(x, "in_block"));
-            Assert.False(x.Properties.Standards.GetBool("is_valid"));
-            Assert.True(a.Properties.Standards.GetBool("is_valid"));
+            Assert.False(Valid(x));
+            Assert.True(Valid(a));
             Assert.Contains("x is not inside block", component.Output<string>("Log").Single());
 
             // coverage, tare and inner figures per parent and child type
@@ -130,7 +132,7 @@ namespace BrariLor.Tests
             Assert.Equal(1, c.Properties.Standards.GetDictionary("streetscape_punctual_count").GetInteger("tree"));
             Assert.Equal(16, block.Properties.Standards.GetDictionary("infrastructure_planar_area").GetDouble("water"));
             Assert.Equal(120, district.Properties.Standards.GetDictionary("landscape_planar_area").GetDouble("green"));
-            Assert.Equal(0, block.Properties.Standards.GetDictionary("landscape_planar_area").Count);
+            Assert.Empty(block.Properties.Standards.GetDictionary("landscape_planar_area"));
             var pump = Named<Infrastructure>(entities, "pump");
             Assert.Equal(new[] { a.Uuid.ToString() }, pump.Properties.Standards["warning_Plot"] as IEnumerable<string>);
             Assert.Empty(pump.Properties.Standards["warning_Block"] as IEnumerable<string>);
@@ -224,8 +226,8 @@ namespace BrariLor.Tests
 
             Assert.Equal(new AreaEntity[] { inside, onEdge, oneOut }, kept);
             Assert.Equal(new[] { "crossing is not inside block" }, errors);
-            Assert.False(crossing.Properties.Standards.GetBool("is_valid"));
-            Assert.True(outside.Properties.Standards.GetBool("is_valid"));
+            Assert.False(Valid(crossing));
+            Assert.True(Valid(outside));
         }
 
         [Fact]
@@ -258,7 +260,7 @@ namespace BrariLor.Tests
             Assert.Equal(4, s.GetDictionary("landscape_planar_area").GetDouble("lawn"));
             Assert.Equal(12, s.GetDictionary("landscape_volume").GetDouble("tank"));
             Assert.Equal(12, s.GetDictionary("landscape_volume").GetDouble("pond"));
-            Assert.Equal(0, s.GetDictionary("mobility_linear_length").Count);
+            Assert.Empty(s.GetDictionary("mobility_linear_length"));
             Assert.Equal(new[] { "p1", "p2", "l1", "l2", "c1", "e1", "m1" },
                 elements.Where(e => In(e, "in_plot") == plot.Uuid.ToString()).Select(e => e.Name));
         }
@@ -275,7 +277,7 @@ namespace BrariLor.Tests
             second.Set("n", double.NaN);
             second.Set("z", -1.5);
 
-            var merged = Properties.MergeDictionaryList(new[] { first, second });
+            var merged = BrariLor.Models.Properties.MergeDictionaryList(new[] { first, second });
 
             Assert.Equal(new[] { "a", "b" }, merged.Keys.OrderBy(k => k));
             Assert.Equal(3.5, merged.GetDouble("a"));
@@ -303,5 +305,6 @@ namespace BrariLor.Tests
             Assert.Same(metadata, joined.Metadata);
             Assert.Null(joined.Log);
         }
+
     }
 }

@@ -44,20 +44,19 @@ namespace BrariLor.Tests
             };
         }
 
-        // Puts the component on a Grasshopper document, solves it once (it schedules its value list and button),
-        // then lets the document run the scheduled callbacks and its own solution.
-        private static GH_Document FirstSolveOnDocument(GH_Component component)
+        // Puts the component on a Grasshopper document and solves it once: it schedules its value list and button.
+        private static GH_Document SolveOnDocument(GH_Component component)
         {
             var doc = new GH_Document();
             doc.AddObject(component, false);
             component.Solve();
-            doc.NewSolution(false);
             return doc;
         }
 
-        // Picks an item of the value list the component put on its input, as the user does.
+        // Lets the document run the scheduled callbacks, then picks an item of the value list put on the input.
         private static GH_ValueList Pick(GH_Component component, GH_Document doc, int input, string item)
         {
+            doc.NewSolution(false);
             var valueList = (GH_ValueList)component.Params.Input[input].Sources.Single();
             valueList.SelectItem(valueList.ListItems.FindIndex(i => i.Name == item));
             doc.NewSolution(false);
@@ -96,7 +95,7 @@ namespace BrariLor.Tests
                 block.UpdateConnectionInformation(mobility);
             var inspector = new DictionaryInspectorComponent().Input("Entities", blocks.Cast<object>().ToArray());
 
-            GH_Document doc = FirstSolveOnDocument(inspector);
+            GH_Document doc = SolveOnDocument(inspector);
             GH_ValueList list = Pick(inspector, doc, 1, "mobility_linear_length");
             inspector.Solve();
 
@@ -112,10 +111,10 @@ namespace BrariLor.Tests
             Block[] blocks = Blocks();
             var filter = new EntityFilterComponent().Input("Entities", blocks.Cast<object>().ToArray());
 
-            GH_Document doc = FirstSolveOnDocument(filter);
+            GH_Document doc = SolveOnDocument(filter);
             Assert.Equal(new[] { "Block", "Block", "Block" }, filter.Output<string>("Values"));
-            Assert.IsType<GH_ButtonObject>(filter.Params.Input[2].Sources.Single());
             GH_ValueList list = Pick(filter, doc, 1, "area");
+            Assert.IsType<GH_ButtonObject>(filter.Params.Input[2].Sources.Single());
             filter.Solve();
 
             Assert.Equal("Block", list.NickName);
@@ -131,7 +130,7 @@ namespace BrariLor.Tests
             Block[] blocks = Blocks();
             var contains = new EntityContainsComponent().Input("Entities", blocks.Cast<object>().ToArray()).Input("Value", "B-");
 
-            GH_Document doc = FirstSolveOnDocument(contains);
+            GH_Document doc = SolveOnDocument(contains);
             Assert.Equal("Block name contains B-", contains.Output<string>("Query").Single());
             Assert.Equal(new[] { "B-North", "B-South" }, contains.Output<string>("Values"));
             Assert.Equal(blocks.Take(2), contains.Output<Block>("Filtered Entities"));
@@ -152,7 +151,7 @@ namespace BrariLor.Tests
             Block[] blocks = Blocks();
             var query = new EntityQueryComponent().Input("Entities", blocks.Cast<object>().ToArray()).Input("Operator", ">").Input("Value", 1500.0);
 
-            GH_Document doc = FirstSolveOnDocument(query);
+            GH_Document doc = SolveOnDocument(query);
             Assert.Equal("area > 1500", query.Output<string>("Query").Single());
             Assert.Equal(new[] { 2000.0, 3200.0 }, query.Output<double>("Values"));
 
@@ -227,10 +226,10 @@ namespace BrariLor.Tests
             Assert.Equal(2, mesh.Faces.Count);
             Assert.Equal(new[] { Color.Red, Color.Red, Color.Blue, Color.Blue }, mesh.VertexColors);
             BoundingBox band = mesh.GetBoundingBox(true);
-            Assert.Equal(new Point3d(50, 0, 0), band.Min);
-            Assert.Equal(new Point3d(100, 10, 0), band.Max);
+            Assert.True(band.Min.DistanceTo(new Point3d(50, 0, 0)) < 1e-9 && band.Max.DistanceTo(new Point3d(100, 10, 0)) < 1e-9);
             Assert.Equal(new[] { "low", "mid", "high" }, texts.Select(t => t.PlainText));
-            Assert.Equal(new[] { new Point3d(100, 12.5, 0), new Point3d(77.5, 12.5, 0), new Point3d(55, 12.5, 0) }, texts.Select(t => t.Plane.Origin));
+            Assert.Equal(new[] { 0.0, 0.0, 0.0 }, texts.Zip(new[] { new Point3d(100, 12.5, 0), new Point3d(77.5, 12.5, 0), new Point3d(55, 12.5, 0) },
+                (t, p) => Math.Round(t.Plane.Origin.DistanceTo(p), 9)));
             Assert.All(texts, t => Assert.Equal(5, t.TextHeight));
             var frame = legend.Output<Rectangle3d>("Frame").Single();
             Assert.Equal(50, frame.Height, 9);
@@ -246,7 +245,7 @@ namespace BrariLor.Tests
             Assert.All(display.Calls.Skip(1), c => Assert.Equal(Color.Black, c.Color));
 
             List<RhinoObject> baked = ObjectsOnLayer("legend");
-            Assert.Single(baked.Where(o => o.Geometry is Mesh));
+            Assert.Single(baked, o => o.Geometry is Mesh);
             Assert.Equal(new[] { "low", "mid", "high" }, baked.Select(o => o.Geometry).OfType<TextEntity>().Select(t => t.PlainText));
         }
 

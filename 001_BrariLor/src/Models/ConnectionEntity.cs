@@ -28,7 +28,7 @@ namespace BrariLor.Models
         public ConnectionEntity(Properties prop) : base(prop)
         {
             ComputatedGeometry = null;
-            GeoType = Properties.Standards.GetString("type");
+            Type = Properties.Standards.GetString("type");
             MinDistance = Properties.Standards.GetDouble("buffer_distance");
             Label = "UIM." + TypeString + "-" + Type + ":" + Name;
         }

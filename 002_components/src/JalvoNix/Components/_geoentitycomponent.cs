@@ -27,16 +27,14 @@ namespace BrariLor.Components
             if (datum.Count == 1)
             {
                 foreach (var geoEntity in geoEntities)
-                    geoEntity.Properties.UserData.Set(
-                    datum[0].Data.Keys.ElementAt(0),
-                    datum[0].Data.Values.ElementAt(0));
+                    foreach (var pair in datum[0].Data)
+                        geoEntity.Properties.UserData.Set(pair.Key, pair.Value);
             }
             else
             {
                 for (int i = 0; i < geoEntities.ToList().Count; i++)
-                    geoEntities.ToList()[i].Properties.UserData.Set(
-                datum[i].Data.Keys.ElementAt(0),
-                datum[i].Data.Values.ElementAt(0));
+                    foreach (var pair in datum[i].Data)
+                        geoEntities.ToList()[i].Properties.UserData.Set(pair.Key, pair.Value);
             }
         }
 

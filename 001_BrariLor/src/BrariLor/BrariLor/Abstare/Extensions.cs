@@ -142,15 +142,19 @@ namespace System.Collections.Generic
                     double dictValue = (double)entry.Value;
                     archDict.Set(entry.Key, dictValue);
                 }
-                else if (entry.Value is int)
+                else if (entry.Value is int || entry.Value is long)
                 {
-                    int dictValue = (int)entry.Value;
+                    int dictValue = Convert.ToInt32(entry.Value);
                     archDict.Set(entry.Key, dictValue);
                 }
                 else if (entry.Value is bool)
                 {
                     bool dictValue = (bool)entry.Value;
                     archDict.Set(entry.Key, dictValue);
+                }
+                else if (entry.Value is List<object>)
+                {
+                    archDict.Set(entry.Key, (entry.Value as List<object>).Select(x => x.ToString()).ToList());
                 }
                 else if (entry.Value is Dictionary<string, object>)
                 {

@@ -146,6 +146,7 @@ namespace BrariLor.Models.Areas
                     Mesh testMesh = mass.ComputedMesh;
                     testMesh.Transform(afterRemove);
                     Rhino.Geometry.Polyline[] testPoly = Rhino.Geometry.Intersect.Intersection.MeshPlane(testMesh, sectionList[i]);
+                    testMesh.Transform(beforeRemove);
                     if (testPoly == null || testPoly.Length == 0)
                     {
                         continue;
@@ -154,7 +155,6 @@ namespace BrariLor.Models.Areas
                     // Convert polylines to breps
                     IEnumerable<NurbsCurve> testCurves = testPoly.Select(x => x.ToNurbsCurve());
                     Brep[] breps = Brep.CreatePlanarBreps(testCurves);
-                    testMesh.Transform(beforeRemove);
                     if (breps == null) continue;
 
                     // Create floor object
