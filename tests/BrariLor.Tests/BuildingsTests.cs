@@ -94,7 +94,7 @@ namespace BrariLor.Tests
             Assert.Equal(300, buildings[0].GFA);
             // 18 m roof: the Residential floor at 17 lies within the 2 m floor tolerance and is dropped.
             Assert.Equal("Office@0:100 Office@4:100 Residential@8:100 Residential@11:100 Residential@14:100", Floors(buildings[1]));
-            Assert.Equal(new[] { 500, 420, 330 }, new[] { buildings[1].GFA, buildings[1].NFA, buildings[1].SFA });
+            Assert.Equal(new[] { 500.0, 420, 330 }, new[] { buildings[1].GFA, buildings[1].NFA, buildings[1].SFA });
             ArchivableDictionary standards = doc.Objects.Find(referenced).Attributes.UserDictionary.GetDictionary("uim_standards");
             Assert.Equal(new[] { 500, 5, 4.2, 3.3, 0.6 }, new[] { "GFA_total", "FSI_GFA", "FSI_NFA", "FSI_SFA", "MXI" }.Select(standards.GetDouble));
             Assert.Equal(200, standards.GetDictionary("programme_GFA").GetDouble("Office"));
@@ -119,7 +119,7 @@ namespace BrariLor.Tests
 
             Building building = component.Output<Building>("Buildings").Single();
             Assert.Equal("Office@0:50 Residential@3:100", Floors(building));
-            Assert.Equal(new[] { 150, 125, 100, 100 }, new[] { building.GFA, building.NFA, building.SFA, building.ResidentialGFA });
+            Assert.Equal(new[] { 150.0, 125, 100, 100 }, new[] { building.GFA, building.NFA, building.SFA, building.ResidentialGFA });
             Assert.Equal(1.5, component.Output<Footprint>("Footprints").Single().Properties.Standards.GetDouble("FSI_GFA"));
             Assert.Equal(new[] { "There was errors when creating masses:  Invalid brep: all brep need to be opened." }, component.Output<string>("Log"));
         }
@@ -189,7 +189,7 @@ namespace BrariLor.Tests
             document.NewSolution(false);
             component.Solve();
             Assert.Equal(new[] { 100, 50.0 }, component.Output<double>("Area"));
-            Assert.Equal(new[] { new Point3d(5, 5, 4.5), new Point3d(2.5, 5, 7.5) }, component.Output<Point3d>("Centroid"));
+            Assert.Equal(new[] { "5,5,4.5", "2.5,5,7.5" }, component.Output<Point3d>("Centroid").Select(p => p.ToString()));
             Assert.Equal(new[] { "Residential", "Residential" }, component.Output<string>("Programme"));
             Assert.Equal(2, component.Output<Brep>("Geometry").Count);
         }
@@ -218,7 +218,7 @@ namespace BrariLor.Tests
 
             footprint.UpdateBuildingInformation(building);
 
-            Assert.Equal(new[] { 250, 200, 170, 200 }, new[] { building.GFA, building.NFA, building.SFA, building.ResidentialGFA });
+            Assert.Equal(new[] { 250.0, 200, 170, 200 }, new[] { building.GFA, building.NFA, building.SFA, building.ResidentialGFA });
             ArchivableDictionary standards = footprint.Properties.Standards;
             Assert.Equal(new[] { 200, 0.8, 1.25, 1, 0.85 }, new[] { "Residential_GFA_total", "MXI", "FSI_GFA", "FSI_NFA", "FSI_SFA" }.Select(standards.GetDouble));
             Assert.Equal(new[] { 0.8, 0.2 }, new[] { "Residential", "Office" }.Select(standards.GetDictionary("programme_GFA|total_GFA").GetDouble));

@@ -305,6 +305,5 @@ namespace BrariLor.Tests
             Assert.Same(metadata, joined.Metadata);
             Assert.Null(joined.Log);
         }
-
     }
 }
