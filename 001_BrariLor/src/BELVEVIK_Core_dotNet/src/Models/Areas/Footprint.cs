@@ -123,7 +123,7 @@ namespace BrariLor.Models.Areas
             List<Plane> sectionList = GetSectionPlaneFromProgrammeStack(programme);
 
             // Filter masses that stay inside the footprint
-            List<Mass> filterMasses = masses.Where(x => Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
                 .Select(x => x).ToList();
             List<BoundingBox> testBoxs = filterMasses.Where(x => x != null)
                 .Select(x => x.ComputedMesh.GetBoundingBox(true)).ToList();
@@ -146,6 +146,7 @@ namespace BrariLor.Models.Areas
                     Mesh testMesh = mass.ComputedMesh;
                     testMesh.Transform(afterRemove);
                     Rhino.Geometry.Polyline[] testPoly = Rhino.Geometry.Intersect.Intersection.MeshPlane(testMesh, sectionList[i]);
+                    testMesh.Transform(beforeRemove);
                     if (testPoly == null || testPoly.Length == 0)
                     {
                         continue;
@@ -154,7 +155,6 @@ namespace BrariLor.Models.Areas
                     // Convert polylines to breps
                     IEnumerable<NurbsCurve> testCurves = testPoly.Select(x => x.ToNurbsCurve());
                     Brep[] breps = Brep.CreatePlanarBreps(testCurves);
-                    testMesh.Transform(beforeRemove);
                     if (breps == null) continue;
 
                     // Create floor object
@@ -187,7 +187,7 @@ namespace BrariLor.Models.Areas
         {
             List<Floor> floors = new List<Floor>();
 
-            List<Mass> filterMasses = masses.Where(x => Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();
@@ -247,7 +247,7 @@ namespace BrariLor.Models.Areas
         public List<Floor> GetFloorMass2d(List<Mass> masses, ProgrammeByLayer programme)
         {
             List<Floor> floors = new List<Floor>();
-            List<Mass> filterMasses = masses.Where(x => Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();

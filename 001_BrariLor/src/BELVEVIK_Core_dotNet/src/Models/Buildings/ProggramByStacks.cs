@@ -94,7 +94,7 @@ namespace BrariLor.Models.Buildings
                 for (int i = 0; i < negativeTest.Count; i++)
                 {
                     if (FloorHeight[i] < 0)
-                        new ArgumentException("Negative numbers are allowed only at the beginning of the list.");
+                        throw new ArgumentException("Negative numbers are allowed only at the beginning of the list.");
                 }
             }
         }
@@ -136,6 +136,7 @@ namespace BrariLor.Models.Buildings
             // create height accumulative by bellow ground floors
             List<double> groundHeights = HeightStack.Where(x => x > 0).ToList(); // create height list
             List<double> beloundHeights = HeightStack.Where(x => x < 0).ToList(); // create height list
+            beloundHeights.Reverse(); // the deepest floor comes first: accumulate from the ground down
             List<double> accumulativeBeloundground = GetAccumulateHeight(beloundHeights, true); // accumulate upwards
             accumulativeBeloundground.Reverse(); // reverse list to go from bottom to top
 
