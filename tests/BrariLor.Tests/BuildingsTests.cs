@@ -163,6 +163,7 @@ namespace BrariLor.Tests
 
             var tree = component.Params.Output[0].VolatileData;
             Assert.Equal(new[] { "{0}", "{1}" }, tree.Paths.Select(p => p.ToString()));
+            Assert.Equal(new[] { 2, 1 }, tree.Branches.Select(b => b.Count));
             Assert.Equal(floors, component.Output<Floor>("Floor"));
         }
 
@@ -177,6 +178,7 @@ namespace BrariLor.Tests
             document.AddObject(component, false);
             document.NewSolution(false);
 
+            // The licence check stops the document's own solve; the first SolveInstance schedules the wiring.
             component.Solve();
             document.NewSolution(false);
             GH_ValueList list = document.Objects.OfType<GH_ValueList>().Single();
