@@ -13,21 +13,13 @@ using Rhino.Collections;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
+using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
     // Issue 8: the Buildings components, run behind the licence check, and the rules they rest on.
     public class BuildingsTests
     {
-        private static Curve Rectangle(double x, double y, double width, double height, double z = 0)
-        {
-            return new Polyline(new[]
-            {
-                new Point3d(x, y, z), new Point3d(x + width, y, z), new Point3d(x + width, y + height, z),
-                new Point3d(x, y + height, z), new Point3d(x, y, z)
-            }).ToNurbsCurve();
-        }
-
         private static Extrusion Box(double x, double z, double height) => Extrusion.Create(Rectangle(x, 0, 10, 10, z), height, true);
 
         private static Brep Surface(double x, double width, double z) => Brep.CreatePlanarBreps(Rectangle(x, 0, width, 10, z))[0];

@@ -15,15 +15,13 @@ using Rhino.Collections;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
+using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
     // Issue 7: the City, Phase and DecomposeCity components, and the rules the city rests on.
     public class CityTests
     {
-        private static Curve Rect(double x, double y, double w, double h) =>
-            new Rectangle3d(new Plane(new Point3d(x, y, 0), Vector3d.ZAxis), w, h).ToNurbsCurve();
-
         private static Curve Line(double x0, double y0, double x1, double y1) =>
             new Polyline(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y1, 0) }).ToNurbsCurve();
 
@@ -48,14 +46,14 @@ namespace BrariLor.Tests
         // buffer of 3, a park crossing x = 100 and a tree. Plan, district, block, a and f reference document objects.
         private static List<GeoEntity> SmallCity(RhinoDoc doc)
         {
-            var plan = Referenced<Plan>(doc, Rect(0, 0, 200, 100), "plan");
-            var district = Referenced<District>(doc, Rect(10, 10, 180, 80), "district");
-            var block = Referenced<Block>(doc, Rect(20, 20, 100, 60), "block");
-            var a = Referenced<Plot>(doc, Rect(30, 30, 40, 40), "a");
-            var f = Referenced<Footprint>(doc, Rect(40, 40, 20, 20), "f");
+            var plan = Referenced<Plan>(doc, Rectangle(0, 0, 200, 100), "plan");
+            var district = Referenced<District>(doc, Rectangle(10, 10, 180, 80), "district");
+            var block = Referenced<Block>(doc, Rectangle(20, 20, 100, 60), "block");
+            var a = Referenced<Plot>(doc, Rectangle(30, 30, 40, 40), "a");
+            var f = Referenced<Footprint>(doc, Rectangle(40, 40, 20, 20), "f");
             var floors = new[] { "Residential", "Residential", "Office" }.Select((p, i) =>
             {
-                var outline = Rect(40, 40, 20, 20);
+                var outline = Rectangle(40, 40, 20, 20);
                 outline.Transform(Transform.Translation(0, 0, 3 * i));
                 return new Floor(f.Uuid, Brep.CreatePlanarBreps(outline, 0.01)[0], p, 3, 0.8, 0.9, p == "Residential");
             }).ToList();
@@ -63,10 +61,10 @@ namespace BrariLor.Tests
             return new List<GeoEntity>
             {
                 new Mobility(Guid.NewGuid(), new Point(new Point3d(50, 35, 0)), "stop", "bus"),
-                new Infrastructure(Guid.NewGuid(), Rect(72, 32, 4, 4), "pump", "water", 3),
-                new Landscape(Guid.NewGuid(), Rect(90, 82, 20, 6), "park", "green", 0),
+                new Infrastructure(Guid.NewGuid(), Rectangle(72, 32, 4, 4), "pump", "water", 3),
+                new Landscape(Guid.NewGuid(), Rectangle(90, 82, 20, 6), "park", "green", 0),
                 new Streetscape(Guid.NewGuid(), new Point(new Point3d(95, 45, 0)), "tree", "tree", 0),
-                f, new Plot(Guid.NewGuid(), Rect(110, 30, 20, 20), "x"), new Plot(Guid.NewGuid(), Rect(80, 30, 30, 40), "c"),
+                f, new Plot(Guid.NewGuid(), Rectangle(110, 30, 20, 20), "x"), new Plot(Guid.NewGuid(), Rectangle(80, 30, 30, 40), "c"),
                 a, block, district, plan,
                 new Mobility(Guid.NewGuid(), Line(0, 50, 200, 50), "road", "street"),
             };
@@ -153,7 +151,7 @@ namespace BrariLor.Tests
             Named<Plot>(entities, "c").Properties.UserData.Set("owner", "town");
             City city = RunCity(entities, out _);
 
-            var component = new PhaseComponent().Input("Geometry", new GH_Curve(Rect(0, 0, 100, 100)))
+            var component = new PhaseComponent().Input("Geometry", new GH_Curve(Rectangle(0, 0, 100, 100)))
                 .Input("City", city).Input("Phase Name", "first").Input("Run", true).Solve();
             City phased = component.Output<City>("City").Single();
             Phase phase = component.Output<Phase>("Phase").Single();
@@ -214,13 +212,13 @@ namespace BrariLor.Tests
         public void ContainOperationKeepsInsideFlagsCrossingAndIgnoresOutside()
         {
             Host.Start();
-            var block = new Block(Guid.NewGuid(), Rect(0, 0, 100, 100), "block");
-            var inside = new Plot(Guid.NewGuid(), Rect(10, 10, 20, 20), "inside");
-            var onEdge = new Plot(Guid.NewGuid(), Rect(0, 0, 10, 10), "onEdge");
+            var block = new Block(Guid.NewGuid(), Rectangle(0, 0, 100, 100), "block");
+            var inside = new Plot(Guid.NewGuid(), Rectangle(10, 10, 20, 20), "inside");
+            var onEdge = new Plot(Guid.NewGuid(), Rectangle(0, 0, 10, 10), "onEdge");
             // a single vertex outside is within the tolerance of two points
             var oneOut = new Plot(Guid.NewGuid(), new Polyline(new[] { new Point3d(50, 50, 0), new Point3d(60, 50, 0), new Point3d(105, 55, 0), new Point3d(50, 50, 0) }).ToNurbsCurve(), "oneOut");
-            var crossing = new Plot(Guid.NewGuid(), Rect(90, 40, 20, 20), "crossing");
-            var outside = new Plot(Guid.NewGuid(), Rect(200, 0, 10, 10), "outside");
+            var crossing = new Plot(Guid.NewGuid(), Rectangle(90, 40, 20, 20), "crossing");
+            var outside = new Plot(Guid.NewGuid(), Rectangle(200, 0, 10, 10), "outside");
 
             var kept = block.ContainOperation(new List<AreaEntity> { inside, onEdge, oneOut, crossing, outside }, out var errors);
 
@@ -234,8 +232,8 @@ namespace BrariLor.Tests
         public void UpdateConnectionInformationMeasuresEachGeometryKind()
         {
             Host.Start();
-            var plot = new Plot(Guid.NewGuid(), Rect(0, 0, 10, 10), "plot");
-            Brep box(double x) => Extrusion.Create(Rect(x, 4, 2, 2), 3, true).ToBrep();
+            var plot = new Plot(Guid.NewGuid(), Rectangle(0, 0, 10, 10), "plot");
+            Brep box(double x) => Extrusion.Create(Rectangle(x, 4, 2, 2), 3, true).ToBrep();
             var elements = new List<ConnectionEntity>
             {
                 new Landscape(Guid.NewGuid(), new Point(new Point3d(5, 5, 0)), "p1", "tree", 0),
@@ -244,10 +242,10 @@ namespace BrariLor.Tests
                 new Landscape(Guid.NewGuid(), Line(-5, 5, 5, 5), "l1", "path", 0),
                 new Landscape(Guid.NewGuid(), Line(2, 2, 2, 8), "l2", "path", 0),
                 new Landscape(Guid.NewGuid(), Line(20, 0, 30, 0), "l3", "path", 0),
-                new Landscape(Guid.NewGuid(), Rect(1, 1, 2, 2), "c1", "lawn", 0),
-                new Landscape(Guid.NewGuid(), Rect(8, 8, 4, 4), "c2", "lawn", 0),
-                new Landscape(Guid.NewGuid(), Extrusion.Create(Rect(4, 4, 2, 2), 3, true), "e1", "tank", 0),
-                new Landscape(Guid.NewGuid(), Extrusion.Create(Rect(40, 4, 2, 2), 3, true), "e2", "tank", 0),
+                new Landscape(Guid.NewGuid(), Rectangle(1, 1, 2, 2), "c1", "lawn", 0),
+                new Landscape(Guid.NewGuid(), Rectangle(8, 8, 4, 4), "c2", "lawn", 0),
+                new Landscape(Guid.NewGuid(), Extrusion.Create(Rectangle(4, 4, 2, 2), 3, true), "e1", "tank", 0),
+                new Landscape(Guid.NewGuid(), Extrusion.Create(Rectangle(40, 4, 2, 2), 3, true), "e2", "tank", 0),
                 new Landscape(Guid.NewGuid(), Mesh.CreateFromBrep(box(6), new MeshingParameters())[0], "m1", "pond", 0),
                 new Landscape(Guid.NewGuid(), Mesh.CreateFromBrep(box(60), new MeshingParameters())[0], "m2", "pond", 0),
             };
@@ -289,10 +287,10 @@ namespace BrariLor.Tests
         {
             Host.Start();
             var shared = Guid.NewGuid();
-            var p = new Plot(shared, Rect(0, 0, 10, 10), "p");
-            var q = new Plot(Guid.NewGuid(), Rect(20, 0, 10, 10), "q");
-            var sub = new Plot(shared, Rect(0, 0, 5, 10), "(sub)p");
-            var r = new Plot(Guid.NewGuid(), Rect(40, 0, 10, 10), "r");
+            var p = new Plot(shared, Rectangle(0, 0, 10, 10), "p");
+            var q = new Plot(Guid.NewGuid(), Rectangle(20, 0, 10, 10), "q");
+            var sub = new Plot(shared, Rectangle(0, 0, 5, 10), "(sub)p");
+            var r = new Plot(Guid.NewGuid(), Rectangle(40, 0, 10, 10), "r");
             var road = new Mobility(Guid.NewGuid(), Line(0, 20, 50, 20), "road", "street");
             City Make(List<Plot> plots) => new City(Guid.NewGuid(), "c", new List<Footprint>(), new List<Mobility> { road }, plots,
                 new List<Block>(), new List<District>(), new List<Plan>(), new List<Infrastructure>(), new List<Landscape>(), new List<Streetscape>(), null, false, false);

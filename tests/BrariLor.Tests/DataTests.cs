@@ -20,6 +20,7 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
+using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
@@ -27,11 +28,6 @@ namespace BrariLor.Tests
     // uimData I/O components (JSON exporter, project folder, uimCity exporter and importer).
     public class DataTests
     {
-        private static Curve Rect(double x, double y, double w, double h) => new Polyline(new[]
-        {
-            new Point3d(x, y, 0), new Point3d(x + w, y, 0), new Point3d(x + w, y + h, 0), new Point3d(x, y + h, 0), new Point3d(x, y, 0)
-        }).ToNurbsCurve();
-
         // An entity made, as the creator components do, from a geometry referenced in the document.
         private static T FromDoc<T>(RhinoDoc doc, GeometryBase geometry, Func<Guid, GeometryBase, T> make)
         {
@@ -42,9 +38,9 @@ namespace BrariLor.Tests
         // A plot "a" (20 x 10, user data owner = city) and a mobility "road" (type street) made from document objects.
         private static (Plot, Mobility) PlotAndRoad(RhinoDoc doc)
         {
-            Plot plot = FromDoc(doc, Rect(0, 0, 20, 10), (id, g) => new Plot(id, g, "a"));
+            Plot plot = FromDoc(doc, Rectangle(0, 0, 20, 10), (id, g) => new Plot(id, g, "a"));
             plot.Properties.UserData.Set("owner", "city");
-            return (plot, FromDoc(doc, Rect(0, 20, 5, 5), (id, g) => new Mobility(id, g, "road", "street", 2)));
+            return (plot, FromDoc(doc, Rectangle(0, 20, 5, 5), (id, g) => new Mobility(id, g, "road", "street", 2)));
         }
 
         private static GH_Curve Ref(Guid id) => new GH_Curve { ReferenceID = id };
@@ -57,10 +53,10 @@ namespace BrariLor.Tests
         public void SmartBakeEntitiesBakesTheEntitiesNotInTheDocumentOnOneSublayerPerType()
         {
             RhinoDoc doc = Host.Start();
-            Plot inDoc = FromDoc(doc, Rect(50, 0, 10, 10), (id, g) => new Plot(id, g, "old"));
-            var plot = new Plot(Guid.NewGuid(), Rect(0, 0, 20, 10), "a");
+            Plot inDoc = FromDoc(doc, Rectangle(50, 0, 10, 10), (id, g) => new Plot(id, g, "old"));
+            var plot = new Plot(Guid.NewGuid(), Rectangle(0, 0, 20, 10), "a");
             plot.Properties.UserData.Set("owner", "city");
-            var road = new Mobility(Guid.NewGuid(), Rect(0, 20, 5, 5), "road", "street", 2);
+            var road = new Mobility(Guid.NewGuid(), Rectangle(0, 20, 5, 5), "road", "street", 2);
             var entities = new Param_GenericObject();
             entities.AddVolatileData(new GH_Path(0), 0, plot);
             entities.AddVolatileData(new GH_Path(0), 1, road);
@@ -86,7 +82,7 @@ namespace BrariLor.Tests
             RhinoDoc doc = Host.Start();
             var floors = new[] { "housing", "office", "housing" }.Select((programme, i) =>
             {
-                Curve outline = Rect(0, 0, 10, 8);
+                Curve outline = Rectangle(0, 0, 10, 8);
                 outline.Transform(Transform.Translation(0, 0, 3 * i));
                 return new Floor(Guid.NewGuid(), Brep.CreatePlanarBreps(outline, 0.01)[0], programme, 3);
             }).ToArray();
@@ -154,7 +150,7 @@ namespace BrariLor.Tests
             (Plot plot, Mobility road) = PlotAndRoad(doc);
             plot.UpdateObjectDictionary();
             road.UpdateObjectDictionary();
-            Guid bare = doc.Objects.Add(Rect(90, 0, 5, 5), new ObjectAttributes());
+            Guid bare = doc.Objects.Add(Rectangle(90, 0, 5, 5), new ObjectAttributes());
             var gh = new GH_Document();
             var component = new RhinoDocCityImporterComponent();
             gh.AddObject(component, false);
@@ -222,7 +218,7 @@ namespace BrariLor.Tests
         {
             RhinoDoc doc = Host.Start();
             (Plot plot, Mobility road) = PlotAndRoad(doc);
-            var other = new Plot(Guid.NewGuid(), Rect(40, 0, 10, 10), "b");
+            var other = new Plot(Guid.NewGuid(), Rectangle(40, 0, 10, 10), "b");
             City One(Plot p, List<Mobility> m) => new City(Guid.NewGuid(), null, new List<Footprint>(), m, new List<Plot> { p }, new List<Block>(), new List<District>(),
                 new List<Plan>(), new List<Infrastructure>(), new List<Landscape>(), new List<Streetscape>(), null, false, false);
             var metadata = new Metadata("Harbour", "2", new Dictionary<string, string> { { "lat", "59.9" }, { "lng", "10.7" }, { "alt", "0" } });
@@ -250,18 +246,18 @@ namespace BrariLor.Tests
         public void UimCityImporterGivesBackTheExportedCityWithTheSameStandards()
         {
             RhinoDoc doc = Host.Start();
-            Block block = FromDoc(doc, Rect(0, 0, 100, 100), (id, g) => new Block(id, g, "blk"));
-            Plot plot = FromDoc(doc, Rect(10, 10, 40, 40), (id, g) => new Plot(id, g, "a"));
-            Footprint footprint = FromDoc(doc, Rect(20, 20, 10, 10), (id, g) => new Footprint(id, g, "f"));
+            Block block = FromDoc(doc, Rectangle(0, 0, 100, 100), (id, g) => new Block(id, g, "blk"));
+            Plot plot = FromDoc(doc, Rectangle(10, 10, 40, 40), (id, g) => new Plot(id, g, "a"));
+            Footprint footprint = FromDoc(doc, Rectangle(20, 20, 10, 10), (id, g) => new Footprint(id, g, "f"));
             footprint.UpdateBuildingInformation(new Building(new[] { "housing", "office" }.Select((p, i) =>
             {
-                Curve outline = Rect(20, 20, 10, 10);
+                Curve outline = Rectangle(20, 20, 10, 10);
                 outline.Transform(Transform.Translation(0, 0, 3 * i));
                 return new Floor(footprint.Uuid, Brep.CreatePlanarBreps(outline, 0.01)[0], p, 3, 0.8, 0.9, p == "housing");
             }).ToList()));
             Curve line = new Polyline(new[] { new Point3d(0, 5, 0), new Point3d(100, 5, 0) }).ToNurbsCurve();
             Mobility road = FromDoc(doc, line, (id, g) => new Mobility(id, g, "road", "street", 2));
-            Infrastructure pump = FromDoc(doc, Rect(60, 60, 4, 4), (id, g) => new Infrastructure(id, g, "pump", "water", 3));
+            Infrastructure pump = FromDoc(doc, Rectangle(60, 60, 4, 4), (id, g) => new Infrastructure(id, g, "pump", "water", 3));
             pump.Properties.UserData.Set("operator", "utility");
             var city = new City(Guid.NewGuid(), null, new List<Footprint> { footprint }, new List<Mobility> { road }, new List<Plot> { plot }, new List<Block> { block },
                 new List<District>(), new List<Plan>(), new List<Infrastructure> { pump }, new List<Landscape>(), new List<Streetscape>(),

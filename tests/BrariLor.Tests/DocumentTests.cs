@@ -11,21 +11,13 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Runtime;
 using Xunit;
+using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
     // Issue 4: the project reads and writes the Rhino document through the RhinoCommon stand-in.
     public class DocumentTests
     {
-        private static Curve Rectangle(double x, double y, double width, double height)
-        {
-            return new Polyline(new[]
-            {
-                new Point3d(x, y, 0), new Point3d(x + width, y, 0), new Point3d(x + width, y + height, 0),
-                new Point3d(x, y + height, 0), new Point3d(x, y, 0)
-            }).ToNurbsCurve();
-        }
-
         private static Brep Box(double x) => Extrusion.Create(Rectangle(x, 0, 10, 10), 9, true).ToBrep();
 
         // A plot made, as the Plot component does, from a curve referenced in the document.

@@ -7,21 +7,13 @@ using BrariLor.Utilities;
 using BrariLor.Validations;
 using Rhino.Geometry;
 using Xunit;
+using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
     // Issue 3: the core model's geometry rules, computed through the RhinoCommon stand-in.
     public class GeometryTests
     {
-        private static Curve Rectangle(double x, double y, double width, double height, double z = 0)
-        {
-            return new Polyline(new[]
-            {
-                new Point3d(x, y, z), new Point3d(x + width, y, z), new Point3d(x + width, y + height, z),
-                new Point3d(x, y + height, z), new Point3d(x, y, z)
-            }).ToNurbsCurve();
-        }
-
         // A 10 x 10 x 9 box standing on world XY, as a closed Brep, an Extrusion or a closed Mesh.
         private static GeometryBase Box(string kind)
         {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Grasshopper.Kernel;
 using Rhino;
+using Rhino.Geometry;
 using Rhino.Runtime;
 using Xunit;
 
@@ -18,6 +19,10 @@ namespace BrariLor.Tests
             typeof(GH_Component).GetMethod("SolveInstance", BindingFlags.Instance | BindingFlags.NonPublic);
 
         public static RhinoDoc Start() => HostUtils.StartHost();
+
+        // A closed width x height rectangle in the plane z, from (x, y), as a polyline curve.
+        public static Curve Rectangle(double x, double y, double width, double height, double z = 0) =>
+            new Rectangle3d(new Plane(new Point3d(x, y, z), Vector3d.ZAxis), width, height).ToNurbsCurve();
 
         public static T Input<T>(this T component, string name, params object[] values) where T : GH_Component
         {

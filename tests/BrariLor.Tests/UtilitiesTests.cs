@@ -23,14 +23,7 @@ namespace BrariLor.Tests
     // Issue 9: the Utilities components, run behind the licence check on entities made by the project's classes.
     public class UtilitiesTests
     {
-        private static Curve Rectangle(double x, double width, double height)
-        {
-            return new Polyline(new[]
-            {
-                new Point3d(x, 0, 0), new Point3d(x + width, 0, 0), new Point3d(x + width, height, 0),
-                new Point3d(x, height, 0), new Point3d(x, 0, 0)
-            }).ToNurbsCurve();
-        }
+        private static Curve Rectangle(double x, double width, double height) => Host.Rectangle(x, 0, width, height);
 
         // Three blocks as the Block component makes them: areas 2000, 1200 and 3200, perimeters 180, 140, 240.
         private static Block[] Blocks()
