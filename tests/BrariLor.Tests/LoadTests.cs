@@ -53,6 +53,7 @@ namespace BrariLor.Tests
 
             Assert.Equal(1, block.Params.Input[0].VolatileData.DataCount);
             Assert.False(AssemblyGlobals.IsValid);
+            Assert.StartsWith("SOMETHING IS WRONG WITH YOUR LICENSE.", AssemblyGlobals.Message);
             Assert.Equal(AssemblyGlobals.Message, Assert.Single(block.Messages(GH_RuntimeMessageLevel.Error)));
             Assert.Equal(0, block.Params.Output[0].VolatileData.DataCount);
         }
