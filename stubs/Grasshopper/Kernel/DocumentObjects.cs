@@ -66,7 +66,6 @@ namespace Grasshopper.Kernel
         public Guid InstanceGuid { get; private set; }
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public IGH_Attributes Attributes { get; set; }
-        public Bitmap Icon_24x24 => Icon;
         protected virtual Bitmap Icon => null;
         internal GH_Document Document { get; set; }
 
@@ -94,8 +93,6 @@ namespace Grasshopper.Kernel
             : base(name, nickname, description, category, subCategory)
         {
         }
-
-        public GH_RuntimeMessageLevel RuntimeMessageLevel => messages.Count == 0 ? GH_RuntimeMessageLevel.Remark : messages.Max(m => m.Key);
 
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text)
         {

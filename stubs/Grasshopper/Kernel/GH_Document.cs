@@ -36,9 +36,7 @@ namespace Grasshopper.Kernel
         public delegate void GH_ScheduleDelegate(GH_Document doc);
 
         public IList<IGH_DocumentObject> Objects => objects.AsReadOnly();
-        public int ObjectCount => objects.Count;
         public string FilePath { get; set; }
-        public int SolutionCount { get; private set; }
 
         public bool AddObject(IGH_DocumentObject obj, bool update, int index = int.MaxValue)
         {
@@ -95,7 +93,6 @@ namespace Grasshopper.Kernel
                         callback(this);
                     foreach (IGH_DocumentObject obj in SolutionOrder())
                         (obj as GH_ActiveObject)?.ComputeData();
-                    SolutionCount++;
                     if (scheduled.Count == 0)
                         break;
                 }

@@ -19,8 +19,6 @@ namespace Rhino.Geometry
             Loops = loops.Select(l => new List<Point3d>(l)).ToList();
         }
 
-        public int FaceCount => Loops.Count;
-
         public bool IsSolid => Loops.Count > 0 && EdgeUse().Values.All(e => e.Count == 2);
 
         // Each undirected edge (by vertex position) with the segments that use it.

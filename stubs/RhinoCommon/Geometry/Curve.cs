@@ -25,9 +25,6 @@ namespace Rhino.Geometry
 
         public bool IsClosed => Pts.Count > 3 && Poly.Near(Pts[0], Poly.Last(Pts), 1e-8);
 
-        public Point3d PointAtStart => Pts[0];
-        public Point3d PointAtEnd => Poly.Last(Pts);
-
         public double GetLength()
         {
             double l = 0;

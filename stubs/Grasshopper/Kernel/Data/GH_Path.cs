@@ -15,7 +15,6 @@ namespace Grasshopper.Kernel.Data
 
         public int Length => indices.Length;
         public int this[int index] => indices[index];
-        public int[] Indices => (int[])indices.Clone();
 
         public GH_Path AppendElement(int index)
         {
