@@ -1,9 +1,11 @@
 // Stand-in for RhinoCommon's document: Rhino.RhinoDoc, Rhino.RhinoApp, Rhino.UnitSystem, the document
 // objects (RhinoObject, ObjectAttributes, Layer, Font) and the tables (objects, layers, strings).
 // Simplifications: one in-memory document made by HostUtils.StartHost (no file, no undo, no views);
-// layers are kept as given to LayerTable.Add (full paths joined by "::" through ParentLayerId);
-// objects keep a copy of the attributes they were added with, which only ModifyAttributes replaces
-// (the live Attributes of an object may be edited in place, as the project does with UserDictionary).
+// a new document has one layer, "Default" (index 0); layers are kept as given to LayerTable.Add (full
+// paths joined by "::" through ParentLayerId); an object takes its attributes' ObjectId when that id is
+// set and free, else a new one; objects keep a copy of the attributes they were added with, which
+// only ModifyAttributes replaces (the live Attributes of an object may be edited in place, as the
+// project does with UserDictionary).
 // RhinoApp.ParseTextField is plain: each %<DocumentText("key")>% field is replaced by the document
 // string of that key (empty when missing); any other text, other fields included, stays as written.
 using System;
@@ -91,7 +93,7 @@ namespace Rhino.DocObjects
     {
         internal RhinoObject(RhinoDoc document, GeometryBase geometry, ObjectAttributes attributes)
         {
-            Id = Guid.NewGuid();
+            Id = attributes.ObjectId;
             Document = document;
             Geometry = geometry;
             Attributes = attributes;
@@ -111,6 +113,7 @@ namespace Rhino.DocObjects
         {
         }
 
+        public Guid ObjectId { get; set; }
         public int LayerIndex { get; set; }
         public Color ObjectColor { get; set; } = Color.Black;
         public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
@@ -229,9 +232,13 @@ namespace Rhino.DocObjects.Tables
         {
             if (geometry == null)
                 return Guid.Empty;
-            var obj = new RhinoObject(doc, geometry.Duplicate(), (attributes ?? new ObjectAttributes()).Duplicate());
+            ObjectAttributes copy = (attributes ?? new ObjectAttributes()).Duplicate();
+            RhinoObject obj;
             lock (sync)
             {
+                if (copy.ObjectId == Guid.Empty || byId.ContainsKey(copy.ObjectId))
+                    copy.ObjectId = Guid.NewGuid();
+                obj = new RhinoObject(doc, geometry.Duplicate(), copy);
                 objects.Add(obj);
                 byId.Add(obj.Id, obj);
             }
@@ -299,6 +306,7 @@ namespace Rhino.DocObjects.Tables
 
         internal LayerTable(RhinoDoc doc)
         {
+            Add(new Layer { Name = "Default" });
         }
 
         public Layer this[int index]

@@ -199,6 +199,16 @@ namespace BrariLor.Tests
         }
 
         [Fact]
+        public void LandscapeMeasuresAnOpenMeshAsItsOutline()
+        {
+            Host.Start();
+            Landscape park = Assert.Single(new LandscapeComponent().Input("Geometry", new GH_Mesh(Mesh.CreateFromPlanarBoundary(Rectangle(20, 20), null)))
+                .Input("Type Landscape", "Park").Input("Run", true).Solve().Output<Landscape>("Landscape"));
+
+            AssertConnection(park, "closed curve", 80, 400, 0, 0);
+        }
+
+        [Fact]
         public void StreetscapeWarnsWhenTheBufferListIsLongerThanTheGeometry()
         {
             Host.Start();

@@ -68,7 +68,6 @@ namespace BrariLor.Tests
         public void BuildingByLayerCutsEachLayersSolidsAtItsFloorHeight()
         {
             RhinoDoc doc = Host.Start();
-            doc.Layers.Add(new Layer { Name = "Default" });
             int residential = doc.Layers.Add(new Layer { Name = "Residential" });
             int office = doc.Layers.Add(new Layer { Name = "Office" });
             doc.Objects.Add(Box(0, 0, 9).ToBrep(), new ObjectAttributes { LayerIndex = residential });
@@ -114,6 +113,21 @@ namespace BrariLor.Tests
             Assert.Equal(new[] { 150.0, 125, 100, 100 }, new[] { building.GFA, building.NFA, building.SFA, building.ResidentialGFA });
             Assert.Equal(1.5, component.Output<Footprint>("Footprints").Single().Properties.Standards.GetDouble("FSI_GFA"));
             Assert.Equal(new[] { "There was errors when creating masses:  Invalid brep: all brep need to be opened." }, component.Output<string>("Log"));
+        }
+
+        [Fact]
+        public void BuildingByFloorTakesAnOpenMeshAsAFloor()
+        {
+            RhinoDoc doc = Host.Start();
+            int retail = doc.Layers.Add(new Layer { Name = "Retail" });
+            doc.Objects.Add(Mesh.CreateFromPlanarBoundary(Rectangle(2, 3, 5, 4, 20), null), new ObjectAttributes { LayerIndex = retail });
+
+            Building building = new BuildingByFloorComponent().Input("Footprint Geometry", new GH_Curve(Rectangle(0, 0, 10, 10)))
+                .Input("Programme By Layer", new ProgrammeByLayer(new[] { "Retail" }, new[] { 3.0 }, "", new[] { 0.8 }, new[] { 0.7 }))
+                .Input("Run", true).Solve().Output<Building>("Buildings").Single();
+
+            Assert.Equal("Retail@20:20", Floors(building));
+            Assert.Equal(20, building.GFA);
         }
 
         [Fact]
@@ -196,6 +210,7 @@ namespace BrariLor.Tests
             Assert.Equal(new[] { -7, -3, 0.0 }, stack.HeightSeries);
             var error = Assert.Throws<ArgumentException>(() => new ProgrammeByStack(new[] { "Retail", "Parking" }, new[] { 1, 2 }, new[] { 4.5, -3 }));
             Assert.Equal("Negative numbers are allowed only at the beginning of the list.", error.Message);
+            Assert.Throws<ArgumentException>(() => new ProgrammeByStack(new[] { "Parking", "Shop", "Cellar" }, new[] { 1, 1, 1 }, new[] { -3, 4, -3.0 }));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BrariLor.Components.Areas;
 using BrariLor.Components.Utilities;
 using BrariLor.Models;
 using BrariLor.Models.Areas;
@@ -66,7 +67,7 @@ namespace BrariLor.Tests
 
             component.Solve();
 
-            Assert.Equal(new[] { "site", "site::Plot", "site::Mobility" }, doc.Layers.Select(l => l.FullPath));
+            Assert.Equal(new[] { "Default", "site", "site::Plot", "site::Mobility" }, doc.Layers.Select(l => l.FullPath));
             List<RhinoObject> baked = doc.Objects.Skip(1).ToList();
             Assert.Equal(new[] { "site::Plot", "site::Mobility" }, baked.Select(o => Layer(doc, o)));
             Assert.Equal(new[] { 200.0, 25.0 }, baked.Select(o => AreaMassProperties.Compute((Curve)o.Geometry).Area));
@@ -74,6 +75,21 @@ namespace BrariLor.Tests
             Assert.Equal(new[] { plot.Uuid.ToString(), road.Uuid.ToString() }, standards.Select(s => s.GetString("uuid")));
             Assert.Equal("street", standards[1].GetString("type"));
             Assert.Equal("city", baked[0].Attributes.UserDictionary.GetDictionary("uim_user_data").GetString("owner"));
+        }
+
+        [Fact]
+        public void EntitiesBakedBySmartBakeAreReadBackByTheCityImporter()
+        {
+            RhinoDoc doc = Host.Start();
+            List<Plot> plots = new PlotComponent().Input("Geometry", new GH_Curve(Rectangle(0, 0, 20, 10)), new GH_Curve(Rectangle(30, 0, 10, 10)))
+                .Input("Run", true).Solve().Output<Plot>("Plot");
+            new SmartBakeEntitiesComponent().Input("Entities", plots.ToArray()).Input("Layer Name", "site").Input("By Type", true).Input("Bake", true).Solve();
+            var importer = new RhinoDocCityImporterComponent();
+            new GH_Document().AddObject(importer, false);
+
+            City city = importer.Input("RhinoObj", doc.Objects.Select(o => Ref(o.Id)).ToArray()).Solve().Output<City>("City").Single();
+
+            Assert.Equal(new[] { 200.0, 100 }, city.Plots.Select(p => p.Properties.Standards.GetDouble("area")));
         }
 
         [Fact]
@@ -89,7 +105,7 @@ namespace BrariLor.Tests
 
             new SmartBakeFloorsComponent().Input("Floor", floors).Input("Layer Name", "tower").Input("By Layer", true).Input("Bake", true).Solve();
 
-            Assert.Equal(new[] { "tower", "tower::housing", "tower::office" }, doc.Layers.Select(l => l.FullPath));
+            Assert.Equal(new[] { "Default", "tower", "tower::housing", "tower::office" }, doc.Layers.Select(l => l.FullPath));
             List<RhinoObject> baked = doc.Objects.ToList();
             Assert.Equal(new[] { "tower::housing", "tower::housing", "tower::office" }, baked.Select(o => Layer(doc, o)));
             Assert.Equal(new[] { 0.0, 6.0, 3.0 }, baked.Select(o => o.Geometry.GetBoundingBox(true).Min.Z));

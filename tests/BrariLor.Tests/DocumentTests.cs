@@ -60,7 +60,7 @@ namespace BrariLor.Tests
 
             Bake.BakeGhObjects(entities, "uim", true);
 
-            Assert.Equal(new[] { "uim", "uim::Plot", "uim::Block" }, doc.Layers.Select(l => l.FullPath));
+            Assert.Equal(new[] { "Default", "uim", "uim::Plot", "uim::Block" }, doc.Layers.Select(l => l.FullPath));
             List<RhinoObject> baked = doc.Objects.ToList();
             Assert.Equal(3, baked.Count);
             foreach (var (entity, obj) in entities.OrderBy(e => e.TypeString == "Block").Zip(baked, (e, o) => (e, o)))
@@ -94,6 +94,16 @@ namespace BrariLor.Tests
             Assert.All(masses, m => Assert.Equal(900, m.Volume, 6));
             Assert.Equal(new[] { "Rhino object not supported: " + point }, logs);
             Assert.True(doc.Layers[housing].IsVisible);
+        }
+
+        [Fact]
+        public void AnObjectWithDefaultAttributesIsNotAMassOfTheFirstLayerAdded()
+        {
+            RhinoDoc doc = HostUtils.StartHost();
+            doc.Layers.Add(new Layer { Name = "Residential" });
+            doc.Objects.Add(Box(0), new ObjectAttributes());
+
+            Assert.Empty(Mass.GetMassByBuildingProgramme(new ProgrammeByLayer(new[] { "Residential" }, new[] { 3.0 }), out _));
         }
 
         [Fact]

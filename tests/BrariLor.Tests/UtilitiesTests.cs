@@ -199,6 +199,7 @@ namespace BrariLor.Tests
             string housingJson = inspector.Output<string>("Json")[0];
             Assert.Contains("\"name\": \"housing\"", housingJson);
             Assert.Contains("\"Residential\": 200.0", housingJson);
+            Assert.Contains("\"Office\": 0.0", housingJson);
 
             inspector.Input("Read UserData", true).Solve();
             Assert.Equal(new[] { "owner" }, inspector.Output<string>("Key"));

@@ -1,7 +1,8 @@
 // Stand-in for RhinoCommon's Rhino.Geometry.Brep and Extrusion.
 // Simplifications: a Brep is a list of planar polygon faces, each one outer loop (no holes, no trims,
 // no curved surfaces); faces meet where their vertices coincide (within 1e-6). CreatePlanarBreps makes one
-// single-face Brep per closed planar loop (nested loops are not turned into holes). An Extrusion is a
+// single-face Brep per closed planar loop (nested loops are not turned into holes); CreateFromMesh makes
+// one face per mesh face. An Extrusion is a
 // planar polygon profile swept along a straight path (height times the profile plane's normal, whose
 // direction follows the profile's orientation); ToBrep gives its side faces plus, when capped, the two caps.
 using System;
@@ -63,6 +64,11 @@ namespace Rhino.Geometry
         public override GeometryBase Duplicate() => new Brep(Loops);
 
         internal override IEnumerable<IList<Point3d>> ShapeParts() => Loops.Select(Poly.Closed);
+
+        public static Brep CreateFromMesh(Mesh mesh, bool trimmedTriangles)
+        {
+            return new Brep(mesh.FaceLoops().Select(loop => loop.Select(i => mesh.V[i]).ToList()));
+        }
 
         public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance = 0.01)
         {

@@ -170,6 +170,7 @@ namespace BrariLor.Utilities
                 {
                     attributes.UserDictionary.Set("uim_standards", typeObjects[j].Properties.Standards);
                     attributes.UserDictionary.Set("uim_user_data", typeObjects[j].Properties.UserData);
+                    attributes.ObjectId = typeObjects[j].Uuid;
                     RhinoDoc.ActiveDoc.Objects.Add(typeObjects[j].Geometry, attributes);
                 }
 

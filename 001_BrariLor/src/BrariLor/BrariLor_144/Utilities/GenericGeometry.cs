@@ -21,7 +21,7 @@ namespace BrariLor.Utilities
                 case Extrusion extrusion:
                     type = "closed extrusion";
                     return extrusion;
-                case Mesh mesh:
+                case Mesh mesh when mesh.IsClosed:
                     type = "closed mesh";
                     return mesh;
                 default:

@@ -266,7 +266,7 @@ namespace BrariLor.Models.Areas
                             programme.FloorHeight[i], programme.RatioNFA[i], programme.RatioSFA[i], isResidential);
                     }
                     else
-                        floor = new Floor(this.Uuid, mass.Geometry as Brep, programme.LayerName[i],
+                        floor = new Floor(this.Uuid, mass.Geometry is Mesh mesh ? Brep.CreateFromMesh(mesh, true) : mass.Geometry is Extrusion extrusion ? extrusion.ToBrep() : mass.Geometry as Brep, programme.LayerName[i],
                             programme.FloorHeight[i], programme.RatioNFA[i], programme.RatioSFA[i], isResidential);
 
                     floors.Add(floor);

@@ -89,11 +89,11 @@ namespace BrariLor.Models.Buildings
                     break;
                 }
             }
-            if (negativeTest.Count == FloorHeight.Count)
+            if (negativeTest.Count > 0)
             {
                 for (int i = 0; i < negativeTest.Count; i++)
                 {
-                    if (FloorHeight[i] < 0)
+                    if (negativeTest[i] < 0)
                         throw new ArgumentException("Negative numbers are allowed only at the beginning of the list.");
                 }
             }
