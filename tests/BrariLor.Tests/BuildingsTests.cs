@@ -208,6 +208,9 @@ namespace BrariLor.Tests
             var stack = new ProgrammeByStack(new[] { "Parking", "Storage", "Retail" }, new[] { 1, 1, 1 }, new[] { -4, -3, 4.5 });
 
             Assert.Equal(new[] { -7, -3, 0.0 }, stack.HeightSeries);
+            stack.NumberOfFloors = new[] { 1, 1, 2 };
+            stack.RefreshStackAttributes();
+            Assert.Equal(new[] { -7, -3, 0, 4.5 }, stack.HeightSeries);
             var error = Assert.Throws<ArgumentException>(() => new ProgrammeByStack(new[] { "Retail", "Parking" }, new[] { 1, 2 }, new[] { 4.5, -3 }));
             Assert.Equal("Negative numbers are allowed only at the beginning of the list.", error.Message);
             Assert.Throws<ArgumentException>(() => new ProgrammeByStack(new[] { "Parking", "Shop", "Cellar" }, new[] { 1, 1, 1 }, new[] { -3, 4, -3.0 }));

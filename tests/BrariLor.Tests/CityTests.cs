@@ -8,6 +8,7 @@ using BrariLor.Models.Buildings;
 using BrariLor.Models.Cities;
 using BrariLor.Models.Elements;
 using BrariLor.Utilities;
+using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Newtonsoft.Json;
 using Rhino;
@@ -141,6 +142,14 @@ namespace BrariLor.Tests
             var written = doc.Objects.Find(block.Uuid).Attributes.UserDictionary.GetDictionary("uim_standards");
             Assert.Equal(2, written.GetInteger("inner_plot_quantity"));
             Assert.Equal(a.Uuid.ToString(), doc.Objects.Find(f.Uuid).Attributes.UserDictionary.GetDictionary("uim_standards").GetString("in_plot"));
+
+            // a floor is no city entity: it is reported and left out; an element shorter than 2 is checked for clashes too
+            var valve = new Infrastructure(Guid.NewGuid(), Line(71, 50, 72.5, 50), "valve", "water", 3);
+            var floor = new Floor(f.Uuid, Brep.CreatePlanarBreps(Rectangle(40, 40, 20, 20), 0.01)[0], "Office", 3);
+            var second = new CityComponent().Input("Entities", a, valve, floor).Input("Run", true).Solve();
+            Assert.Equal(new[] { "Data conversion failed from Floor to GeoEntity" }, second.Messages(GH_RuntimeMessageLevel.Error));
+            Assert.Equal(new Plot[] { a }, second.Output<City>("City").Single().Plots);
+            Assert.Equal(new[] { a.Uuid.ToString() }, valve.Properties.Standards["warning_Plot"] as IEnumerable<string>);
         }
 
         [Fact]
@@ -178,6 +187,8 @@ namespace BrariLor.Tests
             Assert.Equal(phased.Plots.Select(p => p.Uuid.ToString()), JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("plots")));
             Assert.Equal(new[] { Named<Footprint>(entities, "f").Uuid.ToString() }, JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("footprints")));
             Assert.Equal(2, JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("mobility")).Length);
+            phase.CityInfo = null;
+            Assert.Equal("", phase.Properties.Standards.GetString("plots"));
         }
 
         [Fact]

@@ -273,15 +273,18 @@ namespace BrariLor.Tests
             }).ToList()));
             Curve line = new Polyline(new[] { new Point3d(0, 5, 0), new Point3d(100, 5, 0) }).ToNurbsCurve();
             Mobility road = FromDoc(doc, line, (id, g) => new Mobility(id, g, "road", "street", 2));
+            Mobility stop = FromDoc(doc, new Point(new Point3d(15, 15, 0)), (id, g) => new Mobility(id, g, "stop", "bus", 0));
             Infrastructure pump = FromDoc(doc, Rectangle(60, 60, 4, 4), (id, g) => new Infrastructure(id, g, "pump", "water", 3));
             pump.Properties.UserData.Set("operator", "utility");
-            var city = new City(Guid.NewGuid(), null, new List<Footprint> { footprint }, new List<Mobility> { road }, new List<Plot> { plot }, new List<Block> { block },
+            var city = new City(Guid.NewGuid(), null, new List<Footprint> { footprint }, new List<Mobility> { road, stop }, new List<Plot> { plot }, new List<Block> { block },
                 new List<District>(), new List<Plan>(), new List<Infrastructure> { pump }, new List<Landscape>(), new List<Streetscape>(),
                 new Metadata("Harbour", "2", new Dictionary<string, string> { { "lat", "1" }, { "lng", "2" }, { "alt", "0" } }), false, true);
             string folder = Path.Combine(Path.GetTempPath(), "h10_" + Guid.NewGuid().ToString("N"));
             string path = (string)new UIMCityExporterComponent().Input("City", city).Input("Folder", folder).Input("Write", true).Solve().Output("File Path").Single();
 
             var component = new UIMCityImporterComponent().Input("uimJSON", path).Solve();
+            Host.Start();
+            City elsewhere = new UIMCityImporterComponent().Input("uimJSON", path).Solve().Output<City>("City").Single();
             File.Delete(path);
 
             City imported = component.Output<City>("City").Single();
@@ -291,6 +294,10 @@ namespace BrariLor.Tests
             Assert.Equal("utility", imported.Infrastructures[0].Properties.UserData.GetString("operator"));
             Assert.Equal("UIM.Mobility-street:road", imported.Mobility[0].Label);
             Assert.Equal("Harbour", imported.Metadata.ProjectName);
+            Assert.Equal(1, imported.Blocks[0].Properties.Standards.GetDictionary("mobility_punctual_count").GetInteger("bus"));
+            // in a document without the city's objects the data is read all the same, with no geometry
+            Assert.Equal(imported.All.Select(e => Json(e.Properties.Standards)), elsewhere.All.Select(e => Json(e.Properties.Standards)));
+            Assert.All(elsewhere.All, e => Assert.Null(e.Geometry));
 
             component.Input("uimJSON", path).Solve();
             Assert.Equal(new[] { "The file was not found." }, component.Messages(GH_RuntimeMessageLevel.Error));

@@ -89,6 +89,21 @@ namespace BrariLor.Tests
 
             Assert.Single(inside);
             Assert.Equal(85, inside[0].GetLength(), 6);
+            Assert.Empty(Intersection.IntersectionGeometryCurve((GeometryBase)Box("mesh"), line));
+            Assert.Null(GenericGeometry.ConvertToBrep(line));
+            Assert.False(Intersection.IntersectionCurveCurve(Rectangle(0, 0, 100, 50), line, out Curve none));
+        }
+
+        [Fact]
+        public void IsEqualToComparesAreaCentreAndLengthWithinATolerance()
+        {
+            var line = new Polyline(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0) }).ToNurbsCurve();
+            Curve reversed = new Polyline(new[] { new Point3d(0.1, 0.1, 0), new Point3d(0.1, 0.3, 0), new Point3d(0.7, 0.3, 0), new Point3d(0.7, 0.1, 0), new Point3d(0.1, 0.1, 0) }).ToNurbsCurve();
+
+            Assert.True(ComputationalCurve.IsEqualTo(Rectangle(0.1, 0.1, 0.6, 0.2), reversed));
+            Assert.True(ComputationalCurve.IsEqualTo(line, line.ToNurbsCurve()));
+            Assert.False(ComputationalCurve.IsEqualTo(line, Rectangle(0, 0, 5, 0.001)));
+            Assert.False(ComputationalCurve.IsEqualTo(Rectangle(0, 0, 10, 10), Rectangle(0, 0, 10, 10.1)));
         }
 
         [Fact]

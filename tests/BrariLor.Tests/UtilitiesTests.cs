@@ -279,8 +279,10 @@ namespace BrariLor.Tests
             programme.Set("Loss", -2.345);
             programme.Set("Units", 3);
             programme.Set("Office", 0.0);
+            programme.Set("Use", "mixed");
+            programme.Set("Listed", true);
 
-            Assert.Equal("{\"Residential\":1234.57,\"Loss\":-2.345,\"Units\":3,\"Office\":0.0}", programme.ToJson());
+            Assert.Equal("{\"Residential\":1234.57,\"Loss\":-2.345,\"Units\":3,\"Office\":0.0,\"Use\":\"mixed\",\"Listed\":true}", programme.ToJson());
             Assert.Equal(1234.5678, programme.GetDouble("Residential"));
             Assert.True(programme.ContainsKey("Void"));
             Assert.Equal("{}", new ArchivableDictionary().ToJson(true));

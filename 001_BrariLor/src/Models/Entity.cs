@@ -87,7 +87,7 @@ namespace BrariLor.Models
                 target = (T)(object)new GH_String(TypeString);
                 return true;
             }
-            else if (typeof(T).IsAssignableFrom(typeof(T)))
+            else if (typeof(T).IsAssignableFrom(GetType()))
             {
                 target = (T)(object)this;
                 return true;

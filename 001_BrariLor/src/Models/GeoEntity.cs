@@ -59,7 +59,7 @@ namespace BrariLor.Models
                         {
                             double d = ar.GetDouble(key);
 
-                            if (d.ToString() == "NaN") d = 0;
+                            if (double.IsNaN(d)) d = 0;
                             value += d;
                         }
                     }
@@ -95,9 +95,9 @@ namespace BrariLor.Models
         }
         public GeoEntity(Properties prop) : base(Guid.Parse(prop.Standards.GetString("uuid")), prop.Standards.GetString("name"))
         {
-            this.Geometry = RhinoDoc.ActiveDoc.Objects.FindId(this.Uuid).Geometry;
+            this.Geometry = RhinoDoc.ActiveDoc.Objects.FindId(this.Uuid)?.Geometry;
             this.Properties = prop;
-            this.Centroid = Geometry.GetBoundingBox(true).Center;
+            if (Geometry != null) this.Centroid = Geometry.GetBoundingBox(true).Center;
 
         }
 
@@ -108,6 +108,7 @@ namespace BrariLor.Models
             this.Geometry = BrariLor.Utilities.RhinoMethods.GetAllData(uuid, out Rhino.Collections.ArchivableDictionary standards, out Rhino.Collections.ArchivableDictionary userdata);
             Name = standards.GetString("name");
             this.Properties = new Properties(standards, userdata);
+            if (Geometry != null) this.Centroid = Geometry.GetBoundingBox(true).Center;
         }
 
         public GeoEntity(Guid guid, string name, GeometryBase geometry) : base(guid, name)

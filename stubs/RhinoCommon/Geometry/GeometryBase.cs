@@ -23,6 +23,13 @@ namespace Rhino.Geometry
     {
         public abstract BoundingBox GetBoundingBox(bool accurate);
 
+        public BoundingBox GetBoundingBox(Transform xform)
+        {
+            GeometryBase copy = Duplicate();
+            copy.Transform(xform);
+            return copy.GetBoundingBox(true);
+        }
+
         public abstract bool Transform(Transform xform);
 
         public abstract GeometryBase Duplicate();

@@ -49,7 +49,7 @@ namespace BrariLor.Models
         /// <param name="prop">Properties of the Entity</param>
         public AreaEntity(Properties prop) : base(prop)
         {
-            ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, default(Guid));
+            if (Geometry != null) ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, default(Guid));
             Label = $"UIM.{TypeString}:{Name}:{this.Properties.Standards["area"]}";
         }
 
@@ -325,7 +325,7 @@ namespace BrariLor.Models
             if (this.Properties.Standards.GetDouble("GFA_total") != double.NaN)
             {
                 var detValue = this.Properties.Standards.GetDouble("Residential_GFA_total") / this.Properties.Standards.GetDouble("GFA_total");
-                this.Properties.Standards.Set("MXI", detValue.ToString() != "NaN" ? Math.Round(detValue, 2) : 0);
+                this.Properties.Standards.Set("MXI", !double.IsNaN(detValue) ? Math.Round(detValue, 2) : 0);
             }
             else
             {

@@ -97,7 +97,7 @@ namespace BrariLor.Utilities
             if (crv.IsPolyline())
                 crv = crv.ToNurbsCurve();
 
-            var divisionPts = crv.DivideByLength(length, true);
+            var divisionPts = crv.DivideByLength(length, true) ?? crv.DivideByCount(1, true);
 
             var pts = divisionPts.Select(x => crv.PointAt(x));
 
@@ -128,7 +128,7 @@ namespace BrariLor.Utilities
                 Rhino.Geometry.Intersect.Intersection.CurveBrep(crv, geometry as Rhino.Geometry.Brep, 0.01, out segs, out pts);
             }
 
-            return segs.ToList();
+            return segs?.ToList() ?? new List<Rhino.Geometry.Curve>();
 
         }
 
@@ -145,6 +145,7 @@ namespace BrariLor.Utilities
 
             Rhino.Geometry.Brep[] breps1 = Rhino.Geometry.Brep.CreatePlanarBreps(crv1, 0.01);
             Rhino.Geometry.Brep[] breps2 = Rhino.Geometry.Brep.CreatePlanarBreps(crv2, 0.01);
+            if (breps1 == null || breps2 == null || breps1.Length == 0 || breps2.Length == 0) return false;
 
             if (Rhino.Geometry.Intersect.Intersection.BrepBrep(breps1[0], breps2[0], 0.01, out Rhino.Geometry.Curve[] curves, out Rhino.Geometry.Point3d[] pts))
             {

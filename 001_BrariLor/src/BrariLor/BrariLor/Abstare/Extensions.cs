@@ -165,7 +165,8 @@ namespace System.Collections.Generic
                     {
                         try
                         {
-                            archDictIn.Set(entryIn.Key, (double)entryIn.Value);
+                            if (entryIn.Value is long) archDictIn.Set(entryIn.Key, Convert.ToInt32(entryIn.Value));
+                            else archDictIn.Set(entryIn.Key, (double)entryIn.Value);
                         }
                         catch
                         {
@@ -189,7 +190,7 @@ namespace System.Collections.Generic
             foreach (var entry in archDict)
 
             {
-                if (entry.Value.ToString() == "NaN") cleanDict.Remove(entry.Key);
+                if (entry.Value is double.NaN) cleanDict.Remove(entry.Key);
                 switch (entry.Value)
                 {
                     case double v:
@@ -201,8 +202,8 @@ namespace System.Collections.Generic
                             cleanDict[entry.Key] = (int)entry.Value;
                         break;
                     default:
-                        if ((double)entry.Value > 0)
-                            cleanDict[entry.Key] = Math.Round((double)entry.Value, 2);
+                        if (entry.Value is IConvertible && !(entry.Value is string || entry.Value is bool) && Convert.ToDouble(entry.Value) > 0)
+                            cleanDict[entry.Key] = Math.Round(Convert.ToDouble(entry.Value), 2);
                         break;
                 }
             }

@@ -80,9 +80,11 @@ namespace BrariLor.Utilities
             AreaMassProperties areaCrv1 = AreaMassProperties.Compute(crv1);
             AreaMassProperties areaCrv2 = AreaMassProperties.Compute(crv2);
 
-            if (areaCrv1.Area != areaCrv2.Area) return false;
-            if (crv1.GetBoundingBox(true).Center != crv2.GetBoundingBox(true).Center) return false;
-            if (crv1.GetLength() != crv2.GetLength()) return false;
+            const double tol = 0.01;
+
+            if (Math.Abs((areaCrv1?.Area ?? 0) - (areaCrv2?.Area ?? 0)) > tol) return false;
+            if (crv1.GetBoundingBox(true).Center.DistanceTo(crv2.GetBoundingBox(true).Center) > tol) return false;
+            if (Math.Abs(crv1.GetLength() - crv2.GetLength()) > tol) return false;
 
             return true;
         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Rhino.Geometry;
 
 namespace BrariLor.Utilities
@@ -33,7 +34,7 @@ namespace BrariLor.Utilities
 
         public static Brep ConvertToBrep(Curve geometry)
         {
-            return Brep.CreatePlanarBreps(geometry, 0.01)[0];
+            return Brep.CreatePlanarBreps(geometry, 0.01)?.FirstOrDefault();
         }
     }
 }

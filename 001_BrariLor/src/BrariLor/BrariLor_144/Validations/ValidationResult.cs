@@ -11,7 +11,7 @@ namespace BrariLor.Validations
                 var res = string.Empty;
                 foreach(var item in Errors)
                 {
-                    res += item + "\n\r";
+                    res += item + "\r\n";
                 }
                 return res; 
             } }

@@ -41,6 +41,7 @@ namespace BrariLor.Models.Buildings
         private void SetAreaMassProperties()
         {
             AreaMassProperties xAmp = AreaMassProperties.Compute(Geometry);
+            if (xAmp == null) return;
             Area = Math.Round(xAmp.Area, 2);
             Centroid = xAmp.Centroid;
         }
@@ -80,7 +81,7 @@ namespace BrariLor.Models.Buildings
         }
 
         public BoundingBox 
-            GetBoundingBox(Transform xform) => Geometry.GetBoundingBox(true);
+            GetBoundingBox(Transform xform) => Geometry.GetBoundingBox(xform);
 
         IGH_GeometricGoo 
             IGH_GeometricGoo.Transform(Transform xform) => null;

@@ -28,7 +28,7 @@ namespace BrariLor.Models.Cities
             get { return _cityInfo; }
             set
             {
-                if (value.GetType() == typeof(City)) _cityInfo = value;
+                if (value == null || value.GetType() == typeof(City)) _cityInfo = value;
                 SetCityRelatedProperties();
             }
         }

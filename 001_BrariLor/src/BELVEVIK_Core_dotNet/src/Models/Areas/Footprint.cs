@@ -262,6 +262,7 @@ namespace BrariLor.Models.Areas
                     if(mass.Geometry is Curve)
                     {
                         Brep[] breps = Brep.CreatePlanarBreps(mass.Geometry as Curve);
+                        if (breps == null || breps.Length == 0) continue;
                         floor = new(this.Uuid, breps[0], programme.LayerName[i],
                             programme.FloorHeight[i], programme.RatioNFA[i], programme.RatioSFA[i], isResidential);
                     }
@@ -309,7 +310,7 @@ namespace BrariLor.Models.Areas
             this.Properties.Standards.Set("SFA_total", Math.Round(building.SFA, 2));
             this.Properties.Standards.Set("Residential_GFA_total", Math.Round(building.ResidentialGFA, 2));
             double mxi = building.GFA != 0.0 ? building.ResidentialGFA / building.GFA : 0.0;
-            this.Properties.Standards.Set("MXI", mxi.ToString() != "NaN" ? Math.Round(mxi, 2) : 0.0);
+            this.Properties.Standards.Set("MXI", !double.IsNaN(mxi) ? Math.Round(mxi, 2) : 0.0);
 
             this.Properties.Standards.Set("FSI_GFA", Math.Round(building.GFA / this.Properties.Standards.GetDouble("area"), 2));
             this.Properties.Standards.Set("FSI_NFA", Math.Round(building.NFA / this.Properties.Standards.GetDouble("area"), 2));

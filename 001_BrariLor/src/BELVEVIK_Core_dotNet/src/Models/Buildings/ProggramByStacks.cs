@@ -129,7 +129,7 @@ namespace BrariLor.Models.Buildings
         /// <summary>
         /// Refresh the programme by stack attributes. This method is necessary because the sequence is created after the object instantiation.
         /// </summary>
-        public void RefreshStackAttributes()  { SetStackAttributes(); }
+        public void RefreshStackAttributes()  { SetStackAttributes(); SetHeightSeries(); }
         
         private void SetHeightSeries()
         {

@@ -538,7 +538,7 @@ namespace BrariLor.Models.Cities
                 geoDict.Add("uim_user_data", entity.Properties.UserData);
 
                 // uniform programme?
-                var standards = entity.Properties.Standards;
+                var standards = entity.Properties.Standards.Clone();
                 if (uniform)
                 {
                     foreach (var key in KeysToUniformProgramme)
@@ -592,7 +592,7 @@ namespace BrariLor.Models.Cities
                 if (standards.TryGetDictionary(key, out programme))
                 {
                     foreach (string pkey in programme.Keys)
-                        if (programme.GetDouble(pkey) != 0.0 && programme.GetDouble(pkey).ToString() != "NaN")
+                        if (programme.GetDouble(pkey) != 0.0 && !double.IsNaN(programme.GetDouble(pkey)))
                         {
                             programmeDict.Set(pkey, programme.GetDouble(pkey));
                         }
