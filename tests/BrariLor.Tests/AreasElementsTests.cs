@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BrariLor.Components.Areas;
@@ -150,6 +151,20 @@ namespace BrariLor.Tests
         }
 
         [Fact]
+        public void PlotWarnsAndSkipsAReferencedObjectNoLongerInTheDocument()
+        {
+            RhinoDoc doc = Host.Start();
+            Guid id = AddToDocument(doc, Rectangle(5, 5));
+            doc.Objects.Delete(id, true);
+
+            var component = new PlotComponent().Input("Geometry", new GH_Curve { ReferenceID = id }, new GH_Curve(Rectangle(8, 5)))
+                .Input("Name", "gone", "lot 2").Input("Run", true).Solve();
+
+            AssertArea(Assert.Single(component.Output<Plot>("Plot")), "lot 2", 40, 26);
+            Assert.Equal(new[] { $"Referenced object {id} is not in the active Rhino document" }, component.Messages(GH_RuntimeMessageLevel.Warning));
+        }
+
+        [Fact]
         public void MobilityFromAPointAndAnOpenCurveHasNoBuffer()
         {
             Host.Start();
@@ -261,6 +276,20 @@ namespace BrariLor.Tests
                 new[] { "name", "version", "date", "team", "creator", "company", "copyright", "geo_crs" }.Select(standards.GetString));
             var geo = standards.GetDictionary("geo_coordinates");
             Assert.Equal(new[] { "52.37", "4.89", "2" }, new[] { "lat", "lng", "alt" }.Select(geo.GetString));
+
+            // the coordinates are written with a decimal point on a system whose culture uses a decimal comma
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                geo = new MetadataComponent().Input("Project Name", "Harbour").Input("Project Version", "2.1").Input("Geo Coordinates", new Vector3d(52.37, 4.89, 2))
+                    .Solve().Output<Metadata>("Metadata").Single().Properties.Standards.GetDictionary("geo_coordinates");
+                Assert.Equal(new[] { "52.37", "4.89", "2" }, new[] { "lat", "lng", "alt" }.Select(geo.GetString));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

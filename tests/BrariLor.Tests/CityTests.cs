@@ -189,6 +189,13 @@ namespace BrariLor.Tests
             Assert.Equal(2, JsonConvert.DeserializeObject<string[]>(phase.Properties.Standards.GetString("mobility")).Length);
             phase.CityInfo = null;
             Assert.Equal("", phase.Properties.Standards.GetString("plots"));
+
+            // in a phase of two parts, what crosses both parts is in the phased city once
+            City twoParts = component.Input("Geometry", new GH_Curve(Rectangle(0, 0, 100, 100)), new GH_Curve(Rectangle(100, 0, 100, 100)))
+                .Solve().Output<City>("City").Single();
+            Assert.Equal(twoParts.All.Count, twoParts.All.Select(e => e.Uuid).Distinct().Count());
+            Assert.Equal(new[] { "(sub)road", "stop" }, twoParts.Mobility.Select(m => m.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "(sub)park" }, twoParts.Landscapes.Select(l => l.Name));
         }
 
         [Fact]

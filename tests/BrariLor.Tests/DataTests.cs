@@ -209,6 +209,12 @@ namespace BrariLor.Tests
 
             component.Input("As Array", true).Input("Write", false).Solve();
             Assert.Equal("[{\"name\":\"a\",\"area\":200.0},{\"name\":\"b\",\"area\":25.0}]", component.Output("JSON File").Single());
+
+            // a second record named "a" is kept under "a-1", as the city export does
+            data.AddVolatileData(new GH_Path(3), 0, "{\"name\":\"a\",\"area\":5.0}");
+            component.Input("As Array", false).Solve();
+            Assert.Equal("{\"a\":{\"name\":\"a\",\"area\":200.0},\"b\":{\"name\":\"b\",\"area\":25.0},\"a-1\":{\"name\":\"a\",\"area\":5.0}}",
+                component.Output("JSON File").Single());
         }
 
         [Fact]
@@ -255,6 +261,11 @@ namespace BrariLor.Tests
             Assert.EndsWith("harbour.json", path);
             Assert.Equal(json, File.ReadAllText(path));
             File.Delete(path);
+
+            // one city with a Metadata input exports that metadata
+            string single = (string)new UIMCityExporterComponent().Input("City", One(other, new List<Mobility>())).Input("Metadata", metadata)
+                .Input("Folder", folder).Input("Write", false).Solve().Output("uimJSON").Single();
+            Assert.Equal("Harbour", (string)JObject.Parse(single)["project"]["name"]);
         }
 
         // The export-import round trip: City.ToJson (through uimCityExporter) then City.FromJson (uimCityImporter).

@@ -88,7 +88,7 @@ namespace BrariLor.Components.Utilities
             {
                 if (entity as GeoEntity == null)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity.Name);
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity?.Name);
                     return;
                 }
                 geoEntities.Add(entity as GeoEntity);
@@ -104,7 +104,7 @@ namespace BrariLor.Components.Utilities
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     int index = Keys.IndexOf(SearchKeys[0]);
-                    key = Keys[index];
+                    key = Keys.ElementAtOrDefault(index);
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                     OnPingDocument().ScheduleSolution(5, AddButtonObject);
                 }
@@ -112,7 +112,7 @@ namespace BrariLor.Components.Utilities
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     int index = Keys.IndexOf(SearchKeys[0]);
-                    key = Keys[index];
+                    key = Keys.ElementAtOrDefault(index);
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                 }
                 foreach (GeoEntity geoEntity in geoEntities)

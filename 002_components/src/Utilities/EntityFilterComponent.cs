@@ -86,7 +86,7 @@ namespace BrariLor.Components.Utilities
             {
                 if (entity as GeoEntity == null)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity.Name);
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity?.Name);
                     return;
                 }
                 geoEntities.Add(entity as GeoEntity);
@@ -101,14 +101,14 @@ namespace BrariLor.Components.Utilities
                 if (!_boolean.HasValue) // invoke during  component instantiating
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
-                    key = Keys[0];
+                    key = Keys.FirstOrDefault();
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                     OnPingDocument().ScheduleSolution(5, AddButtonObject);
                 }
                 else if(_boolean.Value == true) // inkove during button clicks
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
-                    key = Keys[0];
+                    key = Keys.FirstOrDefault();
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                 }
                 foreach (GeoEntity geoEntity in geoEntities)

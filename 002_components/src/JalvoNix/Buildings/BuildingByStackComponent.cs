@@ -174,7 +174,12 @@ namespace BrariLor.Components.Buildings
                 if (geometries[i].IsReferencedGeometry)
                 {
                     guid = geometries[i].ReferenceID;
-                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(guid).Geometry;
+                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(guid)?.Geometry;
+                    if (geo == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {guid} is not in the active Rhino document");
+                        continue;
+                    }
                 }
                 else
                 {
@@ -189,7 +194,7 @@ namespace BrariLor.Components.Buildings
 
             var masses = Mass.GetMassByGeometry(geoMasses.ToList(), out logs);
 
-            buildings = footprints.AsParallel().Select(x => ParallelBuilding(x, masses, tol, floorTol, programme)).ToList();
+            buildings = footprints.AsParallel().AsOrdered().Select(x => ParallelBuilding(x, masses, tol, floorTol, programme)).ToList();
 
             return footprints;
         }

@@ -3,6 +3,7 @@ using BrariLor.Params.Cities;
 using BrariLor.Models.Cities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Rhino.Geometry;
 using JalvoNix.Extensions;
@@ -129,7 +130,7 @@ namespace BrariLor.Components.Elements
             if (!Params.TryGetData(DA, "Geo Crs", out string geoCrs)) { return; }
 
             #region exceptions
-            if (date != null && !Regex.Match(date, @"[1-2][0-9][0-9][0-9]-[0-1][0-9]-[0-3][0-9]").Success)
+            if (date != null && !Regex.Match(date, @"^[1-2][0-9][0-9][0-9]-[0-1][0-9]-[0-3][0-9]$").Success)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Error: Please provide the correct date in format YYYY-MM-DD");
             }
@@ -138,9 +139,9 @@ namespace BrariLor.Components.Elements
             Dictionary<string, string> geoCoordinates = new Dictionary<string, string>();
             if (vector != null)
             {
-                geoCoordinates.Add("lat", vector.Value.X.ToString());
-                geoCoordinates.Add("lng", vector.Value.Y.ToString());
-                geoCoordinates.Add("alt", vector.Value.Z.ToString());
+                geoCoordinates.Add("lat", vector.Value.X.ToString(CultureInfo.InvariantCulture));
+                geoCoordinates.Add("lng", vector.Value.Y.ToString(CultureInfo.InvariantCulture));
+                geoCoordinates.Add("alt", vector.Value.Z.ToString(CultureInfo.InvariantCulture));
             }
             else
             {

@@ -154,7 +154,12 @@ namespace BrariLor.Components.Elements
                 if (geometries[i].IsReferencedGeometry)
                 {
                     rhino_id = geometries[i].ReferenceID;
-                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(rhino_id).Geometry;
+                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(rhino_id)?.Geometry;
+                    if (geo == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {rhino_id} is not in the active Rhino document");
+                        continue;
+                    }
                 }
                 else
                 {

@@ -149,7 +149,12 @@ namespace BrariLor.Components.Elements
                 if (geometries[i].IsReferencedGeometry)
                 {
                     id = geometries[i].ReferenceID;
-                    geo = RhinoDoc.ActiveDoc.Objects.Find(id).Geometry;
+                    geo = RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
+                    if (geo == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
+                        continue;
+                    }
                 }
                 else
                 {

@@ -132,17 +132,20 @@ namespace BrariLor.Components.Utilities
             if (jsonDatTree.BranchCount > 0) {
                 var newDic = new Dictionary< string, Dictionary<string, object >>();
 
+                int j = 1;
                 foreach (List<string> jsonData in jsonDatTree.Branches)
                 {
+                    if (jsonData.Count == 0 || jsonData[0] == null) continue;
                     string jsonDataString = jsonData[0];
                     var forJson =
                         JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonDataString);
 
-                    if (!forJson.ContainsKey("name") || forJson["name"] == null)
+                    if (forJson == null || !forJson.ContainsKey("name") || forJson["name"] == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "It is not a supported json.");
                     }
-                    else newDic.Add(forJson["name"].ToString(), forJson);
+                    else if (!newDic.ContainsKey(forJson["name"].ToString())) newDic.Add(forJson["name"].ToString(), forJson);
+                    else newDic.Add($"{forJson["name"]}-{j++}", forJson);
                 }
 
                 string toFile;
@@ -156,13 +159,13 @@ namespace BrariLor.Components.Utilities
 
                 if (write != null && (bool)write)
                 {
-                    if (File.Exists(file_path))
-                    {
-                        File.Delete(file_path);
-                    }
-
                     try
                     {
+                        if (File.Exists(file_path))
+                        {
+                            File.Delete(file_path);
+                        }
+
                         using (StreamWriter sw = File.CreateText(file_path))
                         {
                             sw.Write(toFile);

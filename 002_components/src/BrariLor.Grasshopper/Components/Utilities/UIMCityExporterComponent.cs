@@ -139,7 +139,7 @@ namespace BrariLor.Components.Utilities
             if (!Params.TryGetData(DA, "Indentation", out bool? indentation)) return;
             if (!Params.TryGetData(DA, "Spreadsheet", out bool? spreadsheet)) return;
 
-            City city = cityList.Count == 1 ? cityList[0] : City.Join(cityList.ToList(),metadata);
+            City city = cityList.Count == 1 && metadata == null ? cityList[0] : City.Join(cityList.ToList(),metadata);
             string fileName = filename!=null ? filename + ".json" : "uim.json";
             Formatting formatting = indentation!=null&&indentation.Value ? Formatting.Indented: Formatting.None;
             bool sheet = spreadsheet != null? spreadsheet.Value : false;
@@ -154,13 +154,13 @@ namespace BrariLor.Components.Utilities
 
                 if (write != null && (bool)write)
                 {
-                    if (File.Exists(file_path))
-                    {
-                        File.Delete(file_path);
-                    }
-
                     try
                     {
+                        if (File.Exists(file_path))
+                        {
+                            File.Delete(file_path);
+                        }
+
                         using (StreamWriter sw = File.CreateText(file_path))
                         {
                             sw.Write(toFile);

@@ -154,7 +154,12 @@ namespace BrariLor.Components.Elements
         if (geometries[p].IsReferencedGeometry)
         {
           id = geometries[p].ReferenceID;
-          geometry = Rhino.RhinoDoc.ActiveDoc.Objects.Find(id).Geometry;
+          geometry = Rhino.RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
+          if (geometry == null)
+          {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
+            continue;
+          }
         }
         else
         {
@@ -192,18 +197,18 @@ namespace BrariLor.Components.Elements
         phase.CityInfo = city_phased;
         phases_out.Add(phase);
         RhinoMethods.UpdateObjectDictionary(phase);
-        areas_plan.AddRange(plans);
-        areas_districts.AddRange(districts);
-        areas_blocks.AddRange(blocks);
+        areas_plan.AddRange(plans.Where(x => areas_plan.All(y => y.Uuid != x.Uuid)));
+        areas_districts.AddRange(districts.Where(x => areas_districts.All(y => y.Uuid != x.Uuid)));
+        areas_blocks.AddRange(blocks.Where(x => areas_blocks.All(y => y.Uuid != x.Uuid)));
         footprints.AddRange(footprints_in);
-        areas_plots.AddRange(plots);
-        if (city.Mobility != null) mobilities.AddRange(mobilities_in);
-        if (city.Infrastructures != null) infrastructures.AddRange(infrastructures_in);
-        if (city.Landscapes != null) landscapes.AddRange(landscapes_in);
-        if (city.Streetscapes != null) streetscapes.AddRange(streetsapes_in);
+        areas_plots.AddRange(plots.Where(x => areas_plots.All(y => y.Uuid != x.Uuid)));
+        if (city.Mobility != null) mobilities = RemoveDuplicates(mobilities.Concat(mobilities_in).ToList<ConnectionEntity>()).Select(x => x as Mobility).ToList();
+        if (city.Infrastructures != null) infrastructures = RemoveDuplicates(infrastructures.Concat(infrastructures_in).ToList<ConnectionEntity>()).Select(x => x as Infrastructure).ToList();
+        if (city.Landscapes != null) landscapes = RemoveDuplicates(landscapes.Concat(landscapes_in).ToList<ConnectionEntity>()).Select(x => x as Landscape).ToList();
+        if (city.Streetscapes != null) streetscapes = RemoveDuplicates(streetscapes.Concat(streetsapes_in).ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList();
       }
 
-      var city_out = new City(city.Uuid, phases[0].Name, footprints, mobilities,
+      var city_out = new City(city.Uuid, phases.FirstOrDefault()?.Name, footprints, mobilities,
           areas_plots, areas_blocks, areas_districts, areas_plan, 
           infrastructures, landscapes, streetscapes, city.Metadata, false, true);
       return city_out;

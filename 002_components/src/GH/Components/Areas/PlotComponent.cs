@@ -132,6 +132,11 @@ namespace BrariLor.Components.Areas
                 {
                     guid = geometries[i].ReferenceID;
                     RhinoObject obj = Rhino.RhinoDoc.ActiveDoc.Objects.Find(guid);
+                    if (obj == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {guid} is not in the active Rhino document");
+                        continue;
+                    }
                     geo = obj.Geometry;
                 }
                 else

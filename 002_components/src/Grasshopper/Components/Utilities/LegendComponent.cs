@@ -164,6 +164,8 @@ namespace JalvoNix.Components.Utilities
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
+            Mesh = null;
+            textEntities = null;
             if (!Params.GetDataList(DA, "Colors", out IList<Color> colors) ||
                 !Params.GetDataList(DA, "Labels", out IList<string> labels))
             {

@@ -73,10 +73,10 @@ namespace BrariLor.Components.Utilities
                     GeoEntity entity = item as GeoEntity;
                     RhinoMethods.UpdateObjectDictionary(entity);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"{item.GetType()} is not an UIM Entity.");
-                    return;
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, item is GeoEntity ? ex.Message : $"{item?.GetType()} is not an UIM Entity.");
+                    continue;
                 }
             }
         }

@@ -115,7 +115,7 @@ namespace BrariLor.Components.Utilities
             foreach (var item in ToMatchList)
             {
                 counter++;
-                string customNameItem = String.Format(String.Format("{0}{{0:D{1}}}", customName, maxZeros), counter);
+                string customNameItem = customName + String.Format(String.Format("{{0:D{0}}}", maxZeros), counter);
                 namesOutput.Add(customNameItem);
             }
 

@@ -106,7 +106,7 @@ namespace BrariLor.Components.Utilities
             {
                 if (!(entity is GeoEntity))
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity.Name);
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity?.Name);
                     return;
                 }
                 belvevikBuildings.Add(entity as GeoEntity);

@@ -84,7 +84,12 @@ It is a powerful reporting entity.",
                 if (geometries[i].IsReferencedGeometry)
                 {
                     id = geometries[i].ReferenceID;
-                    geo = RhinoDoc.ActiveDoc.Objects.Find(id).Geometry;
+                    geo = RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
+                    if (geo == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
+                        continue;
+                    }
                 }
                 else
                 {
@@ -97,7 +102,7 @@ It is a powerful reporting entity.",
             if (copyData) GetRhinoDocumentInformation(footprints);
 
             var masses = Mass.GetMassByBuildingProgramme(programme, out logs, false);
-            buildings = footprints.AsParallel().Select(x => ParallelBuilding(x, masses, programme)).ToList();
+            buildings = footprints.AsParallel().AsOrdered().Select(x => ParallelBuilding(x, masses, programme)).ToList();
 
             return footprints;
         }

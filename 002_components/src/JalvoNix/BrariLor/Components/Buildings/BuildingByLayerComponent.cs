@@ -89,7 +89,12 @@ This component excludes floors that are too close to the top of a mass. The cons
                 if (geometries[i].IsReferencedGeometry)
                 {
                     id = geometries[i].ReferenceID;
-                    geo = RhinoDoc.ActiveDoc.Objects.Find(id).Geometry;
+                    geo = RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
+                    if (geo == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
+                        continue;
+                    }
                 }
                 else
                 {
@@ -102,7 +107,7 @@ This component excludes floors that are too close to the top of a mass. The cons
             if (copyData) GetRhinoDocumentInformation(footprints);
             
             var masses = Mass.GetMassByBuildingProgramme(programme, out logs, true);
-            buildings = footprints.AsParallel().Select(x => ParallelBuilding(x, masses, floorTol, programme)).ToList();
+            buildings = footprints.AsParallel().AsOrdered().Select(x => ParallelBuilding(x, masses, floorTol, programme)).ToList();
 
             return footprints;
         }
