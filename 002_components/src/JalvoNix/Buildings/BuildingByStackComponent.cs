@@ -174,12 +174,8 @@ namespace BrariLor.Components.Buildings
                 if (geometries[i].IsReferencedGeometry)
                 {
                     guid = geometries[i].ReferenceID;
-                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(guid)?.Geometry;
-                    if (geo == null)
-                    {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {guid} is not in the active Rhino document");
-                        continue;
-                    }
+                    geo = FindReferencedGeometry(guid);
+                    if (geo == null) continue;
                 }
                 else
                 {

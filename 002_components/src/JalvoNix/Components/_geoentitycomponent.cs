@@ -38,6 +38,15 @@ namespace BrariLor.Components
             }
         }
 
+        // The geometry of a referenced Rhino object, or null with a warning when the object is not in the active document.
+        public Rhino.Geometry.GeometryBase FindReferencedGeometry(Guid id)
+        {
+            var geometry = RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
+            if (geometry == null)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
+            return geometry;
+        }
+
         public void GetRhinoDocumentInformation(IEnumerable<GeoEntity> geoEntities)
         {
             foreach (GeoEntity geoentity in geoEntities)

@@ -154,12 +154,8 @@ namespace BrariLor.Components.Elements
                 if (geometries[i].IsReferencedGeometry)
                 {
                     rhino_id = geometries[i].ReferenceID;
-                    geo = Rhino.RhinoDoc.ActiveDoc.Objects.Find(rhino_id)?.Geometry;
-                    if (geo == null)
-                    {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {rhino_id} is not in the active Rhino document");
-                        continue;
-                    }
+                    geo = FindReferencedGeometry(rhino_id);
+                    if (geo == null) continue;
                 }
                 else
                 {

@@ -73,14 +73,7 @@ namespace Grasshopper.Kernel.Types
         // Takes geometry of this goo's kind; false for another kind.
         internal abstract bool SetGeometry(GeometryBase geometry);
 
-        public BoundingBox GetBoundingBox(Transform xform)
-        {
-            GeometryBase copy = Geometry?.Duplicate();
-            if (copy == null)
-                return default;
-            copy.Transform(xform);
-            return copy.GetBoundingBox(true);
-        }
+        public BoundingBox GetBoundingBox(Transform xform) => Geometry?.GetBoundingBox(xform) ?? default;
 
         public IGH_GeometricGoo DuplicateGeometry()
         {

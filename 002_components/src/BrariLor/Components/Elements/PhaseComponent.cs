@@ -154,12 +154,8 @@ namespace BrariLor.Components.Elements
         if (geometries[p].IsReferencedGeometry)
         {
           id = geometries[p].ReferenceID;
-          geometry = Rhino.RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
-          if (geometry == null)
-          {
-            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
-            continue;
-          }
+          geometry = FindReferencedGeometry(id);
+          if (geometry == null) continue;
         }
         else
         {

@@ -131,13 +131,8 @@ namespace BrariLor.Components.Areas
                 if (geometries[i].IsReferencedGeometry)
                 {
                     guid = geometries[i].ReferenceID;
-                    RhinoObject obj = Rhino.RhinoDoc.ActiveDoc.Objects.Find(guid);
-                    if (obj == null)
-                    {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {guid} is not in the active Rhino document");
-                        continue;
-                    }
-                    geo = obj.Geometry;
+                    geo = FindReferencedGeometry(guid);
+                    if (geo == null) continue;
                 }
                 else
                 {

@@ -89,12 +89,8 @@ This component excludes floors that are too close to the top of a mass. The cons
                 if (geometries[i].IsReferencedGeometry)
                 {
                     id = geometries[i].ReferenceID;
-                    geo = RhinoDoc.ActiveDoc.Objects.Find(id)?.Geometry;
-                    if (geo == null)
-                    {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {id} is not in the active Rhino document");
-                        continue;
-                    }
+                    geo = FindReferencedGeometry(id);
+                    if (geo == null) continue;
                 }
                 else
                 {

@@ -149,12 +149,8 @@ namespace BrariLor.Components.Areas
                 if (geometries[i].IsReferencedGeometry)
                 {
                     guid = geometries[i].ReferenceID;
-                    geo = RhinoDoc.ActiveDoc.Objects.Find(guid)?.Geometry;
-                    if (geo == null)
-                    {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Referenced object {guid} is not in the active Rhino document");
-                        continue;
-                    }
+                    geo = FindReferencedGeometry(guid);
+                    if (geo == null) continue;
                 }
                 else
                 {
