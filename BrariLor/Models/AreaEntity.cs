@@ -120,8 +120,8 @@ namespace BrariLor.Models
         public List<string> UpdateBuildingInformation(List<Footprint> footprints)
         {
             List<string> errors = new();
-            var odd = ContainOperation(footprints.ToList<AreaEntity>(), out errors);
-            var buildings = odd.Select(x => x as Footprint).ToList();
+            var contained = ContainOperation(footprints.ToList<AreaEntity>(), out errors);
+            var buildings = contained.Select(x => x as Footprint).ToList();
             this.Properties.Standards.Set("GSI", UrbanMetrics.CoverageGSI(buildings.Select(x => x.Properties.Standards.GetDouble("area")).ToList(), this.Properties.Standards.GetDouble("area")));
 
             SetTotBuildingProperties(buildings);
@@ -150,14 +150,14 @@ namespace BrariLor.Models
             var parentType = this.Properties.Standards.GetString("uim_type");
             var childType = entities[0].TypeString.ToLower();
             List<string> errors = new();
-            var odd = ContainOperation(entities, out errors);
+            var contained = ContainOperation(entities, out errors);
 
-            foreach (var child in odd)
+            foreach (var child in contained)
                 UpdateRelationship(child, $"in_{selfType}");
 
 
             //Update coverage and tare.
-            var childAreas = odd.Select(x => x.Properties.Standards.GetDouble("area")).ToList();
+            var childAreas = contained.Select(x => x.Properties.Standards.GetDouble("area")).ToList();
 
             var coverageValue = UrbanMetrics.CoverageGSI(childAreas, this.Properties.Standards.GetDouble("area"));
             var tareValue = UrbanMetrics.Tare(childAreas, this.Properties.Standards.GetDouble("area"));
@@ -165,7 +165,7 @@ namespace BrariLor.Models
             this.Properties.Standards.Set($"coverage_{childType}|{parentType}", coverageValue);
             this.Properties.Standards.Set($"tare_{childType}|{parentType}", tareValue);
             this.Properties.Standards.Set($"inner_{childType}_area_total", Math.Round(childAreas.Sum(), 2));
-            this.Properties.Standards.Set($"inner_{childType}_quantity", odd.Count);
+            this.Properties.Standards.Set($"inner_{childType}_quantity", contained.Count);
 
             return errors;
 

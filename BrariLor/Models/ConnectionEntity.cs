@@ -136,38 +136,38 @@ namespace BrariLor.Models
 
             // Preparing auxiliar variables
             List<string> warnings = new List<string>();
-            List<Point3d> ppointList = new List<Point3d>();
+            List<Point3d> pointList = new List<Point3d>();
 
             // Converting geometry to points
             if (GeoType == "point")
             {
                 Point a = ComputatedGeometry as Point;
-                ppointList.Add(a.Location);
+                pointList.Add(a.Location);
             }
             else if (GeoType == "closed extrusion")
             {
                 Curve a = BrariLor.Utilities.ComputationalCurve.ConvertToClosedCurve(this.Geometry);
-                ppointList = Intersection.GetPointsByLengthDivision(a);
+                pointList = Intersection.GetPointsByLengthDivision(a);
             }
             else if (GeoType == "closed mesh")
             {
                 Curve a = BrariLor.Utilities.ComputationalCurve.ConvertToClosedCurve(this.Geometry);
-                ppointList = Intersection.GetPointsByLengthDivision(a);
+                pointList = Intersection.GetPointsByLengthDivision(a);
             }
             else // Closed and open curve
             {
                 Curve a = ComputatedGeometry as Curve;
-                ppointList = Intersection.GetPointsByLengthDivision(a);
+                pointList = Intersection.GetPointsByLengthDivision(a);
             }
 
             // Distance for considering if object is too close to candidate areas
             foreach(AreaEntity area in entities)
             {
-                foreach(Point3d p in ppointList)
+                foreach(Point3d p in pointList)
                 {
                     area.ComputatedCurve.ClosestPoint(p, out double t);
-                    Point3d cpointOnCurve = area.ComputatedCurve.PointAt(t);
-                    double distance = cpointOnCurve.DistanceTo(p);
+                    Point3d closestPoint = area.ComputatedCurve.PointAt(t);
+                    double distance = closestPoint.DistanceTo(p);
                     if (distance < MinDistance)
                     {
                         warnings.Add(area.Uuid.ToString());

@@ -15,10 +15,10 @@ namespace BrariLor.Utilities
             var dir = Vector3d.ZAxis;
 
             var xf = Transform.ProjectAlong(plane, dir);
-            var mesh1 = mesh.Duplicate() as Rhino.Geometry.Mesh;
-            mesh1.Transform(xf);
+            var projectedMesh = mesh.Duplicate() as Rhino.Geometry.Mesh;
+            projectedMesh.Transform(xf);
             var vp = new Rhino.DocObjects.ViewportInfo();
-            var polylines = mesh1.GetOutlines(vp, plane);
+            var polylines = projectedMesh.GetOutlines(vp, plane);
             return polylines?.Length > 0 ? polylines[0].ToNurbsCurve() : null;
         }
 

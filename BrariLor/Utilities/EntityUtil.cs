@@ -20,9 +20,9 @@ namespace BrariLor.Utilities
 
             List<Guid> ids = new List<Guid>();
 
-            foreach (var entity in entities)
+            foreach (var entityList in entities)
             {
-                foreach (var ent in entity)
+                foreach (var ent in entityList)
                 {
                     if (!ids.Contains(ent.Uuid))
                     {

@@ -70,10 +70,10 @@ namespace BrariLor.Utilities
         {
             var obj = RhinoDoc.ActiveDoc.Objects.Find(uuid);
             var attr = obj.Attributes.Duplicate();
-            var result1 = obj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out standards);
-            var result2 = obj.Attributes.UserDictionary.TryGetDictionary("uim_user_data", out user_data);
+            var hasStandards = obj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out standards);
+            var hasUserData = obj.Attributes.UserDictionary.TryGetDictionary("uim_user_data", out user_data);
 
-            if (result1 && result2)
+            if (hasStandards && hasUserData)
                 return obj.Geometry;
             
             return null;
