@@ -26,11 +26,10 @@ namespace System.Collections.Generic
         /// Converts List to JSON format.
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="archDict"></param>
-        public static string ToJson<T>(this List<T> archDict)
+        /// <param name="list"></param>
+        public static string ToJson<T>(this List<T> list)
         {
-            var json = JsonConvert.SerializeObject(archDict);
-            return json;
+            return JsonConvert.SerializeObject(list);
         }
     }
 
@@ -113,7 +112,7 @@ namespace System.Collections.Generic
         /// <summary>
         /// Converts Dictionary to ArchivableDictionary.
         /// </summary>
-        /// <param name="archDict"></param>
+        /// <param name="dict"></param>
         public static ArchivableDictionary FromDictionary(this Dictionary<string, string> dict)
         {
             ArchivableDictionary archDict = new ArchivableDictionary();
@@ -126,7 +125,7 @@ namespace System.Collections.Generic
         /// <summary>
         /// Converts Dictionary to ArchivableDictionary.
         /// </summary>
-        /// <param name="archDict"></param>
+        /// <param name="dict"></param>
         public static ArchivableDictionary FromDictionary(this Dictionary<string, object> dict)
         {
             ArchivableDictionary archDict = new ArchivableDictionary();
@@ -139,18 +138,15 @@ namespace System.Collections.Generic
                 }
                 else if (entry.Value is double)
                 {
-                    double dictValue = (double)entry.Value;
-                    archDict.Set(entry.Key, dictValue);
+                    archDict.Set(entry.Key, (double)entry.Value);
                 }
                 else if (entry.Value is int || entry.Value is long)
                 {
-                    int dictValue = Convert.ToInt32(entry.Value);
-                    archDict.Set(entry.Key, dictValue);
+                    archDict.Set(entry.Key, Convert.ToInt32(entry.Value));
                 }
                 else if (entry.Value is bool)
                 {
-                    bool dictValue = (bool)entry.Value;
-                    archDict.Set(entry.Key, dictValue);
+                    archDict.Set(entry.Key, (bool)entry.Value);
                 }
                 else if (entry.Value is List<object>)
                 {
@@ -194,12 +190,12 @@ namespace System.Collections.Generic
                 switch (entry.Value)
                 {
                     case double v:
-                        if ((double)entry.Value > 0)
-                            cleanDict[entry.Key] = Math.Round((double)entry.Value, 2);
+                        if (v > 0)
+                            cleanDict[entry.Key] = Math.Round(v, 2);
                         break;
                     case int v:
-                        if ((int)entry.Value > 0)
-                            cleanDict[entry.Key] = (int)entry.Value;
+                        if (v > 0)
+                            cleanDict[entry.Key] = v;
                         break;
                     default:
                         if (entry.Value is IConvertible && !(entry.Value is string || entry.Value is bool) && Convert.ToDouble(entry.Value) > 0)
@@ -208,8 +204,7 @@ namespace System.Collections.Generic
                 }
             }
 
-            var json = JsonConvert.SerializeObject(cleanDict);
-            return json;
+            return JsonConvert.SerializeObject(cleanDict);
         }
     }
 
@@ -245,7 +240,7 @@ namespace System.Collections.Generic
         /// <summary>
         /// Converts from dict Object to dict String.
         /// </summary>
-        /// <param name="archDict"></param>
+        /// <param name="dict"></param>
         public static Dictionary<string, string> FromDictToAnother(this Dictionary<string, object> dict)
         {
             Dictionary<string, string> transit_dict = new Dictionary<string, string>();

@@ -125,7 +125,7 @@ namespace BrariLor.Utilities
 
             if (geometry is Rhino.Geometry.Brep brep)
             {
-                Rhino.Geometry.Intersect.Intersection.CurveBrep(crv, geometry as Rhino.Geometry.Brep, 0.01, out segs, out pts);
+                Rhino.Geometry.Intersect.Intersection.CurveBrep(crv, brep, 0.01, out segs, out pts);
             }
 
             return segs?.ToList() ?? new List<Rhino.Geometry.Curve>();

@@ -44,9 +44,7 @@ namespace BrariLor.Utilities
         {
             var uuid = entity.Uuid;
 
-            var rhinoObj = RhinoDoc.ActiveDoc.Objects.Find(uuid);
-
-            return rhinoObj;
+            return RhinoDoc.ActiveDoc.Objects.Find(uuid);
         }
 
         /// <summary>
@@ -56,8 +54,7 @@ namespace BrariLor.Utilities
         /// <returns>True if is and UIM or false otherwise.</returns>
         public static bool IsUimEntity(RhinoObject rhinoObj)
         {
-            var check = rhinoObj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out var _);
-            return check;
+            return rhinoObj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out var _);
         }
 
         /// <summary>
@@ -123,9 +120,7 @@ namespace BrariLor.Utilities
         public static bool GetStandardsById(System.Guid uuid, out ArchivableDictionary standards)
         {
             var obj = RhinoDoc.ActiveDoc.Objects.Find(uuid);
-            var result = obj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out standards);
-
-            return result;
+            return obj.Attributes.UserDictionary.TryGetDictionary("uim_standards", out standards);
         }
 
         /// <summary>
@@ -136,9 +131,7 @@ namespace BrariLor.Utilities
         public static bool GetUserDataById(System.Guid uuid, out ArchivableDictionary user_data)
         {
             var obj = RhinoDoc.ActiveDoc.Objects.Find(uuid);
-            var result = obj.Attributes.UserDictionary.TryGetDictionary("uim_user_data", out user_data);
-
-            return result;
+            return obj.Attributes.UserDictionary.TryGetDictionary("uim_user_data", out user_data);
         }
     }
 }

@@ -8,20 +8,17 @@ namespace BrariLor.Utilities
     {
         public static double CoverageGSI(List<double> childAreas, double parentArea)
         {
-            var value = Math.Round(childAreas.Sum() / parentArea, 2);
-            return value;
+            return Math.Round(childAreas.Sum() / parentArea, 2);
         }
 
         public static double Tare(List<double> childAreas, double parentArea)
         {
-            var value = Math.Round((parentArea - childAreas.Sum()) / parentArea, 2);
-            return value;
+            return Math.Round((parentArea - childAreas.Sum()) / parentArea, 2);
         }
 
         public static double OSR(double gsi, double fsi)
         {
-            var value = Math.Round((1 - gsi) / fsi, 2);
-            return value;
+            return Math.Round((1 - gsi) / fsi, 2);
         }
     }
 }
