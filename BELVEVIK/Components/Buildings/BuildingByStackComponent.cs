@@ -197,7 +197,7 @@ namespace BrariLor.Components.Buildings
         public Building ParallelBuilding(Footprint fot, List<Mass> masses, double tol, double floorTol, ProgrammeByStack programme)
         {
             fot.Tolerance = tol;
-            var floors = fot.GetFloorFromProgrammStack(masses, programme, floorTol);
+            var floors = fot.GetFloorFromProgrammeStack(masses, programme, floorTol);
             var building = floors != null ? new Building(floors) : null;
             if (building == null) return null;
 

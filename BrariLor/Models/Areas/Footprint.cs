@@ -117,7 +117,7 @@ namespace BrariLor.Models.Areas
         /// <param name="programme">Programme by stack object</param>
         /// <param name="floorTol">Distance tolerance to remove closest floors to the building roof.</param>
         /// <returns>List of floors, or null when no mass lies inside the footprint.</returns>
-        public List<Floor> GetFloorFromProgrammStack(List<Mass> masses, ProgrammeByStack programme, double floorTol)
+        public List<Floor> GetFloorFromProgrammeStack(List<Mass> masses, ProgrammeByStack programme, double floorTol)
         {
             // Get list of planes to section
             List<Plane> sectionList = GetSectionPlaneFromProgrammeStack(programme);
@@ -134,8 +134,8 @@ namespace BrariLor.Models.Areas
             for (int i = 1; i < testBoxs.Count; i++)
                 baseBox.Union(testBoxs[i]);
 
-            Transform beforeRemove = Transform.Translation(0, 0, Tolerance);
-            Transform afterRemove = Transform.Translation(0, 0, -Tolerance);
+            Transform moveUp = Transform.Translation(0, 0, Tolerance);
+            Transform moveDown = Transform.Translation(0, 0, -Tolerance);
 
             // For each plane perform section
             List<Floor> floors = new();
@@ -144,9 +144,9 @@ namespace BrariLor.Models.Areas
                 foreach (Mass mass in filterMasses)
                 {
                     Mesh testMesh = mass.ComputedMesh;
-                    testMesh.Transform(afterRemove);
+                    testMesh.Transform(moveDown);
                     Rhino.Geometry.Polyline[] testPoly = Rhino.Geometry.Intersect.Intersection.MeshPlane(testMesh, sectionList[i]);
-                    testMesh.Transform(beforeRemove);
+                    testMesh.Transform(moveUp);
                     if (testPoly == null || testPoly.Length == 0)
                     {
                         continue;
@@ -191,7 +191,6 @@ namespace BrariLor.Models.Areas
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();
-            List<Floor> sortedFloor = null;
             for (int i=0;i<programme.LayerName.Count;i++)
             {
                 foreach (Mass mass in filterMasses)
@@ -211,11 +210,11 @@ namespace BrariLor.Models.Areas
                         floorBasePoint.Z += programme.FloorHeight[i] * j;
                         Plane floorBase = new Plane(floorBasePoint, Vector3d.ZAxis);
 
-                        Transform beforeRemove = Rhino.Geometry.Transform.Translation(0, 0, Tolerance);
-                        Transform afterRemove = Rhino.Geometry.Transform.Translation(0, 0, -Tolerance);
+                        Transform moveUp = Rhino.Geometry.Transform.Translation(0, 0, Tolerance);
+                        Transform moveDown = Rhino.Geometry.Transform.Translation(0, 0, -Tolerance);
 
                         // Section floor
-                        floorBase.Transform(beforeRemove);
+                        floorBase.Transform(moveUp);
                         Rhino.Geometry.Polyline[] meshCross = Rhino.Geometry.Intersect.Intersection.MeshPlane(mass.ComputedMesh, floorBase);
                         if (meshCross == null || meshCross.Length == 0) continue;
 
@@ -229,7 +228,7 @@ namespace BrariLor.Models.Areas
                         bool isResidential = programme.ResidentialNames.Contains(programme.LayerName[i]);
                         foreach (Brep brep in breps)
                         {
-                            brep.Transform(afterRemove);
+                            brep.Transform(moveDown);
 
                             Floor floor = new(this.Uuid, brep, programme.LayerName[i],
                                 programme.FloorHeight[i], programme.RatioNFA[i], programme.RatioSFA[i], isResidential);
@@ -239,9 +238,8 @@ namespace BrariLor.Models.Areas
                 }
             }
             // Sort by the z elevation
-            sortedFloor = floors
+            return floors
                 .OrderBy(x => x.Centroid.Z).ToList();
-            return sortedFloor;
         }
 
         public List<Floor> GetFloorMass2d(List<Mass> masses, ProgrammeByLayer programme)
@@ -251,7 +249,6 @@ namespace BrariLor.Models.Areas
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();
-            List<Floor> sortedFloor = null;
             for (int i = 0; i < programme.LayerName.Count; i++)
             {
                 foreach (Mass mass in filterMasses)
@@ -274,9 +271,8 @@ namespace BrariLor.Models.Areas
                 }
             }
             // Sort by the z elevation
-            sortedFloor = floors
+            return floors
                 .OrderBy(x => x.Centroid.Z).ToList();
-            return sortedFloor;
         }
         private bool RemoveClosestFloor(Floor floor, BoundingBox baseBox, double floorTol)
         {
@@ -289,13 +285,13 @@ namespace BrariLor.Models.Areas
 
         private List<Plane> GetSectionPlaneFromProgrammeStack(ProgrammeByStack programme)
         {
-            List<double> rationNFA = programme.HeightSeries
+            List<double> elevations = programme.HeightSeries
                 .Select(x => x + Centroid.Z).ToList(); // translate to the footprint location
 
             List<Plane> planes = new List<Plane>();
-            foreach (double item in rationNFA)
+            foreach (double elevation in elevations)
             {
-                Point3d point = new Point3d(Centroid.X, Centroid.Y, item);
+                Point3d point = new Point3d(Centroid.X, Centroid.Y, elevation);
                 planes.Add(new Plane(point, Vector3d.ZAxis));
             }
 
@@ -323,35 +319,35 @@ namespace BrariLor.Models.Areas
             this.Properties.Standards.Set("programme_NFA", building.ProgrammeNFA);
             this.Properties.Standards.Set("programme_SFA", building.ProgrammeSFA);
             // Programme diction Percentage
-            ArchivableDictionary GFAperceptage = new();
+            ArchivableDictionary GFApercentage = new();
             foreach (KeyValuePair<string, object> pair in building.ProgrammeGFA)
             {
                 if (building.GFA != 0.0)
-                    GFAperceptage.Set(pair.Key, (double)pair.Value / building.GFA);
+                    GFApercentage.Set(pair.Key, (double)pair.Value / building.GFA);
                 else
-                    GFAperceptage.Set(pair.Key, 0.0);
+                    GFApercentage.Set(pair.Key, 0.0);
             }
-            this.Properties.Standards.Set("programme_GFA|total_GFA", GFAperceptage);
+            this.Properties.Standards.Set("programme_GFA|total_GFA", GFApercentage);
 
-            ArchivableDictionary NFAperceptage = new();
+            ArchivableDictionary NFApercentage = new();
             foreach (KeyValuePair<string, object> pair in building.ProgrammeNFA)
             {
                 if (building.NFA != 0.0)
-                    NFAperceptage.Set(pair.Key, (double)pair.Value / building.NFA);
+                    NFApercentage.Set(pair.Key, (double)pair.Value / building.NFA);
                 else
-                    NFAperceptage.Set(pair.Key, 0.0);
+                    NFApercentage.Set(pair.Key, 0.0);
             }
-            this.Properties.Standards.Set("programme_NFA|total_NFA", NFAperceptage);
+            this.Properties.Standards.Set("programme_NFA|total_NFA", NFApercentage);
 
-            ArchivableDictionary SFAperceptage = new();
+            ArchivableDictionary SFApercentage = new();
             foreach (KeyValuePair<string, object> pair in building.ProgrammeSFA)
             {
                 if (building.SFA != 0.0)
-                    SFAperceptage.Set(pair.Key, (double)pair.Value / building.SFA);
+                    SFApercentage.Set(pair.Key, (double)pair.Value / building.SFA);
                 else
-                    SFAperceptage.Set(pair.Key, 0.0);
+                    SFApercentage.Set(pair.Key, 0.0);
             }
-            this.Properties.Standards.Set("programme_SFA|total_SFA", SFAperceptage);
+            this.Properties.Standards.Set("programme_SFA|total_SFA", SFApercentage);
 
         }
     }

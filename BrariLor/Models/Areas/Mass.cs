@@ -42,12 +42,12 @@ namespace BrariLor.Models.Areas
       if (!testPointInside) Centroid = ComputedMesh.ClosestMeshPoint(Centroid, 10000).Point;
     }
 
-    private static List<string> AccumulateLayers(string text)
+    private static List<string> AccumulateLayers(string layerPath)
     {
       List<string> hierarchicalLayers = new List<string>();
-      if (text.Contains("::"))
+      if (layerPath.Contains("::"))
       {
-        string[] splitNames = text.Split(new string[] { "::" }, StringSplitOptions.None);
+        string[] splitNames = layerPath.Split(new string[] { "::" }, StringSplitOptions.None);
         for (int i = 0; i < splitNames.Length; i++)
         {
           if (i > 0) hierarchicalLayers.Add(hierarchicalLayers[hierarchicalLayers.Count - 1] + "::" + splitNames[i]);
@@ -56,7 +56,7 @@ namespace BrariLor.Models.Areas
       }
       else
       {
-        hierarchicalLayers.Add(text);
+        hierarchicalLayers.Add(layerPath);
       }
 
       return hierarchicalLayers;
