@@ -91,15 +91,15 @@ namespace BrariLor.Models.Buildings
         /// </summary>
         private void SetProgrammeData()
         {
-            Dictionary<string, double> programmeGFA = Floors.GroupBy(k1 => k1.ProgrammeName,
-                k2 => k2.Area).ToDictionary(g => g.Key, g => g.ToList().Sum());
-            Dictionary<string, double> programmeNFA = Floors.GroupBy(k1 => k1.ProgrammeName,
-                k2 => k2.Area * k2.RatioNFA).ToDictionary(g => g.Key, g => g.ToList().Sum());
-            Dictionary<string, double> programmeSFA = Floors.GroupBy(k1 => k1.ProgrammeName,
-                k2 => k2.Area * k2.RatioSFA).ToDictionary(g => g.Key, g => g.ToList().Sum());
-            foreach (var item in programmeGFA) ProgrammeGFA.Set(item.Key, Convert.ToDouble(item.Value));
-            foreach (var item in programmeNFA) ProgrammeNFA.Set(item.Key, Convert.ToDouble(item.Value));
-            foreach (var item in programmeSFA) ProgrammeSFA.Set(item.Key, Convert.ToDouble(item.Value));
+            Dictionary<string, double> programmeGFA = Floors.GroupBy(x => x.ProgrammeName,
+                x => x.Area).ToDictionary(g => g.Key, g => g.ToList().Sum());
+            Dictionary<string, double> programmeNFA = Floors.GroupBy(x => x.ProgrammeName,
+                x => x.Area * x.RatioNFA).ToDictionary(g => g.Key, g => g.ToList().Sum());
+            Dictionary<string, double> programmeSFA = Floors.GroupBy(x => x.ProgrammeName,
+                x => x.Area * x.RatioSFA).ToDictionary(g => g.Key, g => g.ToList().Sum());
+            foreach (var item in programmeGFA) ProgrammeGFA.Set(item.Key, item.Value);
+            foreach (var item in programmeNFA) ProgrammeNFA.Set(item.Key, item.Value);
+            foreach (var item in programmeSFA) ProgrammeSFA.Set(item.Key, item.Value);
         }
     }
 }

@@ -10,11 +10,11 @@ namespace BrariLor.Models.Buildings
         public IList<double> FloorHeight { get; set; }
         public IList<double> RatioNFA { get; set; }
         public IList<double> RatioSFA { get; set; }
-        public IList<double> ResindentialIndex { get; set; }
+        public IList<double> ResidentialIndex { get; set; }
         public IList<string> ResidentialNames { get; private set; }
 
         public ProgrammeByLayer() { }
-        public ProgrammeByLayer(IList<string> layerName, IList<double> floorHeight, string parentLayerName = "", IList<double> ratioNFA = null, IList<double> ratioSFA = null, IList<double> resindentialIndex = null)
+        public ProgrammeByLayer(IList<string> layerName, IList<double> floorHeight, string parentLayerName = "", IList<double> ratioNFA = null, IList<double> ratioSFA = null, IList<double> residentialIndex = null)
         {
             ParentLayerName = parentLayerName;
             LayerName = layerName;
@@ -23,28 +23,28 @@ namespace BrariLor.Models.Buildings
             RatioNFA = ratioNFA;
             if (ratioSFA == null) ratioSFA = LayerName.Select(x => 0.0).ToList();
             RatioSFA = ratioSFA;
-            if (resindentialIndex == null) resindentialIndex = new List<double>();
-            ResindentialIndex = resindentialIndex;
+            if (residentialIndex == null) residentialIndex = new List<double>();
+            ResidentialIndex = residentialIndex;
             LengthChecking();
-            SetResidentialNames(ResindentialIndex);
+            SetResidentialNames(ResidentialIndex);
         }
 
         private void LengthChecking()
         {
-            List<int> list = new List<int>();
-            list.Add(LayerName.Count());
-            list.Add(FloorHeight.Count());
-            list.Add(RatioNFA.Count());
-            list.Add(RatioSFA.Count());
-            if (!(new HashSet<int>(list).Count == 1))
+            List<int> lengths = new List<int>();
+            lengths.Add(LayerName.Count());
+            lengths.Add(FloorHeight.Count());
+            lengths.Add(RatioNFA.Count());
+            lengths.Add(RatioSFA.Count());
+            if (!(new HashSet<int>(lengths).Count == 1))
                 throw new System.ArgumentException("Please, provide lists with the same length.");
         }
 
-        private void SetResidentialNames(IList<double> resindentialIndex)
+        private void SetResidentialNames(IList<double> residentialIndex)
         {
             ResidentialNames = new List<string>();
             for (int i = 0; i < LayerName.Count; ++i)
-                if (resindentialIndex.Contains(i)) ResidentialNames.Add(LayerName[i]);
+                if (residentialIndex.Contains(i)) ResidentialNames.Add(LayerName[i]);
         }
 
     }

@@ -15,7 +15,7 @@ namespace BrariLor.Models.Buildings
         public IList<double> FloorHeight { get; set; }
         public IList<double> RatioNFA { get; set; }
         public IList<double> RatioSFA { get; set; }
-        public IList<int> ResindentialIndex { get; set; }
+        public IList<int> ResidentialIndex { get; set; }
 
         // Stack Lists
         public IList<string> NameStack { get; set; }
@@ -35,10 +35,10 @@ namespace BrariLor.Models.Buildings
         /// <param name="floorHeight">List of floor heights by programmme (negative values for underground floors, at the same order of prog names).</param>
         /// <param name="ratioNFA">List of ratios for net floor area by programme name.</param>
         /// <param name="ratioSFA">List of ratios for sellable net floor area by programme name.</param>
-        /// <param name="resindentialIndex">List of index of residential programs trough, e.g. [0,1,2], lists starts with 0.</param>
+        /// <param name="residentialIndex">List of index of residential programs trough, e.g. [0,1,2], lists starts with 0.</param>
         /// <exception cref="ArgumentException"></exception>
         public ProgrammeByStack(IList<string> programmeName, IList<int> numberFloors, IList<double> floorHeight,
-            IList<double> ratioNFA = null, IList<double> ratioSFA = null, IList<int> resindentialIndex = null)
+            IList<double> ratioNFA = null, IList<double> ratioSFA = null, IList<int> residentialIndex = null)
         {
             ProgrammeName = programmeName;
             NumberOfFloors = numberFloors;
@@ -52,16 +52,16 @@ namespace BrariLor.Models.Buildings
                 ratioSFA = programmeName.Select(x => 0.0).ToList();
             RatioSFA = ratioSFA;
 
-            if (resindentialIndex == null)
-                resindentialIndex = programmeName.Select(x => -1).ToList();
-            ResindentialIndex = resindentialIndex;
+            if (residentialIndex == null)
+                residentialIndex = programmeName.Select(x => -1).ToList();
+            ResidentialIndex = residentialIndex;
 
             LengthChecking();
             CheckNegativeValues();
             CheckNegativeNumberFloors();
             SetStackAttributes();
             SetHeightSeries();
-            SetResidentialNames(ResindentialIndex);
+            SetResidentialNames(ResidentialIndex);
         }
 
         private void LengthChecking()
@@ -135,16 +135,16 @@ namespace BrariLor.Models.Buildings
         {
             // create height accumulative by bellow ground floors
             List<double> groundHeights = HeightStack.Where(x => x > 0).ToList(); // create height list
-            List<double> beloundHeights = HeightStack.Where(x => x < 0).ToList(); // create height list
-            beloundHeights.Reverse(); // the deepest floor comes first: accumulate from the ground down
-            List<double> accumulativeBeloundground = GetAccumulateHeight(beloundHeights, true); // accumulate upwards
-            accumulativeBeloundground.Reverse(); // reverse list to go from bottom to top
+            List<double> belowGroundHeights = HeightStack.Where(x => x < 0).ToList(); // create height list
+            belowGroundHeights.Reverse(); // the deepest floor comes first: accumulate from the ground down
+            List<double> accumulativeBelowGround = GetAccumulateHeight(belowGroundHeights, true); // accumulate upwards
+            accumulativeBelowGround.Reverse(); // reverse list to go from bottom to top
 
             // create height accumulative for ground floor
             List<double> accumulativeGround = GetAccumulateHeight(groundHeights, false); // accumulate starting from the start point
 
             // Concate list with bellound ground first, then the ground list
-            HeightSeries = accumulativeBeloundground.Concat(accumulativeGround).ToList(); // concat lists
+            HeightSeries = accumulativeBelowGround.Concat(accumulativeGround).ToList(); // concat lists
         }
 
         private static List<double> GetAccumulateHeight(List<double> height, bool shift=false)
@@ -160,12 +160,12 @@ namespace BrariLor.Models.Buildings
             return res;
         }
 
-        private void SetResidentialNames(IList<int> resindentialIndex)
+        private void SetResidentialNames(IList<int> residentialIndex)
         {
             ResidentialNames = new List<string>();
             for(int i=0;i< ProgrammeName.Count;i++)
             {
-                if (resindentialIndex.Contains(i))
+                if (residentialIndex.Contains(i))
                     ResidentialNames.Add(ProgrammeName[i]);
             }
             
