@@ -92,7 +92,7 @@ namespace BrariLor.Models.Cities
                 Metadata = new Metadata();
 
             if (updateRelationships)
-                Log = UpdateRelationShips(updateDoc);
+                Log = UpdateRelationships(updateDoc);
 
         }
 
@@ -112,7 +112,7 @@ namespace BrariLor.Models.Cities
             return programmes;
         }
 
-        private string UpdateRelationShips(bool updateDoc)
+        private string UpdateRelationships(bool updateDoc)
         {
             StringBuilder logBuilder = new StringBuilder();
             logBuilder.Append($"BELVEVIK REPORT: {DateTime.Now}\n");
@@ -204,8 +204,7 @@ namespace BrariLor.Models.Cities
                     RhinoMethods.UpdateObjectDictionary(item);
             }
 
-            string log = logBuilder.ToString();
-            return log;
+            return logBuilder.ToString();
         }
 
         #region static methods
@@ -221,9 +220,7 @@ namespace BrariLor.Models.Cities
             var allLandscapes = cities.Select(x => x.Landscapes.ToList<GeoEntity>()).ToList().JoinLists().Select(x => x as Landscape).ToList();
             var allStreetscapes = cities.Select(x => x.Streetscapes.ToList<GeoEntity>()).ToList().JoinLists().Select(x => x as Streetscape).ToList();
 
-            var newCity = new City(Guid.NewGuid(), null, allFootprints, allMobilities, allPlots, allBlocks, allDistricts, allPlans, allInfrastructures, allLandscapes, allStreetscapes, metadata, false, false);
-
-            return newCity;
+            return new City(Guid.NewGuid(), null, allFootprints, allMobilities, allPlots, allBlocks, allDistricts, allPlans, allInfrastructures, allLandscapes, allStreetscapes, metadata, false, false);
         }
         #endregion
 
@@ -289,8 +286,7 @@ namespace BrariLor.Models.Cities
             else
                 cityDict.Add("streetscapes", new Dictionary<string, object>());
 
-            var serialized = JsonConvert.SerializeObject(cityDict, indent);
-            return serialized;
+            return JsonConvert.SerializeObject(cityDict, indent);
         }
 
         public static City FromJson(string text)
@@ -520,17 +516,15 @@ namespace BrariLor.Models.Cities
                 streetscapes.Add(newStreetscape);
             }
 
-            var city = new City(Guid.NewGuid(), null, footprints, mobility, plots, blocks, districts, plans, infrastructure, landscapes, streetscapes, metadata, false, false);
-
-            return city;
+            return new City(Guid.NewGuid(), null, footprints, mobility, plots, blocks, districts, plans, infrastructure, landscapes, streetscapes, metadata, false, false);
         }
 
         // private methods
         private Dictionary<string, object> PrepareEntities(List<GeoEntity> entities, bool uniform = false)
         {
-            Dictionary<string, object> entspec = new Dictionary<string, object>();
+            Dictionary<string, object> entitiesDict = new Dictionary<string, object>();
 
-            int j = 1;
+            int duplicateSuffix = 1;
             foreach (var entity in entities)
             {
                 var geoDict = new Dictionary<string, object>();
@@ -552,17 +546,17 @@ namespace BrariLor.Models.Cities
 
                 geoDict.Add("uim_standards", standards);
 
-                if (!entspec.ContainsKey(entity.Properties.Standards.GetString("name")))
-                    entspec.Add(entity.Properties.Standards.GetString("name"), geoDict);
+                if (!entitiesDict.ContainsKey(entity.Properties.Standards.GetString("name")))
+                    entitiesDict.Add(entity.Properties.Standards.GetString("name"), geoDict);
 
                 else
                 {
-                    entspec.Add($"{entity.Properties.Standards.GetString("name")}-{j}", geoDict);
-                    j++;
+                    entitiesDict.Add($"{entity.Properties.Standards.GetString("name")}-{duplicateSuffix}", geoDict);
+                    duplicateSuffix++;
                 }
             }
 
-            return entspec;
+            return entitiesDict;
         }
 
         internal void UniformProgramme(ref ArchivableDictionary standards, string key)

@@ -67,7 +67,7 @@ namespace BrariLor.Models.Cities
         /// <summary>
         /// Initializes a new instance of the<see cref="Metadata"/> class.
         /// </summary>
-        public Metadata(string projectName, string projectVersion, Dictionary<string, string> geoCoorginates, string projectDate = null, string projectTeam = null, string creatorName = null, string companyName = null, string copyrightOwner = null, string geoCrs = null)
+        public Metadata(string projectName, string projectVersion, Dictionary<string, string> geoCoordinates, string projectDate = null, string projectTeam = null, string creatorName = null, string companyName = null, string copyrightOwner = null, string geoCrs = null)
         {
             ProjectName = projectName;
             ProjectVersion = projectVersion;
@@ -76,7 +76,7 @@ namespace BrariLor.Models.Cities
             CreatorName = creatorName;
             CompanyName = companyName;
             CopyrightOwner = copyrightOwner;
-            GeoCoordinates = geoCoorginates;
+            GeoCoordinates = geoCoordinates;
             GeoCrs = geoCrs;
             SetStandardProperties();
             SetGeoCoordinates(GeoCoordinates);

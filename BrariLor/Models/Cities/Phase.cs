@@ -129,16 +129,16 @@ namespace BrariLor.Models.Cities
             if (childs == null) return new List<AreaEntity>();
             var xTol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance / 10;
             var xChild = new List<AreaEntity>();
-            foreach (var x in childs)
+            foreach (var child in childs)
             {
-                var xCurve = Curve.CreateBooleanIntersection(ComputatedCurve, x.ComputatedCurve, xTol);
+                var xCurve = Curve.CreateBooleanIntersection(ComputatedCurve, child.ComputatedCurve, xTol);
                 if (xCurve == null || xCurve.Length == 0) continue;
-                var xName = "(sub)" + x.Name;
+                var xName = "(sub)" + child.Name;
                 //Create new Generic Type
-                var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xCurve[0], xName }) as T;
-                y.Properties.UserData = x.Properties.UserData;
+                var subEntity = Activator.CreateInstance(typeof(T), args: new object[] { child.Uuid, xCurve[0], xName }) as T;
+                subEntity.Properties.UserData = child.Properties.UserData;
                 //Add Generic Type new AreaEntity to the list!
-                xChild.Add(y);
+                xChild.Add(subEntity);
             }
             return xChild;
         }
@@ -152,8 +152,7 @@ namespace BrariLor.Models.Cities
         public List<Footprint> GetInnerEntities(List<Footprint> childs)
         {
             if (childs == null || childs.Count == 0) return new List<Footprint>();
-            var xChild = childs.Where(x => Intersection.IsCurveinside(ComputatedCurve, x.ComputatedCurve, 2.0) == 1).Select(x => x).ToList();
-            return xChild;
+            return childs.Where(x => Intersection.IsCurveinside(ComputatedCurve, x.ComputatedCurve, 2.0) == 1).Select(x => x).ToList();
         }
 
         /// <summary>
@@ -165,53 +164,53 @@ namespace BrariLor.Models.Cities
         {
             List<ConnectionEntity> xDesignElements = new List<ConnectionEntity>();
 
-            foreach (var x in connections)
+            foreach (var connection in connections)
             {
-                if (x.GeoType == "point")
+                if (connection.GeoType == "point")
                 {
-                    if (Intersection.IsPointinside(ComputatedCurve, x.Centroid))
-                        xDesignElements.Add(x);
+                    if (Intersection.IsPointinside(ComputatedCurve, connection.Centroid))
+                        xDesignElements.Add(connection);
                 }
-                else if (x.GeoType == "open curve")
+                else if (connection.GeoType == "open curve")
                 {
-                    Brep xPercentageBrep = GenericGeometry.ConvertToBrep(ComputatedCurve);
-                    if (xPercentageBrep == null) continue;
-                    List<Curve> xGeo = Intersection.IntersectionGeometryCurve(xPercentageBrep, x.ComputatedGeometry as Curve);
+                    Brep xPhaseBrep = GenericGeometry.ConvertToBrep(ComputatedCurve);
+                    if (xPhaseBrep == null) continue;
+                    List<Curve> xGeo = Intersection.IntersectionGeometryCurve(xPhaseBrep, connection.ComputatedGeometry as Curve);
                     if (xGeo != null && xGeo.Count > 0)
                     {
-                        var xName = "(sub)" + x.Name;
+                        var xName = "(sub)" + connection.Name;
                         //Create new Generic Type
-                        var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xGeo[0], xName, x.Type, x.MinDistance }) as T;
-                        y.Properties.UserData = x.Properties.UserData;
+                        var subEntity = Activator.CreateInstance(typeof(T), args: new object[] { connection.Uuid, xGeo[0], xName, connection.Type, connection.MinDistance }) as T;
+                        subEntity.Properties.UserData = connection.Properties.UserData;
                         //Add Generic Type new ConnectionEntity to the list!
-                        xDesignElements.Add(y);
+                        xDesignElements.Add(subEntity);
                     }
                 }
-                else if (x.GeoType == "closed curve")
+                else if (connection.GeoType == "closed curve")
                 {
                     Curve xIntersectionCurve;
-                    if (Intersection.IntersectionCurveCurve(ComputatedCurve, x.ComputatedGeometry as Curve, out xIntersectionCurve))
+                    if (Intersection.IntersectionCurveCurve(ComputatedCurve, connection.ComputatedGeometry as Curve, out xIntersectionCurve))
                     {
-                        if (GeometryBase.GeometryEquals(x.ComputatedGeometry as Curve, xIntersectionCurve))
+                        if (GeometryBase.GeometryEquals(connection.ComputatedGeometry as Curve, xIntersectionCurve))
                         {
-                            xDesignElements.Add(x);
+                            xDesignElements.Add(connection);
                         }
                         else
                         {
-                            var xName = "(sub)" + x.Name;
+                            var xName = "(sub)" + connection.Name;
                             //Create new Generic Type
-                            var y = Activator.CreateInstance(typeof(T), args: new object[] { x.Uuid, xIntersectionCurve, xName, x.Type, x.MinDistance }) as T;
-                            y.Properties.UserData = x.Properties.UserData;
+                            var subEntity = Activator.CreateInstance(typeof(T), args: new object[] { connection.Uuid, xIntersectionCurve, xName, connection.Type, connection.MinDistance }) as T;
+                            subEntity.Properties.UserData = connection.Properties.UserData;
                             //Add Generic Type new ConnectionEntity to the list!
-                            xDesignElements.Add(y);
+                            xDesignElements.Add(subEntity);
                         }
                     }
                 }
-                else if (x.GeoType == "closed extrusion")
+                else if (connection.GeoType == "closed extrusion")
                 {
-                    if (Intersection.IsVolumeInsideCurve(x.Geometry, ComputatedCurve))
+                    if (Intersection.IsVolumeInsideCurve(connection.Geometry, ComputatedCurve))
                     {
-                        xDesignElements.Add(x);
+                        xDesignElements.Add(connection);
                     }
                 }
             }
