@@ -113,15 +113,15 @@ namespace BrariLor.Components.Areas
             if (!run.HasValue || !run.Value) return;
 
             //Compute
-            List<Plot> objs = Compute(geometries, names, userData, importData ?? false);
+            List<Plot> plots = Compute(geometries, names, userData, importData ?? false);
 
             //Set output
-            DA.SetDataList(_Output, objs);
+            DA.SetDataList(_Output, plots);
         }
 
         public List<Plot> Compute(IList<IGH_GeometricGoo> geometries, IList<string> names, IList<Userdata> data, bool copyData)
         {
-            List<Plot> tempObjs = new List<Plot>();
+            List<Plot> plots = new List<Plot>();
 
             //Geometries
             for (int i = 0; i < geometries.Count; i++)
@@ -140,23 +140,23 @@ namespace BrariLor.Components.Areas
                     geo = GH_Convert.ToGeometryBase(geometries[i]);
                 }
 
-                tempObjs.Add(new Plot(guid, geo, names[i]));
+                plots.Add(new Plot(guid, geo, names[i]));
             }
 
             //Data
             if (data != null)
-                ApplyUserData(tempObjs, data.ToList());
+                ApplyUserData(plots, data.ToList());
 
             //Document info
             if (copyData)
-                GetRhinoDocumentInformation(tempObjs);
+                GetRhinoDocumentInformation(plots);
 
             //Register to Rhino UIM object dictionary
-            foreach (Plot obj in tempObjs)
-                obj.UpdateObjectDictionary();
+            foreach (Plot plot in plots)
+                plot.UpdateObjectDictionary();
 
             //Return
-            return tempObjs;
+            return plots;
         }
     }
 }

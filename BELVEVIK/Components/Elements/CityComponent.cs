@@ -81,18 +81,18 @@ namespace BrariLor.Components.Elements
         {
             // Retrieve and validate the inputs. Return if obligatory data is missing.
             if (!Params.GetDataList(DA, "Entities", out IList<GeoEntity> entities) ||
-                !Params.GetData(DA, "Run", out bool? _shouldRun))
+                !Params.GetData(DA, "Run", out bool? shouldRun))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Inputs Entities and Run failed to collect data");
                 return;
             }
 
-            if (!Params.TryGetData(DA, "Metadata", out Metadata _metadata)) return;
-            if (_metadata == null) _metadata = new Metadata();
+            if (!Params.TryGetData(DA, "Metadata", out Metadata metadata)) return;
+            if (metadata == null) metadata = new Metadata();
 
-            if (_shouldRun != null && (bool)_shouldRun)
+            if (shouldRun != null && (bool)shouldRun)
             {
-                var city = Compute(entities: entities.ToList(), _metadata);
+                var city = Compute(entities: entities.ToList(), metadata);
 
                 DA.SetData(0, city);
                 DA.SetData(1, city.Log);
@@ -114,7 +114,7 @@ namespace BrariLor.Components.Elements
                 out List<Mobility> mobilities, out List<Infrastructure> infrastructures,
                 out List<Landscape> landscapes, out List<Streetscape> streetscapes);
 
-            var city = new City(
+            return new City(
                 cityGuid,
                 name: string.Empty,
                 footprints: footprints,
@@ -122,8 +122,6 @@ namespace BrariLor.Components.Elements
                 plots: plots,
                 blocks: blocks, districts: districts, plans: plans, infrastructures: infrastructures, landscapes: landscapes, streetscapes: streetscapes,
                 metadata: metadata, true, true);
-
-            return city;
         }
     }
 }

@@ -149,21 +149,21 @@ namespace BrariLor.Components.Elements
 
             for (int i = 0; i < geometries.Count; i++)
             {
-                Guid rhino_id;
+                Guid id;
                 GeometryBase geo;
                 if (geometries[i].IsReferencedGeometry)
                 {
-                    rhino_id = geometries[i].ReferenceID;
-                    geo = FindReferencedGeometry(rhino_id);
+                    id = geometries[i].ReferenceID;
+                    geo = FindReferencedGeometry(id);
                     if (geo == null) continue;
                 }
                 else
                 {
-                    rhino_id = Guid.NewGuid();
+                    id = Guid.NewGuid();
                     geo = GH_Convert.ToGeometryBase(geometries[i]);
                 }
 
-                landscapes.Add(new Landscape(rhino_id, geo, names[i], type, distances[i]));
+                landscapes.Add(new Landscape(id, geo, names[i], type, distances[i]));
             }
 
             if (data != null)

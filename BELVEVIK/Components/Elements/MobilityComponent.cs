@@ -112,15 +112,15 @@ namespace BrariLor.Components.Elements
 
             if (!Params.TryGetDataList(DA, "Name", out IList<string> names)) return;
             if (!Params.TryGetDataList(DA, "User Data", out IList<Userdata> data)) return;
-            if (!Params.TryGetData(DA, "Import Data", out bool? copyData)) return;
+            if (!Params.TryGetData(DA, "Import Data", out bool? importData)) return;
 
             names = CheckListsLength(names, geometries);
 
-            var all_copy = copyData ?? false;
+            var copyData = importData ?? false;
 
             if (run ?? false)
             {
-                var mobilities = Compute(geometries, names, data, type, all_copy);
+                var mobilities = Compute(geometries, names, data, type, copyData);
                 DA.SetDataList(_Output, mobilities);
             }
         }

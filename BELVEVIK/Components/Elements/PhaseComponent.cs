@@ -162,8 +162,7 @@ namespace BrariLor.Components.Elements
           id = Guid.NewGuid();
           geometry = GH_Convert.ToGeometryBase(geometries[p]);
         }
-        Phase phase = new Phase(id, geometry, name);
-        phases.Add(phase);
+        phases.Add(new Phase(id, geometry, name));
       }
 
       var areas_plan = new List<Plan>();
@@ -187,9 +186,9 @@ namespace BrariLor.Components.Elements
         var mobilities_in = city.Mobility != null ? phase.GetConnectionElements<Mobility>(city.Mobility.ToList<ConnectionEntity>()).Select(x => x as Mobility).ToList() : new List<Mobility>();
         var infrastructures_in = city.Infrastructures != null ? phase.GetConnectionElements<Infrastructure>(city.Infrastructures.ToList<ConnectionEntity>()).Select(x => x as Infrastructure).ToList() : new List<Infrastructure>();
         var landscapes_in = city.Landscapes != null ? phase.GetConnectionElements<Landscape>(city.Landscapes.ToList<ConnectionEntity>()).Select(x => x as Landscape).ToList() : new List<Landscape>();
-        var streetsapes_in = city.Streetscapes != null ? phase.GetConnectionElements<Streetscape>(city.Streetscapes.ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList() : new List<Streetscape>();
+        var streetscapes_in = city.Streetscapes != null ? phase.GetConnectionElements<Streetscape>(city.Streetscapes.ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList() : new List<Streetscape>();
         var city_phased = new City(city.Uuid, phase.Name, footprints_in, mobilities_in, plots,
-          blocks, districts, plans, infrastructures_in, landscapes_in, streetsapes_in, city.Metadata, false, true);
+          blocks, districts, plans, infrastructures_in, landscapes_in, streetscapes_in, city.Metadata, false, true);
         phase.CityInfo = city_phased;
         phases_out.Add(phase);
         RhinoMethods.UpdateObjectDictionary(phase);
@@ -201,29 +200,28 @@ namespace BrariLor.Components.Elements
         if (city.Mobility != null) mobilities = RemoveDuplicates(mobilities.Concat(mobilities_in).ToList<ConnectionEntity>()).Select(x => x as Mobility).ToList();
         if (city.Infrastructures != null) infrastructures = RemoveDuplicates(infrastructures.Concat(infrastructures_in).ToList<ConnectionEntity>()).Select(x => x as Infrastructure).ToList();
         if (city.Landscapes != null) landscapes = RemoveDuplicates(landscapes.Concat(landscapes_in).ToList<ConnectionEntity>()).Select(x => x as Landscape).ToList();
-        if (city.Streetscapes != null) streetscapes = RemoveDuplicates(streetscapes.Concat(streetsapes_in).ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList();
+        if (city.Streetscapes != null) streetscapes = RemoveDuplicates(streetscapes.Concat(streetscapes_in).ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList();
       }
 
-      var city_out = new City(city.Uuid, phases.FirstOrDefault()?.Name, footprints, mobilities,
+      return new City(city.Uuid, phases.FirstOrDefault()?.Name, footprints, mobilities,
           areas_plots, areas_blocks, areas_districts, areas_plan, 
           infrastructures, landscapes, streetscapes, city.Metadata, false, true);
-      return city_out;
     }
 
 
     private List<ConnectionEntity> RemoveDuplicates(List<ConnectionEntity> connections)
     {
-      var list = new List<ConnectionEntity>();
+      var unique = new List<ConnectionEntity>();
       List<Guid> ids = new List<Guid>();
       foreach(var connection in connections)
       {
         if (!ids.Contains(connection.Uuid))
         {
-          list.Add(connection);
+          unique.Add(connection);
           ids.Add(connection.Uuid);
         }
       }
-      return list;
+      return unique;
     }
 
   }

@@ -123,23 +123,23 @@ namespace BrariLor.Components.Elements
             if (!Params.TryGetDataList(DA, "Name", out IList<string> names)) return;
             if (!Params.TryGetDataList(DA, "Buffer offset distance", out IList<double> distances)) return;
             if (!Params.TryGetDataList(DA, "User Data", out IList<Userdata> data)) return;
-            if (!Params.TryGetData(DA, "Import Data", out bool? copyData)) return;
+            if (!Params.TryGetData(DA, "Import Data", out bool? importData)) return;
 
             names = CheckListsLength(names, geometries);
             distances = CheckListsLength(distances, geometries);
 
-            bool all_copy = copyData ?? false;
+            bool copyData = importData ?? false;
 
             if (run ?? false)
             {
-                var streetscape = Compute(geometries, names, data, type, distances, all_copy);
-                DA.SetDataList(_Output, streetscape);
+                var streetscapes = Compute(geometries, names, data, type, distances, copyData);
+                DA.SetDataList(_Output, streetscapes);
             }
         }
 
         public List<Streetscape> Compute(IList<IGH_GeometricGoo> geometries, IList<string> names, IList<Userdata> data, string type, IList<double> distances, bool copyData)
         {
-            var streetscape = new List<Streetscape>();
+            var streetscapes = new List<Streetscape>();
 
             for (int i = 0; i < geometries.Count; i++)
             {
@@ -157,14 +157,14 @@ namespace BrariLor.Components.Elements
                     id = Guid.NewGuid();
                     geo = GH_Convert.ToGeometryBase(geometries[i]);
                 }
-                streetscape.Add(new Streetscape(id, geo, names[i], type, distances[i]));
+                streetscapes.Add(new Streetscape(id, geo, names[i], type, distances[i]));
             }
 
-            if (data != null) ApplyUserData(streetscape, data.ToList());
-            if (copyData) GetRhinoDocumentInformation(streetscape);
-            foreach (var item in streetscape) item.UpdateObjectDictionary();
+            if (data != null) ApplyUserData(streetscapes, data.ToList());
+            if (copyData) GetRhinoDocumentInformation(streetscapes);
+            foreach (var item in streetscapes) item.UpdateObjectDictionary();
 
-            return streetscape;
+            return streetscapes;
         }
     }
 }
