@@ -22,8 +22,8 @@ namespace BrariLor.Components
         {
             if (Inputs != null && Inputs.Length > 0)
             {
-                foreach (var variable in Inputs)
-                    manager.AddParameter(Param.CreateTwin(variable.Param));
+                foreach (var input in Inputs)
+                    manager.AddParameter(Param.CreateTwin(input.Param));
             }
         }
 
@@ -31,8 +31,8 @@ namespace BrariLor.Components
         {
             if (Outputs != null && Outputs.Length > 0)
             {
-                foreach (var variable in Outputs)
-                    manager.AddParameter(Param.CreateTwin(variable.Param));
+                foreach (var output in Outputs)
+                    manager.AddParameter(Param.CreateTwin(output.Param));
             }
         }
 

@@ -76,14 +76,14 @@ namespace BrariLor.Components
             Params.Input[i].AddSource(button);
         }
 
-        public void ClearFromGui(int v)
+        public void ClearFromGui(int index)
         {
             var delete = false;
             var source = new List<IGH_Param>();
 
-            if (Params.Input[v].SourceCount > 0)
+            if (Params.Input[index].SourceCount > 0)
             {
-                source = Params.Input[v].Sources.ToList();
+                source = Params.Input[index].Sources.ToList();
                 delete = true;
             }
 
@@ -95,10 +95,10 @@ namespace BrariLor.Components
 
         public void SetLocation(GH_DocumentObject obj, int index)
         {
-            var source = Params.Input[index].SourceCount;
+            var sourceCount = Params.Input[index].SourceCount;
             var x = Attributes.DocObject.Attributes.Bounds.Left - Attributes.Bounds.Width - 60;
-            var y = Params.Input[index].Attributes.Bounds.Y + (source * 30);
-            obj.Attributes.Pivot = new PointF((float)x, (float)y);
+            var y = Params.Input[index].Attributes.Bounds.Y + (sourceCount * 30);
+            obj.Attributes.Pivot = new PointF(x, y);
         }
 
         public void DeleteInput(GH_Document doc)

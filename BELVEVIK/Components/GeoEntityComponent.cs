@@ -15,25 +15,25 @@ namespace BrariLor.Components
         {
         }
 
-        public void ApplyUserData(IEnumerable<GeoEntity> geoEntities, List<Userdata> datum)
+        public void ApplyUserData(IEnumerable<GeoEntity> geoEntities, List<Userdata> userData)
         {
-            if (geoEntities.ToList().Count != datum.Count && datum.Count != 1)
+            if (geoEntities.ToList().Count != userData.Count && userData.Count != 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Cannot apply user data. User data length error." +
                     $" It should have the same length as the geometry input or be just one.");
                 return;
             }
 
-            if (datum.Count == 1)
+            if (userData.Count == 1)
             {
                 foreach (var geoEntity in geoEntities)
-                    foreach (var pair in datum[0].Data)
+                    foreach (var pair in userData[0].Data)
                         geoEntity.Properties.UserData.Set(pair.Key, pair.Value);
             }
             else
             {
                 for (int i = 0; i < geoEntities.ToList().Count; i++)
-                    foreach (var pair in datum[i].Data)
+                    foreach (var pair in userData[i].Data)
                         geoEntities.ToList()[i].Properties.UserData.Set(pair.Key, pair.Value);
             }
         }
@@ -111,18 +111,18 @@ namespace BrariLor.Components
             }
         }
 
-        private void AddOrUpdateInfo(GeoEntity ge, string k, string v)
+        private void AddOrUpdateInfo(GeoEntity ge, string key, string value)
         {
-            if (ge.Properties.UserData.ContainsKey(k))
+            if (ge.Properties.UserData.ContainsKey(key))
             {
-                ge.Properties.UserData.TryGetString(k, out var old);
+                ge.Properties.UserData.TryGetString(key, out var old);
 
-                if (old != v)
-                    ge.Properties.UserData.Set(k, v);
+                if (old != value)
+                    ge.Properties.UserData.Set(key, value);
             }
             else
             {
-                ge.Properties.UserData.Set(k, v);
+                ge.Properties.UserData.Set(key, value);
             }
         }
 
