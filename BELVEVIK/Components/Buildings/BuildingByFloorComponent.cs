@@ -64,10 +64,10 @@ It is a powerful reporting entity.",
             if (runCommand != null && runCommand == true)
             {
                 var importInformation = importData != null && (bool)importData;
-                var compute = Compute(geometries, name, userdata, programme, importInformation, out List<Building> buildings, out List<string> logs);
+                var footprints = Compute(geometries, name, userdata, programme, importInformation, out List<Building> buildings, out List<string> logs);
                 if (logs.Count > 0) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "There are invalid masses for this component. See log.");
 
-                DA.SetDataList(0, compute);
+                DA.SetDataList(0, footprints);
                 DA.SetDataList(1, buildings);
                 DA.SetDataList(2, logs);
             }
@@ -103,13 +103,13 @@ It is a powerful reporting entity.",
             return footprints;
         }
 
-        public Building ParallelBuilding(Footprint fot, List<Mass> masses, ProgrammeByLayer programme)
+        public Building ParallelBuilding(Footprint footprint, List<Mass> masses, ProgrammeByLayer programme)
         {
-            var floors = fot.GetFloorMass2d(masses, programme);
+            var floors = footprint.GetFloorMass2d(masses, programme);
             var building = floors != null ? new Building(floors) : null;
             if (building == null) return null;
-            fot.UpdateBuildingInformation(building);
-            RhinoMethods.UpdateObjectDictionary(fot);
+            footprint.UpdateBuildingInformation(building);
+            RhinoMethods.UpdateObjectDictionary(footprint);
             return building;
         }
 

@@ -68,11 +68,11 @@ This component excludes floors that are too close to the top of a mass. The cons
             if (runCommand != null && runCommand == true)
             {
                 var importInformation = importData != null && (bool)importData;
-                var compute = Compute(geometries, name, userdata, programme, floorTolerance ?? 2, importInformation, 
+                var footprints = Compute(geometries, name, userdata, programme, floorTolerance ?? 2, importInformation, 
                         out List<Building> buildings, out List<string> logs);
                 if (logs.Count > 0) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "There are invalid masses for this component. See log.");
 
-                DA.SetDataList(0, compute);
+                DA.SetDataList(0, footprints);
                 DA.SetDataList(1, buildings);
                 DA.SetDataList(2, logs);
             }
@@ -108,13 +108,13 @@ This component excludes floors that are too close to the top of a mass. The cons
             return footprints;
         }
 
-        public Building ParallelBuilding(Footprint fot, List<Mass> masses, double floorTol, ProgrammeByLayer programme)
+        public Building ParallelBuilding(Footprint footprint, List<Mass> masses, double floorTol, ProgrammeByLayer programme)
         {
-            var floors = fot.GetFloorFromBuildingProgramme(masses, programme, floorTol);
+            var floors = footprint.GetFloorFromBuildingProgramme(masses, programme, floorTol);
             var building = floors != null ? new Building(floors) : null;
             if (building == null) return null;
-            fot.UpdateBuildingInformation(building);
-            RhinoMethods.UpdateObjectDictionary(fot);
+            footprint.UpdateBuildingInformation(building);
+            RhinoMethods.UpdateObjectDictionary(footprint);
             return building;
         }
 

@@ -194,15 +194,15 @@ namespace BrariLor.Components.Buildings
 
             return footprints;
         }
-        public Building ParallelBuilding(Footprint fot, List<Mass> masses, double tol, double floorTol, ProgrammeByStack programme)
+        public Building ParallelBuilding(Footprint footprint, List<Mass> masses, double tol, double floorTol, ProgrammeByStack programme)
         {
-            fot.Tolerance = tol;
-            var floors = fot.GetFloorFromProgrammeStack(masses, programme, floorTol);
+            footprint.Tolerance = tol;
+            var floors = footprint.GetFloorFromProgrammeStack(masses, programme, floorTol);
             var building = floors != null ? new Building(floors) : null;
             if (building == null) return null;
 
-            fot.UpdateBuildingInformation(building);
-            RhinoMethods.UpdateObjectDictionary(fot);
+            footprint.UpdateBuildingInformation(building);
+            RhinoMethods.UpdateObjectDictionary(footprint);
 
             return building;
         }

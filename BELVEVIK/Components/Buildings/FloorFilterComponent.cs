@@ -79,16 +79,16 @@ namespace BrariLor.Components.Buildings
             //Get Inputs
             if (!DA.GetDataTree("Floor", out Grasshopper.Kernel.Data.GH_Structure<Floor> floorTree)) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Inputs Floor and Update failed to collect data"); return; }
 
-            if (!Params.TryGetData(DA, "Programme Name", out string? pName)) return;
+            if (!Params.TryGetData(DA, "Programme Name", out string? programmeName)) return;
             if (!Params.TryGetData(DA, "Update", out bool? update)) return;
 
             Keys = new List<string> { "All" };
 
             var existingValues = floorTree.AllData(true).ToList();
             var floorList = new List<Floor>();
-            foreach (var file in existingValues)
+            foreach (var goo in existingValues)
             {
-                file.CastTo(out Floor floor);
+                goo.CastTo(out Floor floor);
                 floorList.Add(floor);
             }
 
@@ -122,8 +122,8 @@ namespace BrariLor.Components.Buildings
                 for (int i = 0; i < floorTree.Branches.Count; i++)
                 {
                     var path = new Grasshopper.Kernel.Data.GH_Path(i);
-                    if (pName != "All")
-                        listToFilter = [pName];
+                    if (programmeName != "All")
+                        listToFilter = [programmeName];
 
                     var _geo = new List<Rhino.Geometry.GeometryBase>();
                     var _centroid = new List<Rhino.Geometry.Point3d>();

@@ -118,12 +118,12 @@ namespace BrariLor.Components.Buildings
             { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Inputs Layer Name and Floor Height failed to collect data"); return; }
 
             // Get Independent Inputs
-            if (!Params.TryGetData(DA, "Parent Layer Name", out string? ps)) return;
+            if (!Params.TryGetData(DA, "Parent Layer Name", out string? parentLayer)) return;
             if (!Params.TryGetDataList(DA, "Ratio NFA", out IList<double>? nfa_ratios)) return;
             if (!Params.TryGetDataList(DA, "Ratio SFA", out IList<double>? sfa_ratios)) return;
             if (!Params.TryGetDataList(DA, "Residential Index", out IList<double>? resInd)) return;
 
-            var parentLayerName = ps ?? "";
+            var parentLayerName = parentLayer ?? "";
             // Build Model
             var output = new ProgrammeByLayer(layerName, floorHeight, parentLayerName, nfa_ratios, sfa_ratios, resInd);
 

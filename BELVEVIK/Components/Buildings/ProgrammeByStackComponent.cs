@@ -112,7 +112,7 @@ namespace BrariLor.Components.Buildings
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // Get Dependent Inputs
-            if (!Params.GetDataList(DA, "Programme Name", out IList<string>? layerName)
+            if (!Params.GetDataList(DA, "Programme Name", out IList<string>? programmeName)
                 || !Params.GetDataList(DA, "Number of Floors", out IList<int>? no_floors)
                 || !Params.GetDataList(DA, "Floor Height", out IList<double>? floorHeight))
             { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Inputs Programme Name, Number of Floors and Floor Height failed to collect data"); return; }
@@ -123,7 +123,7 @@ namespace BrariLor.Components.Buildings
             if (!Params.TryGetDataList(DA, "Residential Index", out IList<int>? resInd)) return;
 
             // Build Model
-            var output = new ProgrammeByStack(layerName, no_floors, floorHeight, nfa_ratios, sfa_ratios, resInd);
+            var output = new ProgrammeByStack(programmeName, no_floors, floorHeight, nfa_ratios, sfa_ratios, resInd);
 
             // Set Data
             DA.SetData(_Output, output);
