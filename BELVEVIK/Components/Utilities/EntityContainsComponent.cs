@@ -79,7 +79,7 @@ namespace BrariLor.Components.Utilities
             {
                 return;
             }
-            if (!Params.TryGetData(DA, "Update", out bool? _boolean))
+            if (!Params.TryGetData(DA, "Update", out bool? update))
             {
                 return;
             }
@@ -100,7 +100,7 @@ namespace BrariLor.Components.Utilities
             if (geoEntities.Count > 0)
             {
                 InputEntityName = geoEntities[0].GetType().Name;
-                if (!_boolean.HasValue) // invoke during component instantiating
+                if (!update.HasValue) // invoke during component instantiating
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     int index = Keys.IndexOf(SearchKeys[0]);
@@ -108,7 +108,7 @@ namespace BrariLor.Components.Utilities
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                     OnPingDocument().ScheduleSolution(5, AddButtonObject);
                 }
-                else if(_boolean.Value ==true) // invoke during button clicks
+                else if(update.Value ==true) // invoke during button clicks
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     int index = Keys.IndexOf(SearchKeys[0]);
@@ -121,13 +121,12 @@ namespace BrariLor.Components.Utilities
                     {
                         try
                         {
-                            string param= geoEntity.Properties.Standards.GetString(key) ?? string.Empty;
-                            bool flag = param.Contains(value);
-                            if (flag)
+                            string attributeValue= geoEntity.Properties.Standards.GetString(key) ?? string.Empty;
+                            if (attributeValue.Contains(value))
                             {
                                 geoFiltEntities.Add(geoEntity);
                                 geometries.Add(geoEntity.Geometry);
-                                values.Add(param);
+                                values.Add(attributeValue);
                                 points.Add(geoEntity.Centroid);
                             }
                         }

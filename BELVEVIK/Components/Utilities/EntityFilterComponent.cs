@@ -77,7 +77,7 @@ namespace BrariLor.Components.Utilities
             {
                 return;
             }
-            if(!Params.TryGetData(DA, "Update", out bool? _boolean))
+            if(!Params.TryGetData(DA, "Update", out bool? update))
             {
                 return;
             }
@@ -98,14 +98,14 @@ namespace BrariLor.Components.Utilities
             if (geoEntities.Count > 0)
             {
                 InputEntityName = geoEntities[0].GetType().Name;
-                if (!_boolean.HasValue) // invoke during  component instantiating
+                if (!update.HasValue) // invoke during  component instantiating
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     key = Keys.FirstOrDefault();
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                     OnPingDocument().ScheduleSolution(5, AddButtonObject);
                 }
-                else if(_boolean.Value == true) // inkove during button clicks
+                else if(update.Value == true) // inkove during button clicks
                 {
                     Keys = geoEntities[0].Properties.Standards.Keys.ToList();
                     key = Keys.FirstOrDefault();

@@ -112,7 +112,7 @@ namespace BrariLor.Components.Utilities
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // Collect data and init variables
-            if (!Params.GetDataTree(DA, "JSON Data", out DataTree<string> jsonDatTree)
+            if (!Params.GetDataTree(DA, "JSON Data", out DataTree<string> jsonDataTree)
                || !Params.GetData(DA, "Folder", out string folderPath))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input Json Data and Folder failed to collect data");
@@ -129,44 +129,44 @@ namespace BrariLor.Components.Utilities
 
 
 
-            if (jsonDatTree.BranchCount > 0) {
-                var newDic = new Dictionary< string, Dictionary<string, object >>();
+            if (jsonDataTree.BranchCount > 0) {
+                var recordsByName = new Dictionary< string, Dictionary<string, object >>();
 
-                int j = 1;
-                foreach (List<string> jsonData in jsonDatTree.Branches)
+                int duplicateNumber = 1;
+                foreach (List<string> jsonData in jsonDataTree.Branches)
                 {
                     if (jsonData.Count == 0 || jsonData[0] == null) continue;
                     string jsonDataString = jsonData[0];
-                    var forJson =
+                    var record =
                         JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonDataString);
 
-                    if (forJson == null || !forJson.ContainsKey("name") || forJson["name"] == null)
+                    if (record == null || !record.ContainsKey("name") || record["name"] == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "It is not a supported json.");
                     }
-                    else if (!newDic.ContainsKey(forJson["name"].ToString())) newDic.Add(forJson["name"].ToString(), forJson);
-                    else newDic.Add($"{forJson["name"]}-{j++}", forJson);
+                    else if (!recordsByName.ContainsKey(record["name"].ToString())) recordsByName.Add(record["name"].ToString(), record);
+                    else recordsByName.Add($"{record["name"]}-{duplicateNumber++}", record);
                 }
 
                 string toFile;
                 if (isList!=null && (bool)isList)
                 {
-                    toFile = JsonConvert.SerializeObject(newDic.Values,formatting);
+                    toFile = JsonConvert.SerializeObject(recordsByName.Values,formatting);
                 }else {
-                    toFile = JsonConvert.SerializeObject(newDic,formatting);
+                    toFile = JsonConvert.SerializeObject(recordsByName,formatting);
                 }
-                string file_path = folderPath + "\\" + fileName;
+                string filePath = folderPath + "\\" + fileName;
 
                 if (write != null && (bool)write)
                 {
                     try
                     {
-                        if (File.Exists(file_path))
+                        if (File.Exists(filePath))
                         {
-                            File.Delete(file_path);
+                            File.Delete(filePath);
                         }
 
-                        using (StreamWriter sw = File.CreateText(file_path))
+                        using (StreamWriter sw = File.CreateText(filePath))
                         {
                             sw.Write(toFile);
                         }
@@ -179,7 +179,7 @@ namespace BrariLor.Components.Utilities
                 }
 
                 DA.SetData(0,toFile);
-                DA.SetData(1,file_path);
+                DA.SetData(1,filePath);
             }
 
             return;
