@@ -96,7 +96,7 @@ namespace BrariLor.Components.Utilities
                 foreach (Guid id in guids)
                 {
                     ArchivableDictionary? dictUim = default;
-                    bool found = RhinoMethods.GetStandardsById(id, out dictUim);
+                    RhinoMethods.GetStandardsById(id, out dictUim);
                     if (dictUim != null) entities.Add(EntityUtil.RecreateUimEntity(dictUim));
                 }
 

@@ -109,7 +109,7 @@ namespace BrariLor.Components.Utilities
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Input RhinoObj failed to collect data");
                 return;
             }
-            if (!Params.TryGetData(DA, "Read User Data", out bool? readuserData)) return;
+            if (!Params.TryGetData(DA, "Read User Data", out bool? readUserData)) return;
             if (!Params.TryGetData(DA, "Run Delete", out bool? runDelete)) return;
             if (!Params.TryGetData(DA, "Sync", out bool? sync)) return;
 
@@ -144,7 +144,7 @@ namespace BrariLor.Components.Utilities
 
                     if (dictUim != null) entities.Add(EntityUtil.RecreateUimEntity(dictUim));
 
-                    ArchivableDictionary dictAccess = (readuserData.HasValue && readuserData.Value) ? dictUserText : dictUim;
+                    ArchivableDictionary dictAccess = (readUserData.HasValue && readUserData.Value) ? dictUserText : dictUim;
 
                     if (dictAccess != null)
                     {

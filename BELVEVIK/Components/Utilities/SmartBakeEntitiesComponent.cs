@@ -69,7 +69,6 @@ namespace BrariLor.Components.Utilities
             DataTree<GeoEntity> entityTree;
             string layerName;
             bool? bake;
-            bool test;
 
             if (!this.Params.GetDataTree(DA, "Entities", out entityTree) ||
                    !this.Params.TryGetData(DA, "Layer Name", out layerName) ||
@@ -93,8 +92,8 @@ namespace BrariLor.Components.Utilities
             if (bake != null && bake.Value)
             {
                 var rhTable = Rhino.RhinoDoc.ActiveDoc.Objects;
-                var f = geoEntities.Where(x => rhTable.FindId(x.Uuid) == null).Select(x => x).ToList();
-                Bake.BakeGhObjects(f, predefHierarchyLayerName, byType ?? false);
+                var unbakedEntities = geoEntities.Where(x => rhTable.FindId(x.Uuid) == null).Select(x => x).ToList();
+                Bake.BakeGhObjects(unbakedEntities, predefHierarchyLayerName, byType ?? false);
             }
         }
     }

@@ -70,7 +70,6 @@ namespace BrariLor.Components.Utilities
             IList<Floor> floors;
             string layerName;
             bool? bake;
-            bool test;
 
             if (!this.Params.GetDataList(DA, "Floor", out floors) ||
                    !this.Params.GetData(DA, "Layer Name", out layerName) ||

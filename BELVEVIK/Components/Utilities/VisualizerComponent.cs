@@ -128,7 +128,7 @@ namespace BrariLor.Components.Utilities
                 for (int i = 0; i < Geometries.Count; i++)
                 {
                     // Convert to double
-                    double rhinoCompatibleTransparency = 1 - (double)Colors[i].A / (double)255;
+                    double rhinoCompatibleTransparency = 1 - (double)Colors[i].A / 255;
 
                     // Convert to RHINO material
                     var material = new DisplayMaterial(Colors[i], rhinoCompatibleTransparency);

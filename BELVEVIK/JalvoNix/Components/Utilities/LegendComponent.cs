@@ -209,7 +209,7 @@ namespace JalvoNix.Components.Utilities
         }
 
         private static List<TextEntity> CreateLegendLabels(IList<string> labels, double height, double width,
-            Point3d location, Transform transforamtion, out double total_width, string layer, bool bake)
+            Point3d location, Transform transformation, out double total_width, string layer, bool bake)
         {
             var text = new List<TextEntity>();
             total_width = location.X;
@@ -228,10 +228,10 @@ namespace JalvoNix.Components.Utilities
                         Rhino.DocObjects.Font.FontStyle.Unset, false, false)
                 };
 
-                var bb = ((GeometryBase)textEntity).GetBoundingBox(true);
+                var bb = textEntity.GetBoundingBox(true);
                 total_width = bb.Max.X > total_width ? bb.Max.X : total_width;
 
-                plane.Transform(transforamtion);
+                plane.Transform(transformation);
                 textEntity.Plane = plane;
 
                 text.Add(textEntity);
@@ -250,7 +250,7 @@ namespace JalvoNix.Components.Utilities
         /// <param name="height">The height of the legend</param>
         /// <param name="width">The width of the legend</param>
         private static Mesh CreateMesh(IList<Color> colors, double height, double width, Point3d location,
-            Transform transforamtion)
+            Transform transformation)
         {
             var mesh = new Mesh();
 
@@ -269,7 +269,7 @@ namespace JalvoNix.Components.Utilities
                 mesh.Faces.AddFace(i * 2 + 1, i * 2 + 3, i * 2 + 2);
             }
 
-            mesh.Transform(transforamtion);
+            mesh.Transform(transformation);
 
             return mesh;
         }
