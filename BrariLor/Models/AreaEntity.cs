@@ -14,7 +14,7 @@ namespace BrariLor.Models
         /// Computational Curve used to perform calculations,
         /// this curve is the true shape of the Area.
         /// </summary>
-        public Curve ComputatedCurve { get; set; }
+        public Curve ComputedCurve { get; set; }
 
         /// <summary>
         /// RhinoRefId that is the same as the reference object.
@@ -49,7 +49,7 @@ namespace BrariLor.Models
         /// <param name="prop">Properties of the Entity</param>
         public AreaEntity(Properties prop) : base(prop)
         {
-            if (Geometry != null) ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, default(Guid));
+            if (Geometry != null) ComputedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, default(Guid));
             Label = $"UIM.{TypeString}:{Name}:{this.Properties.Standards["area"]}";
         }
 
@@ -70,7 +70,7 @@ namespace BrariLor.Models
 
         private void InitializeProperties()
         {
-            ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, RhinoRefId);
+            ComputedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry, RhinoRefId);
             SetStandardProperties();
             Label = $"UIM.{TypeString}:{Name}:{this.Properties.Standards["area"]}";
         }
@@ -79,7 +79,7 @@ namespace BrariLor.Models
         {
             base.SetStandardProperties();
 
-            AreaMassProperties masspropsArea = AreaMassProperties.Compute(ComputatedCurve);
+            AreaMassProperties masspropsArea = AreaMassProperties.Compute(ComputedCurve);
             double volume;
 
             try
@@ -92,7 +92,7 @@ namespace BrariLor.Models
             }
 
             this.Properties.Standards.Set("area", Math.Round(masspropsArea.Area, 2));
-            this.Properties.Standards.Set("perimeter", Math.Round(ComputatedCurve.GetLength(), 2));
+            this.Properties.Standards.Set("perimeter", Math.Round(ComputedCurve.GetLength(), 2));
             this.Properties.Standards.Set("volume", Math.Round(volume, 2));
             this.Properties.Standards.Set("mobility_punctual_count", new ArchivableDictionary());
             this.Properties.Standards.Set("mobility_linear_length", new ArchivableDictionary());
@@ -185,8 +185,8 @@ namespace BrariLor.Models
                 switch (child.GeoType)
                 {
                     case "point":
-                        var pt = child.ComputatedGeometry as Point;
-                        if (Intersection.IsPointinside(ComputatedCurve, pt.Location))
+                        var pt = child.ComputedGeometry as Point;
+                        if (Intersection.IsPointInside(ComputedCurve, pt.Location))
                         {
                             UpdateRelationship(child, $"in_{selfType}");
                             punctualCounts.Add(child.Type);
@@ -195,8 +195,8 @@ namespace BrariLor.Models
                         break;
 
                     case "open curve":
-                        var cr = child.ComputatedGeometry as Curve;
-                        var brep = GenericGeometry.ConvertToBrep(ComputatedCurve);
+                        var cr = child.ComputedGeometry as Curve;
+                        var brep = GenericGeometry.ConvertToBrep(ComputedCurve);
 
                         if (brep == null)
                             continue;
@@ -219,9 +219,9 @@ namespace BrariLor.Models
                         break;
 
                     case "closed curve":
-                        var crv = child.ComputatedGeometry as Curve;
+                        var crv = child.ComputedGeometry as Curve;
 
-                        if (Intersection.IsCurveinside(ComputatedCurve, crv) != 1)
+                        if (Intersection.IsCurveInside(ComputedCurve, crv) != 1)
                             continue;
 
                         if (areaResults.Keys.Contains(child.Type))
@@ -237,9 +237,9 @@ namespace BrariLor.Models
                         break;
 
                     case "closed extrusion":
-                        var ex = child.ComputatedGeometry as Extrusion;
+                        var ex = child.ComputedGeometry as Extrusion;
                         
-                        if (!Intersection.IsVolumeInsideCurve(ex, ComputatedCurve))
+                        if (!Intersection.IsVolumeInsideCurve(ex, ComputedCurve))
                             continue;
 
                         if (volumeResults.Keys.Contains(child.Type))
@@ -254,9 +254,9 @@ namespace BrariLor.Models
 
                         break;
                     case "closed mesh":
-                        var mesh = child.ComputatedGeometry as Mesh;
+                        var mesh = child.ComputedGeometry as Mesh;
 
-                        if (!Intersection.IsVolumeInsideCurve(mesh, ComputatedCurve))
+                        if (!Intersection.IsVolumeInsideCurve(mesh, ComputedCurve))
                             continue;
 
                         if (volumeResults.Keys.Contains(child.Type))
@@ -376,7 +376,7 @@ namespace BrariLor.Models
 
             foreach (var child in entities)
             {
-                var result = Intersection.IsCurveinside(this.ComputatedCurve, child.ComputatedCurve);
+                var result = Intersection.IsCurveInside(this.ComputedCurve, child.ComputedCurve);
                 if (result == 1)
                     filter.Add(child);
                 else if (result == -1)

@@ -16,7 +16,7 @@ namespace BrariLor.Models
 
         public string GeoType { get; set; }
 
-        public GeometryBase ComputatedGeometry { get; set; }
+        public GeometryBase ComputedGeometry { get; set; }
 
         public double MinDistance { get; set; }
         // Constructors
@@ -27,7 +27,7 @@ namespace BrariLor.Models
 
         public ConnectionEntity(Properties prop) : base(prop)
         {
-            ComputatedGeometry = null;
+            ComputedGeometry = null;
             Type = Properties.Standards.GetString("type");
             MinDistance = Properties.Standards.GetDouble("buffer_distance");
             Label = "UIM." + TypeString + "-" + Type + ":" + Name;
@@ -47,7 +47,7 @@ namespace BrariLor.Models
 
         private void InitializeProperties(string typeInput, double minDistance)
         {
-            ComputatedGeometry = BrariLor.Utilities.GenericGeometry.ConvertToGeneric(Geometry, out string geoType);
+            ComputedGeometry = BrariLor.Utilities.GenericGeometry.ConvertToGeneric(Geometry, out string geoType);
             GeoType = geoType;
             Type = typeInput;
             MinDistance = minDistance;
@@ -97,7 +97,7 @@ namespace BrariLor.Models
         {
             if (GeoType == "open curve")
             {
-                Curve a = ComputatedGeometry as Curve;
+                Curve a = ComputedGeometry as Curve;
                 double cvolume = 0;
                 Properties.Standards.Set("area", 0.0);
                 Properties.Standards.Set("length", Math.Round(a.GetLength(), 2));
@@ -116,7 +116,7 @@ namespace BrariLor.Models
             }
             else if (GeoType == "closed curve")
             {
-                Curve a = ComputatedGeometry as Curve;
+                Curve a = ComputedGeometry as Curve;
                 double cvolume = 0;
                 double area = AreaMassProperties.Compute(a).Area;
                 Properties.Standards.Set("area", Math.Round(area, 2));
@@ -141,7 +141,7 @@ namespace BrariLor.Models
             // Converting geometry to points
             if (GeoType == "point")
             {
-                Point a = ComputatedGeometry as Point;
+                Point a = ComputedGeometry as Point;
                 pointList.Add(a.Location);
             }
             else if (GeoType == "closed extrusion")
@@ -156,7 +156,7 @@ namespace BrariLor.Models
             }
             else // Closed and open curve
             {
-                Curve a = ComputatedGeometry as Curve;
+                Curve a = ComputedGeometry as Curve;
                 pointList = Intersection.GetPointsByLengthDivision(a);
             }
 
@@ -165,8 +165,8 @@ namespace BrariLor.Models
             {
                 foreach(Point3d p in pointList)
                 {
-                    area.ComputatedCurve.ClosestPoint(p, out double t);
-                    Point3d closestPoint = area.ComputatedCurve.PointAt(t);
+                    area.ComputedCurve.ClosestPoint(p, out double t);
+                    Point3d closestPoint = area.ComputedCurve.PointAt(t);
                     double distance = closestPoint.DistanceTo(p);
                     if (distance < MinDistance)
                     {

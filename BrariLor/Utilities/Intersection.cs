@@ -18,7 +18,7 @@ namespace BrariLor.Utilities
         /// <param name="crv">A closed Curve.</param>
         /// <param name="pt">A Point.</param>
         /// <returns>True if Pooint lies inside the curve or False otherwise.</returns>
-        public static bool IsPointinside(Rhino.Geometry.Curve crv, Rhino.Geometry.Point3d pt)
+        public static bool IsPointInside(Rhino.Geometry.Curve crv, Rhino.Geometry.Point3d pt)
         {
             var result = crv.Contains(pt);
             if (result == Rhino.Geometry.PointContainment.Outside)
@@ -33,7 +33,7 @@ namespace BrariLor.Utilities
         /// <param name="crv1">A closed Curve.</param>
         /// <param name="crv2">Another closed Curve.</param>
         /// <returns>1 if crv1 is inside crv2 entirely, 0 if crv2 is inside crv1 entirely or -1 if they intersect.</returns>
-        public static int IsCurveinside(Rhino.Geometry.Curve crv1, Rhino.Geometry.Curve crv2, double tol = 2)
+        public static int IsCurveInside(Rhino.Geometry.Curve crv1, Rhino.Geometry.Curve crv2, double tol = 2)
         {
             List<Rhino.Geometry.Point3d> pts = GetPointsSmartMode(crv2);
             int ins = 0, outs = 0;
@@ -165,7 +165,7 @@ namespace BrariLor.Utilities
             Rhino.Geometry.Plane plane;
             crv.TryGetPlane(out plane);
             var ptOnPlane = plane.ClosestPoint(volume.GetBoundingBox(true).Center);
-            return IsPointinside(crv, ptOnPlane);
+            return IsPointInside(crv, ptOnPlane);
         }
     }
 }

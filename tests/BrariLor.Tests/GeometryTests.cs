@@ -11,7 +11,7 @@ using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
-    // Issue 3: the core model's geometry rules, computed through the RhinoCommon stand-in.
+    // The core model's geometry rules, computed through the RhinoCommon stand-in.
     public class GeometryTests
     {
         // A 10 x 10 x 9 box standing on world XY, as a closed Brep, an Extrusion or a closed Mesh.
@@ -61,22 +61,22 @@ namespace BrariLor.Tests
 
             Assert.Equal(900, mass.Volume, 6);
             Assert.Equal(100, mass.Properties.Standards.GetDouble("area"), 6);
-            Assert.True(mass.ComputatedCurve.IsClosed);
-            Assert.Equal(40, mass.ComputatedCurve.GetLength(), 6);
-            Assert.Equal(0, mass.ComputatedCurve.GetBoundingBox(true).Max.Z, 6);
+            Assert.True(mass.ComputedCurve.IsClosed);
+            Assert.Equal(40, mass.ComputedCurve.GetLength(), 6);
+            Assert.Equal(0, mass.ComputedCurve.GetBoundingBox(true).Max.Z, 6);
             Assert.Equal(new Point3d(5, 5, 4.5), mass.Centroid);
         }
 
         [Fact]
-        public void IsCurveinsideTellsInsideFromCrossing()
+        public void IsCurveInsideTellsInsideFromCrossing()
         {
             Curve outer = Rectangle(0, 0, 100, 50);
 
-            Assert.Equal(1, Intersection.IsCurveinside(outer, Rectangle(10, 10, 20, 20)));
-            Assert.Equal(-1, Intersection.IsCurveinside(outer, Rectangle(80, 10, 40, 30)));
-            Assert.Equal(0, Intersection.IsCurveinside(outer, Rectangle(200, 10, 20, 20)));
-            Assert.True(Intersection.IsPointinside(outer, new Point3d(50, 25, 7)));
-            Assert.False(Intersection.IsPointinside(outer, new Point3d(150, 25, 0)));
+            Assert.Equal(1, Intersection.IsCurveInside(outer, Rectangle(10, 10, 20, 20)));
+            Assert.Equal(-1, Intersection.IsCurveInside(outer, Rectangle(80, 10, 40, 30)));
+            Assert.Equal(0, Intersection.IsCurveInside(outer, Rectangle(200, 10, 20, 20)));
+            Assert.True(Intersection.IsPointInside(outer, new Point3d(50, 25, 7)));
+            Assert.False(Intersection.IsPointInside(outer, new Point3d(150, 25, 0)));
         }
 
         [Fact]

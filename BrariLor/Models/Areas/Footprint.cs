@@ -73,7 +73,7 @@ namespace BrariLor.Models.Areas
         {
             this.Properties = new Properties();
 
-            AreaMassProperties amp = AreaMassProperties.Compute(this.ComputatedCurve);
+            AreaMassProperties amp = AreaMassProperties.Compute(this.ComputedCurve);
 
             this.Properties.Standards.Set("uim_type", this.TypeString);
             this.Properties.Standards.Set("uuid", this.Uuid.ToString());
@@ -123,16 +123,16 @@ namespace BrariLor.Models.Areas
             List<Plane> sectionList = GetSectionPlaneFromProgrammeStack(programme);
 
             // Filter masses that stay inside the footprint
-            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointInside(this.ComputedCurve, x.Centroid))
                 .Select(x => x).ToList();
-            List<BoundingBox> testBoxs = filterMasses.Where(x => x != null)
+            List<BoundingBox> testBoxes = filterMasses.Where(x => x != null)
                 .Select(x => x.ComputedMesh.GetBoundingBox(true)).ToList();
 
             // Define base bound box
-            if (testBoxs.Count == 0) return null;
-            BoundingBox baseBox = testBoxs[0];
-            for (int i = 1; i < testBoxs.Count; i++)
-                baseBox.Union(testBoxs[i]);
+            if (testBoxes.Count == 0) return null;
+            BoundingBox baseBox = testBoxes[0];
+            for (int i = 1; i < testBoxes.Count; i++)
+                baseBox.Union(testBoxes[i]);
 
             Transform moveUp = Transform.Translation(0, 0, Tolerance);
             Transform moveDown = Transform.Translation(0, 0, -Tolerance);
@@ -187,7 +187,7 @@ namespace BrariLor.Models.Areas
         {
             List<Floor> floors = new List<Floor>();
 
-            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointInside(this.ComputedCurve, x.Centroid))
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();
@@ -245,7 +245,7 @@ namespace BrariLor.Models.Areas
         public List<Floor> GetFloorMass2d(List<Mass> masses, ProgrammeByLayer programme)
         {
             List<Floor> floors = new List<Floor>();
-            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointinside(this.ComputatedCurve, x.Centroid))
+            List<Mass> filterMasses = masses.Where(x => BrariLor.Utilities.Intersection.IsPointInside(this.ComputedCurve, x.Centroid))
                 .Select(x => x).ToList();
 
             if (filterMasses.Count == 0) return new List<Floor>();

@@ -20,7 +20,7 @@ namespace BrariLor.Models.Cities
         /// </summary>
         #region [Standard Properties]
 
-        public Curve ComputatedCurve { get; private set; }
+        public Curve ComputedCurve { get; private set; }
 
         private City _cityInfo;
         public City CityInfo
@@ -71,7 +71,7 @@ namespace BrariLor.Models.Cities
         /// </summary>
         private void InitializeProperties()
         {
-            ComputatedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry);
+            ComputedCurve = ComputationalCurve.ConvertToClosedCurve(Geometry);
             SetStandardProperties();
             Label = "UIM." + TypeString + ":" + Name;
         }
@@ -83,7 +83,7 @@ namespace BrariLor.Models.Cities
         public override void SetStandardProperties()
         {
             base.SetStandardProperties();
-            AreaMassProperties xAmp = AreaMassProperties.Compute(ComputatedCurve);
+            AreaMassProperties xAmp = AreaMassProperties.Compute(ComputedCurve);
             Properties.Standards.Set("area", Math.Round(xAmp.Area, 2));
         }
 
@@ -131,7 +131,7 @@ namespace BrariLor.Models.Cities
             var xChild = new List<AreaEntity>();
             foreach (var child in childs)
             {
-                var xCurve = Curve.CreateBooleanIntersection(ComputatedCurve, child.ComputatedCurve, xTol);
+                var xCurve = Curve.CreateBooleanIntersection(ComputedCurve, child.ComputedCurve, xTol);
                 if (xCurve == null || xCurve.Length == 0) continue;
                 var xName = "(sub)" + child.Name;
                 //Create new Generic Type
@@ -152,7 +152,7 @@ namespace BrariLor.Models.Cities
         public List<Footprint> GetInnerEntities(List<Footprint> childs)
         {
             if (childs == null || childs.Count == 0) return new List<Footprint>();
-            return childs.Where(x => Intersection.IsCurveinside(ComputatedCurve, x.ComputatedCurve, 2.0) == 1).Select(x => x).ToList();
+            return childs.Where(x => Intersection.IsCurveInside(ComputedCurve, x.ComputedCurve, 2.0) == 1).Select(x => x).ToList();
         }
 
         /// <summary>
@@ -168,14 +168,14 @@ namespace BrariLor.Models.Cities
             {
                 if (connection.GeoType == "point")
                 {
-                    if (Intersection.IsPointinside(ComputatedCurve, connection.Centroid))
+                    if (Intersection.IsPointInside(ComputedCurve, connection.Centroid))
                         xDesignElements.Add(connection);
                 }
                 else if (connection.GeoType == "open curve")
                 {
-                    Brep xPhaseBrep = GenericGeometry.ConvertToBrep(ComputatedCurve);
+                    Brep xPhaseBrep = GenericGeometry.ConvertToBrep(ComputedCurve);
                     if (xPhaseBrep == null) continue;
-                    List<Curve> xGeo = Intersection.IntersectionGeometryCurve(xPhaseBrep, connection.ComputatedGeometry as Curve);
+                    List<Curve> xGeo = Intersection.IntersectionGeometryCurve(xPhaseBrep, connection.ComputedGeometry as Curve);
                     if (xGeo != null && xGeo.Count > 0)
                     {
                         var xName = "(sub)" + connection.Name;
@@ -189,9 +189,9 @@ namespace BrariLor.Models.Cities
                 else if (connection.GeoType == "closed curve")
                 {
                     Curve xIntersectionCurve;
-                    if (Intersection.IntersectionCurveCurve(ComputatedCurve, connection.ComputatedGeometry as Curve, out xIntersectionCurve))
+                    if (Intersection.IntersectionCurveCurve(ComputedCurve, connection.ComputedGeometry as Curve, out xIntersectionCurve))
                     {
-                        if (GeometryBase.GeometryEquals(connection.ComputatedGeometry as Curve, xIntersectionCurve))
+                        if (GeometryBase.GeometryEquals(connection.ComputedGeometry as Curve, xIntersectionCurve))
                         {
                             xDesignElements.Add(connection);
                         }
@@ -208,7 +208,7 @@ namespace BrariLor.Models.Cities
                 }
                 else if (connection.GeoType == "closed extrusion")
                 {
-                    if (Intersection.IsVolumeInsideCurve(connection.Geometry, ComputatedCurve))
+                    if (Intersection.IsVolumeInsideCurve(connection.Geometry, ComputedCurve))
                     {
                         xDesignElements.Add(connection);
                     }
