@@ -100,7 +100,7 @@ namespace BrariLor.Components.Utilities
                 "streetscape_volume",
             };
 
-            var belvevikBuildings = new List<GeoEntity>();
+            var geoEntities = new List<GeoEntity>();
 
             foreach (Entity entity in aggregationEntities)
             {
@@ -109,14 +109,14 @@ namespace BrariLor.Components.Utilities
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There are not allowed BELVEVIK objects in input Entities: " + entity?.Name);
                     return;
                 }
-                belvevikBuildings.Add(entity as GeoEntity);
+                geoEntities.Add(entity as GeoEntity);
             }
 
             List<ArchivableDictionary> belvevikProperties = new List<ArchivableDictionary>();
-            var belvevikPerKeyValue = new List<string>();
-            var belvevikPerKeyAmount = new List<string>();
+            var mergedKeys = new List<string>();
+            var mergedValues = new List<string>();
 
-            if (belvevikBuildings.Count > 0)
+            if (geoEntities.Count > 0)
             {
                 if (aggregationAttribute == null)
                 {
@@ -124,47 +124,47 @@ namespace BrariLor.Components.Utilities
                     OnPingDocument().ScheduleSolution(5, UpdateUimValueList);
                 }
 
-                foreach (GeoEntity geobuilding in belvevikBuildings)
+                foreach (GeoEntity geoEntity in geoEntities)
                 {
-                    if (geobuilding.Properties.Standards.ContainsKey(aggregationAttribute))
+                    if (geoEntity.Properties.Standards.ContainsKey(aggregationAttribute))
                     {
-                        if (geobuilding.Properties.Standards.TryGetFloat(aggregationAttribute, out float floatValue))
+                        if (geoEntity.Properties.Standards.TryGetFloat(aggregationAttribute, out float floatValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, floatValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetBool(aggregationAttribute, out bool boolValue))
+                        else if (geoEntity.Properties.Standards.TryGetBool(aggregationAttribute, out bool boolValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, boolValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetDouble(aggregationAttribute, out double doubleValue))
+                        else if (geoEntity.Properties.Standards.TryGetDouble(aggregationAttribute, out double doubleValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, doubleValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetGuid(aggregationAttribute, out Guid guidValue))
+                        else if (geoEntity.Properties.Standards.TryGetGuid(aggregationAttribute, out Guid guidValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, guidValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetInteger(aggregationAttribute, out int intValue))
+                        else if (geoEntity.Properties.Standards.TryGetInteger(aggregationAttribute, out int intValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, intValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetString(aggregationAttribute, out string stringValue))
+                        else if (geoEntity.Properties.Standards.TryGetString(aggregationAttribute, out string stringValue))
                         {
                             ArchivableDictionary dic = new ArchivableDictionary();
                             dic.Set(aggregationAttribute, stringValue);
                             belvevikProperties.Add(dic);
                         }
-                        else if (geobuilding.Properties.Standards.TryGetDictionary(aggregationAttribute, out ArchivableDictionary dictValue))
+                        else if (geoEntity.Properties.Standards.TryGetDictionary(aggregationAttribute, out ArchivableDictionary dictValue))
                         {
                             belvevikProperties.Add(dictValue);
                         }
@@ -178,15 +178,15 @@ namespace BrariLor.Components.Utilities
                 if (belvevikProperties.Count > 0)
                 {
                     ArchivableDictionary dictionary = Models.Properties.MergeDictionaryList(belvevikProperties);
-                    belvevikPerKeyValue = dictionary.Keys.ToList();
+                    mergedKeys = dictionary.Keys.ToList();
 
-                    belvevikPerKeyAmount = dictionary.Values.Select(x => x.ToString()).ToList();
+                    mergedValues = dictionary.Values.Select(x => x.ToString()).ToList();
                 }
             }
 
 
-            DA.SetDataList(0, belvevikPerKeyValue);
-            DA.SetDataList(1, belvevikPerKeyAmount);
+            DA.SetDataList(0, mergedKeys);
+            DA.SetDataList(1, mergedValues);
         }
     }
 }
