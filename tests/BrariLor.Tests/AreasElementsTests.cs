@@ -21,7 +21,7 @@ using Xunit;
 
 namespace BrariLor.Tests
 {
-    // Issue 6: the Areas (Plan, District, Block, Plot), Elements (Mobility, Infrastructure, Landscape, Streetscape),
+    // The Areas (Plan, District, Block, Plot), Elements (Mobility, Infrastructure, Landscape, Streetscape),
     // Userdata and Metadata components, run behind the licence check on input made here.
     public class AreasElementsTests
     {

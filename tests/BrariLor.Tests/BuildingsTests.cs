@@ -17,7 +17,7 @@ using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
-    // Issue 8: the Buildings components, run behind the licence check, and the rules they rest on.
+    // The Buildings components, run behind the licence check, and the rules they rest on.
     public class BuildingsTests
     {
         private static Extrusion Box(double x, double z, double height) => Extrusion.Create(Rectangle(x, 0, 10, 10, z), height, true);

@@ -20,7 +20,7 @@ using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
-    // Issue 7: the City, Phase and DecomposeCity components, and the rules the city rests on.
+    // The City, Phase and DecomposeCity components, and the rules the city rests on.
     public class CityTests
     {
         private static Curve Line(double x0, double y0, double x1, double y1) =>

@@ -25,7 +25,7 @@ using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
-    // Issue 10: the uimData RhinoDoc components (bake, write, inspect, import from the document) and the
+    // The uimData RhinoDoc components (bake, write, inspect, import from the document) and the
     // uimData I/O components (JSON exporter, project folder, uimCity exporter and importer).
     public class DataTests
     {

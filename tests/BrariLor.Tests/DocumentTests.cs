@@ -15,7 +15,7 @@ using static BrariLor.Tests.Host;
 
 namespace BrariLor.Tests
 {
-    // Issue 4: the project reads and writes the Rhino document through the RhinoCommon stand-in.
+    // The project reads and writes the Rhino document through the RhinoCommon stand-in.
     public class DocumentTests
     {
         private static Brep Box(double x) => Extrusion.Create(Rectangle(x, 0, 10, 10), 9, true).ToBrep();

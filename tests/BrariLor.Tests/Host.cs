@@ -12,7 +12,7 @@ using Xunit;
 namespace BrariLor.Tests
 {
     // Test helper: starts the host stand-in on a fresh document and runs a component behind the licence
-    // check, as PLAN.md says: its inputs get data as Grasshopper gives it, then its own SolveInstance runs.
+    // check: its inputs get data as Grasshopper gives it, then its own SolveInstance runs.
     public static class Host
     {
         private static readonly MethodInfo solveInstance =

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BrariLor.Tests
 {
-    // Issue 5: Grasshopper loads the plug-in through its ComponentServer, and a component solved by the
+    // Grasshopper loads the plug-in through its ComponentServer, and a component solved by the
     // document's own solution meets the licence check.
     public class LoadTests
     {

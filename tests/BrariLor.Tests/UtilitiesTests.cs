@@ -20,7 +20,7 @@ using Xunit;
 
 namespace BrariLor.Tests
 {
-    // Issue 9: the Utilities components, run behind the licence check on entities made by the project's classes.
+    // The Utilities components, run behind the licence check on entities made by the project's classes.
     public class UtilitiesTests
     {
         private static Curve Rectangle(double x, double width, double height) => Host.Rectangle(x, 0, width, height);
