@@ -192,15 +192,15 @@ namespace BrariLor.Components.Elements
         phase.CityInfo = city_phased;
         phases_out.Add(phase);
         RhinoMethods.UpdateObjectDictionary(phase);
-        areas_plan.AddRange(plans.Where(x => areas_plan.All(y => y.Uuid != x.Uuid)));
-        areas_districts.AddRange(districts.Where(x => areas_districts.All(y => y.Uuid != x.Uuid)));
-        areas_blocks.AddRange(blocks.Where(x => areas_blocks.All(y => y.Uuid != x.Uuid)));
+        areas_plan = RemoveDuplicates(areas_plan.Concat(plans).ToList());
+        areas_districts = RemoveDuplicates(areas_districts.Concat(districts).ToList());
+        areas_blocks = RemoveDuplicates(areas_blocks.Concat(blocks).ToList());
         footprints.AddRange(footprints_in);
-        areas_plots.AddRange(plots.Where(x => areas_plots.All(y => y.Uuid != x.Uuid)));
-        if (city.Mobility != null) mobilities = RemoveDuplicates(mobilities.Concat(mobilities_in).ToList<ConnectionEntity>()).Select(x => x as Mobility).ToList();
-        if (city.Infrastructures != null) infrastructures = RemoveDuplicates(infrastructures.Concat(infrastructures_in).ToList<ConnectionEntity>()).Select(x => x as Infrastructure).ToList();
-        if (city.Landscapes != null) landscapes = RemoveDuplicates(landscapes.Concat(landscapes_in).ToList<ConnectionEntity>()).Select(x => x as Landscape).ToList();
-        if (city.Streetscapes != null) streetscapes = RemoveDuplicates(streetscapes.Concat(streetscapes_in).ToList<ConnectionEntity>()).Select(x => x as Streetscape).ToList();
+        areas_plots = RemoveDuplicates(areas_plots.Concat(plots).ToList());
+        if (city.Mobility != null) mobilities = RemoveDuplicates(mobilities.Concat(mobilities_in).ToList());
+        if (city.Infrastructures != null) infrastructures = RemoveDuplicates(infrastructures.Concat(infrastructures_in).ToList());
+        if (city.Landscapes != null) landscapes = RemoveDuplicates(landscapes.Concat(landscapes_in).ToList());
+        if (city.Streetscapes != null) streetscapes = RemoveDuplicates(streetscapes.Concat(streetscapes_in).ToList());
       }
 
       return new City(city.Uuid, phases.FirstOrDefault()?.Name, footprints, mobilities,
@@ -209,16 +209,16 @@ namespace BrariLor.Components.Elements
     }
 
 
-    private List<ConnectionEntity> RemoveDuplicates(List<ConnectionEntity> connections)
+    private List<T> RemoveDuplicates<T>(List<T> entities) where T : GeoEntity
     {
-      var unique = new List<ConnectionEntity>();
+      var unique = new List<T>();
       List<Guid> ids = new List<Guid>();
-      foreach(var connection in connections)
+      foreach(var entity in entities)
       {
-        if (!ids.Contains(connection.Uuid))
+        if (!ids.Contains(entity.Uuid))
         {
-          unique.Add(connection);
-          ids.Add(connection.Uuid);
+          unique.Add(entity);
+          ids.Add(entity.Uuid);
         }
       }
       return unique;
